@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ChallengeCoinManager : MonoBehaviour
+{
+    public static ChallengeCoinManager instance;
+
+    void Start()
+    {
+        instance = this;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace EndCard
+{
+    public class FlipperComponents : MonoBehaviour
+    {
+        public Sprite[] numbers, flipperSprites, oldNumberMaskSprites, newNumberMaskSprites;
+    }
+}

@@ -1,0 +1,27 @@
+using MEC;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class StopMusic : MonoBehaviour
+{
+    float _fadeOutTime;
+
+    public StopMusic FadeOut(float fadeInTime = 1f)
+    {
+        _fadeOutTime = fadeInTime;
+        return this;
+    }
+
+    public IEnumerator<float> Run(Music m)
+    {
+        yield return Timing.WaitForOneFrame;
+        if (_fadeOutTime > 0)
+        {
+            MusicFunctions.FadeOut(m, _fadeOutTime);
+        }
+        else
+        {
+            MusicFunctions.StopMusic(m);
+        }
+    }
+}

@@ -1,0 +1,19 @@
+/*
+ * Defines a component whose Start and Update do nothing.
+ */
+using UnityEngine;
+
+public class TestCompression : MonoBehaviour {
+
+
+	// Use this for initialization
+	void Start () {
+
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+}

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using DG.Tweening;
-using DG.Tweening.Core;
 using MEC;
-using Tenshi;
-using Tenshi.UnitySoku;
 using UnityEngine;
 
 public class AzuraAbilities : PlayerAbilities

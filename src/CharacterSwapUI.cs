@@ -98,10 +98,10 @@ public class CharacterSwapUI : MonoBehaviour {
     }
 
     public void SetDisplayKeys() {
-        SetKeyToDisplay(PlayerInput.instance.keyboardControls.swapToCardinal, (int)Characters.Cardinal);
-        SetKeyToDisplay(PlayerInput.instance.keyboardControls.swapToAzura, (int)Characters.Azura);
-        SetKeyToDisplay(PlayerInput.instance.keyboardControls.swapToPistachio, (int)Characters.Pistachio);
-        SetKeyToDisplay(PlayerInput.instance.keyboardControls.swapToBanana, (int)Characters.Banana);
+        SetKeyToDisplay(PlayerInput.instance.keyboardControls.swapToCardinal, (int)Character.Cardinal);
+        SetKeyToDisplay(PlayerInput.instance.keyboardControls.swapToAzura, (int)Character.Azura);
+        SetKeyToDisplay(PlayerInput.instance.keyboardControls.swapToPistachio, (int)Character.Pistachio);
+        SetKeyToDisplay(PlayerInput.instance.keyboardControls.swapToBanana, (int)Character.Banana);
     }
 
     private void SetDisplayToControlType(bool isStartup = false) {
@@ -331,13 +331,13 @@ public class CharacterSwapUI : MonoBehaviour {
     private void SetSelectionViaKeyboard() {
         int keySelected = -1;
         if (Input.GetKey(PlayerInput.instance.keyboardControls.swapToCardinal)) {
-            keySelected = (int)Characters.Cardinal;
+            keySelected = (int)Character.Cardinal;
         } else if (Input.GetKey(PlayerInput.instance.keyboardControls.swapToAzura)) {
-            keySelected = (int)Characters.Azura;
+            keySelected = (int)Character.Azura;
         } else if (Input.GetKey(PlayerInput.instance.keyboardControls.swapToPistachio)) {
-            keySelected = (int)Characters.Pistachio;
+            keySelected = (int)Character.Pistachio;
         } else if (Input.GetKey(PlayerInput.instance.keyboardControls.swapToBanana)) {
-            keySelected = (int)Characters.Banana;
+            keySelected = (int)Character.Banana;
         }
         if (keySelected < 0) return;
 
@@ -391,13 +391,13 @@ public class CharacterSwapUI : MonoBehaviour {
 
     Color GetTintColor() {
         switch (Player.currentCharacter) {
-            case (int)Characters.Cardinal:
+            case (int)Character.Cardinal:
                 return cardinalColor;
-            case (int)Characters.Azura:
+            case (int)Character.Azura:
                 return azuraColor;
-            case (int)Characters.Pistachio:
+            case (int)Character.Pistachio:
                 return pistachioColor;
-            case (int)Characters.Banana:
+            case (int)Character.Banana:
                 return bananaColor;
             default:
                 return Color.white;
@@ -471,13 +471,13 @@ public class CharacterSwapUI : MonoBehaviour {
 
         int keyPress = -1;
         if (Input.GetKeyDown(PlayerInput.instance.keyboardControls.swapToCardinal)) {
-            keyPress = (int)Characters.Cardinal;
+            keyPress = (int)Character.Cardinal;
         } else if (Input.GetKeyDown(PlayerInput.instance.keyboardControls.swapToAzura)) {
-            keyPress = (int)Characters.Azura;
+            keyPress = (int)Character.Azura;
         } else if (Input.GetKeyDown(PlayerInput.instance.keyboardControls.swapToPistachio)) {
-            keyPress = (int)Characters.Pistachio;
+            keyPress = (int)Character.Pistachio;
         } else if (Input.GetKeyDown(PlayerInput.instance.keyboardControls.swapToBanana)) {
-            keyPress = (int)Characters.Banana;
+            keyPress = (int)Character.Banana;
         }
 
         if (setToGamepad) {
@@ -555,7 +555,7 @@ public class CharacterSwapUI : MonoBehaviour {
 
         if(canSwap && rightThumbstickDirection.magnitude >= deadzone) {
             float angle = Mathf.Atan2(rightY, rightX) * Mathf.Rad2Deg - 90;
-            rightThumbstickDirection = rightThumbstickDirection.ClampMagnitude(1f);
+            rightThumbstickDirection = rightThumbstickDirection.ClampMagnitude(1f, 0f);
             gamepadArrow.gameObject.SetActive(true);
             gamepadArrow.anchoredPosition = new Vector2(rightThumbstickDirection.x * arrowDist, rightThumbstickDirection.y * arrowDist);
             gamepadArrow.localRotation = Quaternion.Euler(0, 0, angle);

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.IO;
-using TempleOfNo;
 using MEC;
 using System.Collections.Generic;
 

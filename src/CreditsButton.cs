@@ -1,5 +1,4 @@
 using MEC;
-using SnazzyEffects;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -5,7 +5,7 @@ public class LoadPreloadScene : MonoBehaviour
 {
     public static LoadPreloadScene instance;
 
-    public static bool debugMode;
+    public static bool debugMode { get { return Debug.isDebugBuild; } }
 
     public int sceneToLoad;
 

@@ -686,7 +686,7 @@ public class Player : MonoBehaviour
 
         if (controller.collisions.left || controller.collisions.right)
         {
-            if (!jumpedOnSlope && controller.GetSlopeAngle(velocity) == 0)
+            if (!jumpedOnSlope && controller.GetSlopeAngle(velocity, antiGravity) == 0)
             {
                 velocity.x = 0;
                 velocityXSmoothing = 0;

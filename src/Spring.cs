@@ -49,9 +49,9 @@ public class Spring : MonoBehaviour
 					Player.instance.StopAbilities();
 				
 				if(Player.instance.slamming)
-					Player.instance.Bounce(0, newHeight: dir * (bounceHeight + bananaSlamExtraHeight), spring: true);
+					Player.instance.Bounce(0, bounceDir: dir * (bounceHeight + bananaSlamExtraHeight), forceVelocity: true);
 				else
-					Player.instance.Bounce(0, newHeight: dir * bounceHeight, spring: true);
+					Player.instance.Bounce(0, bounceDir: dir * bounceHeight, forceVelocity: true);
 
 				CameraController.instance.followY = true;
 			}

@@ -18,7 +18,12 @@ public enum TransitionStyle
 {
 	Fade,
 	Circle, 
-	Pixelate
+	Pixelate,
+	BottomToTop,
+	TopToBottom,
+	FromCenter,
+	WarpedStar,
+	TopBottom
 }
 
 public class TransitionsOld : MonoBehaviour

@@ -22,7 +22,7 @@ public class TutorialGhost_Combine4 : MonoBehaviour
     private void Start()
     {
         startPos = transform.position;
-        TutorialGhost_Main.SetSpriteTransparency(pistachio.gameObject, banana.gameObject, pow);
+        TutorialGhost_Main.SetSpriteTransparency(new GameObject[] { pistachio.gameObject, banana.gameObject, pow });
         TutorialGhost_Main.SetParticleTransparency(swapParticle);
         bananaSprite = banana.GetComponent<SpriteRenderer>();
         Timing.RunCoroutine(GlideStabAndWallJump().CancelWith(gameObject));

@@ -16,7 +16,7 @@ public class TutorialGhost_PistachioStab : MonoBehaviour
     private void Start()
     {
         startPos = transform.position;
-        TutorialGhost_Main.SetSpriteTransparency(pistachio.gameObject, pow);
+        TutorialGhost_Main.SetSpriteTransparency(new GameObject[] { pistachio.gameObject, pow });
         Timing.RunCoroutine(PistachioStab().CancelWith(gameObject));
     }
 

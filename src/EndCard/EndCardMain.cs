@@ -255,7 +255,7 @@ namespace EndCard
                     AudioManager.instance.StopMusicFadeOut();
                 }
 
-                Blackout blackout = Transitions.DoTransition().SetStyle(TransitionStyle.Circle, TransitionStyle.Fade);
+                Transitions.TransitionEffect blackout = Transitions.DoTransition().SetStyle(TransitionStyle.Circle, TransitionStyle.Fade);
                 blackout.SetScene("WorldMap").SetDuration(1f, 0.5f);
             }
         }

@@ -1,0 +1,49 @@
+// The start: plays Unity's part for the game's scripts on the stand-in engine. It sets the build's
+// scene list, registers the scene builders, builds the first scene, runs frames of 1/60 s and feeds
+// the keys read from standard input; when it ends it lists what is on screen.
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Program
+{
+    const float FrameTime = 1f / 60f;
+
+    public static int Main(string[] args)
+    {
+        Debug.isDebugBuild = args.Contains("--debug");
+        string start = args.FirstOrDefault(a => !a.StartsWith("--"));
+        SceneManager.Loaded += name => Console.WriteLine("Loaded scene '" + name + "'");
+        Scenes.Register();
+        if (start != null && !SceneManager.buildScenes.Contains(start))
+        {
+            Console.Error.WriteLine("No scene named '" + start + "' in the build: " + string.Join(", ", SceneManager.buildScenes));
+            return 1;
+        }
+        SceneManager.LoadScene(start ?? SceneManager.buildScenes[0]);
+        Host.Step(FrameTime);
+
+        string line;
+        while ((line = Console.In.ReadLine()) != null && !Application.quitRequested)
+        {
+            string[] parts = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0) continue;
+            KeyCode[] keys = parts[0] == "-" ? new KeyCode[0] : parts[0].Split('+').Select(k => Enum.Parse<KeyCode>(k, true)).ToArray();
+            int frames = parts.Length > 1 ? int.Parse(parts[1]) : 1;
+            Input.SetKeys(new KeyCode[0]);
+            for (int i = 0; i < frames && !Application.quitRequested; i++)
+            {
+                Input.SetKeys(keys);
+                Host.Step(FrameTime);
+            }
+        }
+        Input.SetKeys(new KeyCode[0]);
+        for (int i = 0; i < 10 / FrameTime && !Application.quitRequested; i++)
+        {
+            Host.Step(FrameTime);
+        }
+        ScreenListing.Print();
+        return 0;
+    }
+}

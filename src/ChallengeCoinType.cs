@@ -1,0 +1,6 @@
+public enum ChallengeCoinType
+{
+    CrescentL,
+    CrescentR,
+    Coin
+}

@@ -1,0 +1,8 @@
+public enum Character
+{
+    Cardinal,
+    Azura,
+    Pistachio,
+    Banana,
+    None
+}

@@ -1,0 +1,13 @@
+namespace EndCard
+{
+    public enum LevelGrade
+    {
+        F,
+        D,
+        C,
+        B,
+        A,
+        S,
+        SPlus
+    }
+}

@@ -1,0 +1,7 @@
+public interface IKillable
+{
+    void Kill();
+    bool IsDead();
+    bool EnvironmentKills();
+    bool CanHomingAttack();
+}

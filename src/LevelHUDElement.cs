@@ -1,0 +1,7 @@
+public enum LevelHUDElement
+{
+    CharacterWheel,
+    GemHUD,
+    CoinHUD,
+    All
+}

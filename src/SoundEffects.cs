@@ -1,0 +1,8 @@
+public enum SoundEffects
+{
+    Player,
+    Enemies,
+    Collectibles,
+    Objects,
+    UI
+}

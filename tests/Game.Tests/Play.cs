@@ -1,0 +1,46 @@
+// Test helper: starts the game as the example does, on the stand-in engine, and runs its frames.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Play
+{
+    public static readonly List<string> Loads = new List<string>();
+
+    static Play()
+    {
+        SceneManager.Loaded += Loads.Add;
+    }
+
+    /// <summary>A fresh engine with the example's scenes, started at the given scene.</summary>
+    public static void Start(string scene = "Preload", bool debug = false)
+    {
+        Host.Reset();
+        Loads.Clear();
+        Debug.isDebugBuild = debug;
+        Scenes.Register();
+        SceneManager.LoadScene(scene);
+        Host.Step(1f / 60f);
+    }
+
+    public static void Seconds(float seconds)
+    {
+        for (float t = 0f; t < seconds; t += 1f / 60f) Host.Step(1f / 60f);
+    }
+
+    /// <summary>Runs frames until the scene is active, at most the given seconds; returns the seconds it took.</summary>
+    public static float Until(string scene, float limit = 20f)
+    {
+        float t = 0f;
+        while (SceneManager.GetActiveScene().name != scene && t < limit)
+        {
+            Host.Step(1f / 60f);
+            t += 1f / 60f;
+        }
+        Assert.Equal(scene, SceneManager.GetActiveScene().name);
+        return t;
+    }
+}

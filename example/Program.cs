@@ -1,9 +1,11 @@
 // The start: plays Unity's part for the game's scripts on the stand-in engine. It sets the build's
 // scene list, registers the scene builders, builds the first scene, runs frames of 1/60 s and feeds
-// the keys read from standard input; when it ends it lists what is on screen.
+// the keys read from standard input (and the pointer: "@path" points at an object); when it ends it
+// lists what is on screen.
 using System;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
 public static class Program
@@ -27,6 +29,11 @@ public static class Program
         string line;
         while ((line = Console.In.ReadLine()) != null && !Application.quitRequested)
         {
+            if (line.StartsWith("@"))
+            {
+                EventSystem.PointAt(GameObject.Find(line.Substring(1).Trim()));
+                continue;
+            }
             string[] parts = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 0) continue;
             KeyCode[] keys = parts[0] == "-" ? new KeyCode[0] : parts[0].Split('+').Select(k => Enum.Parse<KeyCode>(k, true)).ToArray();

@@ -47,8 +47,8 @@ public class FileSelect : MonoBehaviour
 	    buttonContainer.SetActive(false);
 	    mainContainer.SetActive(false);
 	    backButtonImg = backButton.GetComponent<Image>();
-	    backButtonText = backButton.GetComponentInChildren<Text>();
-	    eraseText = eraseButton.GetComponentInChildren<Text>();
+	    backButtonText = backButton.GetComponentInChildren<Text>(true);
+	    eraseText = eraseButton.GetComponentInChildren<Text>(true);
 	    defaultTextColor = backButtonText.color;
 	    // Slots are taken in child order, so files and fileImages line up by index; every child
 	    // needs a SaveFile.

@@ -1,5 +1,7 @@
 // Test helper: starts the game as the example does, on the stand-in engine, and runs its frames.
+using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -10,15 +12,20 @@ public static class Play
 {
     public static readonly List<string> Loads = new List<string>();
 
+    /// <summary>The test's own Application.persistentDataPath.</summary>
+    public static string DataFolder;
+
     static Play()
     {
         SceneManager.Loaded += Loads.Add;
     }
 
-    /// <summary>A fresh engine with the example's scenes, started at the given scene.</summary>
+    /// <summary>A fresh engine and data folder with the example's scenes, started at the given scene.</summary>
     public static void Start(string scene = "Preload", bool debug = false)
     {
         Host.Reset();
+        DataFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataFolder);
         Loads.Clear();
         Debug.isDebugBuild = debug;
         Scenes.Register();

@@ -159,7 +159,7 @@ namespace UnityEngine
         {
             foreach (GameObject go in Host.objects.ToArray())
             {
-                if (go && go.activeInHierarchy && (go.name == name || name.Contains("/") && go.transform.Path().EndsWith(name.TrimStart('/')))) return go;
+                if (go && go.activeInHierarchy && (go.name == name || name.Contains("/") && (go.transform.Path() == name.TrimStart('/') || go.transform.Path().EndsWith("/" + name)))) return go;
             }
             return null;
         }

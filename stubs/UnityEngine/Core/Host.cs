@@ -62,6 +62,7 @@ namespace UnityEngine
             Updated?.Invoke();
             Broadcast("LateUpdate");
             LateUpdated?.Invoke();
+            Broadcast("OnGUI");
             SceneManagement.SceneManager.RunPendingLoads();
             RunCoroutines(Coroutine.Phase.EndOfFrame);
             EndOfFrame?.Invoke();

@@ -57,7 +57,11 @@ namespace UnityEngine.EventSystems
 
         static EventSystem()
         {
-            Host.Resetting += () => systems.Clear();
+            Host.Resetting += () =>
+            {
+                systems.Clear();
+                pointed = pressed = null;
+            };
         }
 
         public static EventSystem current

@@ -1,0 +1,122 @@
+// Stand-in for Unity's standalone input module (Unity UI): Return submits to the selected button,
+// the arrow keys move the selection by Navigation, and the pointer that the host moves over an
+// object sends enter, exit and click.
+using System.Collections.Generic;
+using UnityEngine.UI;
+
+namespace UnityEngine.EventSystems
+{
+    public partial class EventSystem
+    {
+        public GameObject firstSelectedGameObject;
+
+        static GameObject pointed;
+        static GameObject pressed;
+
+        /// <summary>Host side: moves the pointer over the target (null: over nothing).</summary>
+        public static void PointAt(GameObject target)
+        {
+            var eventData = new PointerEventData(current);
+            List<GameObject> from = Chain(pointed), to = Chain(target);
+            foreach (GameObject go in from)
+            {
+                if (!to.Contains(go)) Each<IPointerExitHandler>(go, h => h.OnPointerExit(eventData));
+            }
+            foreach (GameObject go in to)
+            {
+                if (!from.Contains(go)) Each<IPointerEnterHandler>(go, h => h.OnPointerEnter(eventData));
+            }
+            pointed = target;
+        }
+
+        static List<GameObject> Chain(GameObject go)
+        {
+            var chain = new List<GameObject>();
+            for (Transform t = go != null ? go.transform : null; t != null; t = t.parent) chain.Add(t.gameObject);
+            return chain;
+        }
+
+        static bool Each<T>(GameObject go, System.Action<T> call) where T : class
+        {
+            List<T> handlers = Handlers<T>(go);
+            foreach (T handler in handlers) Send(() => call(handler));
+            return handlers.Count > 0;
+        }
+
+        private void Update()
+        {
+            if (current != this) return;
+            if (currentSelected == null && firstSelectedGameObject != null) SetSelectedGameObject(firstSelectedGameObject);
+            if (Input.GetKeyDown(KeyCode.Mouse0))
+            {
+                pressed = pointed;
+                Selectable selectable = pointed != null ? pointed.GetComponentInParent<Selectable>() : null;
+                if (selectable != null) SetSelectedGameObject(selectable.gameObject);
+            }
+            if (Input.GetMouseButtonUp(0))
+            {
+                if (pressed != null && pressed == pointed)
+                {
+                    var eventData = new PointerEventData(this);
+                    foreach (GameObject go in Chain(pointed))
+                    {
+                        if (Each<IPointerClickHandler>(go, h => h.OnPointerClick(eventData))) break;
+                    }
+                }
+                pressed = null;
+            }
+            Button button = currentSelected != null ? currentSelected.GetComponent<Button>() : null;
+            if ((Input.GetKeyDown(KeyCode.Return) || Input.GetButtonDown("Submit")) && button != null)
+            {
+                button.OnPointerClick(null);
+                return;
+            }
+            if (!sendNavigationEvents) return;
+            if (Input.GetKeyDown(KeyCode.UpArrow)) Move(new Vector3(0f, 1f), n => n.selectOnUp);
+            else if (Input.GetKeyDown(KeyCode.DownArrow)) Move(new Vector3(0f, -1f), n => n.selectOnDown);
+            else if (Input.GetKeyDown(KeyCode.LeftArrow)) Move(new Vector3(-1f, 0f), n => n.selectOnLeft);
+            else if (Input.GetKeyDown(KeyCode.RightArrow)) Move(new Vector3(1f, 0f), n => n.selectOnRight);
+        }
+
+        void Move(Vector3 direction, System.Func<Navigation, Selectable> explicitTarget)
+        {
+            Selectable from = currentSelected != null ? currentSelected.GetComponent<Selectable>() : null;
+            if (from == null || !from.isActiveAndEnabled) return;
+            Navigation nav = from.navigation;
+            Selectable to = null;
+            if (nav.mode == Navigation.Mode.Explicit)
+            {
+                to = explicitTarget(nav);
+            }
+            else if (nav.mode == Navigation.Mode.Automatic)
+            {
+                float best = 0f;
+                foreach (Selectable s in FindObjectsOfType<Selectable>())
+                {
+                    if (s == from || !s.isActiveAndEnabled || !s.interactable || s.navigation.mode == Navigation.Mode.None) continue;
+                    Vector3 offset = s.transform.position - from.transform.position;
+                    float dot = Vector3.Dot(direction, offset);
+                    if (dot <= 0f) continue;
+                    float score = dot / offset.sqrMagnitude;
+                    if (score > best)
+                    {
+                        best = score;
+                        to = s;
+                    }
+                }
+            }
+            if (to != null && to.isActiveAndEnabled && to.interactable) SetSelectedGameObject(to.gameObject);
+        }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public partial class Button : EventSystems.IPointerClickHandler
+    {
+        public void OnPointerClick(EventSystems.PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && interactable) onClick.Invoke();
+        }
+    }
+}

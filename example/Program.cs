@@ -27,7 +27,7 @@ public static class Program
         Host.Step(FrameTime);
 
         string line;
-        while ((line = Console.In.ReadLine()) != null && !Application.quitRequested)
+        while (Console.IsInputRedirected && (line = Console.In.ReadLine()) != null && !Application.quitRequested)
         {
             if (line.StartsWith("@"))
             {

@@ -115,21 +115,6 @@ namespace UnityEngine
             Host.invokes.Add(new Host.Invocation { target = this, method = methodName, at = Time.time + time, repeat = repeatRate });
         }
 
-        public void CancelInvoke()
-        {
-            Host.invokes.RemoveAll(i => i.target == this);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            Host.invokes.RemoveAll(i => i.target == this && i.method == methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Host.invokes.Exists(i => i.target == this && i.method == methodName);
-        }
-
         public static void print(object message) { Debug.Log(message); }
     }
 }

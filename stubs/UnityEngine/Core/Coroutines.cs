@@ -1,6 +1,6 @@
 // Stand-in for Unity's coroutines and yield instructions (Unity engine): null, WaitForSeconds,
-// WaitForSecondsRealtime, WaitForEndOfFrame, WaitForFixedUpdate, WaitUntil, WaitWhile, nested
-// enumerators and coroutines, AsyncOperation; resumed by the host's frame.
+// WaitForSecondsRealtime, WaitForEndOfFrame, WaitUntil, nested enumerators and coroutines,
+// AsyncOperation; resumed by the host's frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -35,8 +35,6 @@ namespace UnityEngine
 
     public sealed partial class WaitForEndOfFrame : YieldInstruction { }
 
-    public sealed partial class WaitForFixedUpdate : YieldInstruction { }
-
     public sealed partial class WaitUntil : CustomYieldInstruction
     {
         readonly Func<bool> predicate;
@@ -44,23 +42,13 @@ namespace UnityEngine
         public override bool keepWaiting { get { return !predicate(); } }
     }
 
-    public sealed partial class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
     public partial class AsyncOperation : YieldInstruction
     {
         internal Action run;
         bool done;
         public bool allowSceneActivation = true;
-        public int priority;
 
         public bool isDone { get { return done; } }
-
-        public float progress { get { return done ? 1f : 0.9f; } }
 
         public event Action<AsyncOperation> completed;
 
@@ -73,7 +61,7 @@ namespace UnityEngine
 
     public sealed partial class Coroutine : YieldInstruction
     {
-        internal enum Phase { Update, FixedUpdate, EndOfFrame }
+        internal enum Phase { Update, EndOfFrame }
 
         readonly MonoBehaviour owner;
         internal readonly IEnumerator root;
@@ -105,7 +93,6 @@ namespace UnityEngine
             switch (waitingOn)
             {
                 case WaitForEndOfFrame _: return phase == Phase.EndOfFrame;
-                case WaitForFixedUpdate _: return phase == Phase.FixedUpdate;
                 case WaitForSeconds _: return phase == Phase.Update && Time.time >= resumeAt;
                 case Coroutine co: return phase == Phase.Update && co.finished;
                 case AsyncOperation op: return phase == Phase.Update && op.isDone;

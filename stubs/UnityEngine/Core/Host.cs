@@ -30,7 +30,6 @@ namespace UnityEngine
 
         public static event Action FixedUpdated;
         public static event Action Updated;
-        public static event Action LateUpdated;
         public static event Action EndOfFrame;
         public static event Action Resetting;
 
@@ -51,7 +50,6 @@ namespace UnityEngine
                 RunStarts();
                 Broadcast("FixedUpdate");
                 FixedUpdated?.Invoke();
-                RunCoroutines(Coroutine.Phase.FixedUpdate);
             }
             Time.deltaTime = scaled;
             Time.time += scaled;
@@ -61,7 +59,6 @@ namespace UnityEngine
             RunCoroutines(Coroutine.Phase.Update);
             Updated?.Invoke();
             Broadcast("LateUpdate");
-            LateUpdated?.Invoke();
             Broadcast("OnGUI");
             SceneManagement.SceneManager.RunPendingLoads();
             RunCoroutines(Coroutine.Phase.EndOfFrame);

@@ -27,12 +27,6 @@ namespace UnityEngine.SceneManagement
 
         public int buildIndex { get { return data != null ? data.buildIndex : -1; } }
 
-        public string path { get { return data != null && data.buildIndex >= 0 ? SceneUtility.GetScenePathByBuildIndex(data.buildIndex) : ""; } }
-
-        public bool isLoaded { get { return data != null && data.isLoaded; } }
-
-        public bool IsValid() { return data != null; }
-
         public GameObject[] GetRootGameObjects() { return data.roots.ToArray(); }
 
         public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
@@ -101,13 +95,7 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
-        public static AsyncOperation UnloadSceneAsync(Scene scene) { return Unload(scene.name); }
-
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) { return Unload(NameOf(sceneBuildIndex)); }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName) { return Unload(sceneName); }
-
-        static AsyncOperation Unload(string sceneName)
+        public static AsyncOperation UnloadSceneAsync(string sceneName)
         {
             var op = new AsyncOperation();
             op.run = () =>

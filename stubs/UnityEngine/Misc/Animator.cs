@@ -30,7 +30,7 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo(stateName, normalizedTime, StateLength);
+            return new AnimatorStateInfo(normalizedTime, StateLength);
         }
 
         public void SetBool(string name, bool value) { bools[name] = value; }
@@ -50,13 +50,11 @@ namespace UnityEngine
 
     public partial struct AnimatorStateInfo
     {
-        readonly string name;
         readonly float time;
         readonly float stateLength;
 
-        internal AnimatorStateInfo(string name, float normalizedTime, float length)
+        internal AnimatorStateInfo(float normalizedTime, float length)
         {
-            this.name = name;
             time = normalizedTime;
             stateLength = length;
         }
@@ -64,7 +62,5 @@ namespace UnityEngine
         public float normalizedTime { get { return time; } }
 
         public float length { get { return stateLength; } }
-
-        public bool IsName(string name) { return name == this.name; }
     }
 }

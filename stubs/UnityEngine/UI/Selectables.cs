@@ -119,19 +119,7 @@ namespace UnityEngine.UI
         [SerializeField]
         private SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public float minValue
-        {
-            get { return m_MinValue; }
-            set { m_MinValue = value; Set(m_Value); }
-        }
-
-        public float maxValue
-        {
-            get { return m_MaxValue; }
-            set { m_MaxValue = value; Set(m_Value); }
-        }
-
-        /// <summary>Clamped to [minValue, maxValue]; a change fires onValueChanged with the new value.</summary>
+        /// <summary>Clamped to the slider's range; a change fires onValueChanged with the new value.</summary>
         public float value
         {
             get { return m_Value; }
@@ -163,17 +151,6 @@ namespace UnityEngine.UI
         {
             [SerializeField]
             private string m_Text;
-
-            public OptionData(string text)
-            {
-                m_Text = text;
-            }
-
-            public string text
-            {
-                get { return m_Text; }
-                set { m_Text = value; }
-            }
         }
 
         [Serializable]
@@ -189,12 +166,6 @@ namespace UnityEngine.UI
 
         [SerializeField]
         private DropdownEvent m_OnValueChanged = new DropdownEvent();
-
-        public List<OptionData> options
-        {
-            get { return m_Options; }
-            set { m_Options = value; }
-        }
 
         /// <summary>
         /// As Unity's in play mode: ignored when unchanged or when there are no options, otherwise

@@ -172,7 +172,7 @@ public static partial class Scenes
     /// The pause menu and the options frame as the title holds them (LevelUIMain outside a level):
     /// only the objects PauseMenu.OpenOptions and OptionsMain's opening and closing read.
     /// </summary>
-    static void PauseAndOptions()
+    static LevelUIMain PauseAndOptions()
     {
         GameObject levelUI = Make("LevelUI", null);
         LevelUIMain ui = levelUI.AddComponent<LevelUIMain>();
@@ -230,6 +230,7 @@ public static partial class Scenes
         Set(optionsMain, "controlsImage", controls);
         Set(optionsMain, "keyboardSprite", Placeholder("KeyboardControls"));
         Set(optionsMain, "controllerSprite", Placeholder("GamepadControls"));
+        return ui;
     }
 
     static RectTransform TitleRect(string name, Transform parent, float x, float y)

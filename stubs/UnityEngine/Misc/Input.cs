@@ -80,12 +80,20 @@ namespace UnityEngine
 
         public static bool anyKeyDown { get { return down.Count > 0; } }
 
-        public static bool GetButton(string buttonName) { return buttonsHeld.Contains(buttonName); }
+        // A button is held by the host or by one of its keys in the project's Input Manager settings.
+        public static bool GetButton(string buttonName)
+        {
+            return buttonsHeld.Contains(buttonName) || System.Array.Exists(ProjectSettings.Keys(buttonName), held.Contains);
+        }
 
-        public static bool GetButtonDown(string buttonName) { return buttonsDown.Contains(buttonName); }
+        public static bool GetButtonDown(string buttonName)
+        {
+            return buttonsDown.Contains(buttonName) || System.Array.Exists(ProjectSettings.Keys(buttonName), down.Contains);
+        }
 
         public static float GetAxis(string axisName)
         {
+            ProjectSettings.Keys(axisName);
             return axes.TryGetValue(axisName, out float v) ? v : 0f;
         }
 

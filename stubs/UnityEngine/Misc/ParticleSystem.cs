@@ -9,6 +9,7 @@ namespace UnityEngine
         StopEmitting = 1
     }
 
+    [RequireComponent(typeof(ParticleSystemRenderer))]
     public sealed partial class ParticleSystem : Component
     {
         bool playing;

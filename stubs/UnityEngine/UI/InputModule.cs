@@ -1,4 +1,4 @@
-// Stand-in for Unity's standalone input module (Unity UI): Return submits to the selected button,
+// Stand-in for Unity's standalone input module (Unity UI): the Submit button submits to the selected button,
 // the arrow keys move the selection by Navigation, and the pointer that the host moves over an
 // object sends enter, exit and click.
 using System.Collections.Generic;
@@ -66,7 +66,7 @@ namespace UnityEngine.EventSystems
                 pressed = null;
             }
             Button button = currentSelected != null ? currentSelected.GetComponent<Button>() : null;
-            if ((Input.GetKeyDown(KeyCode.Return) || Input.GetButtonDown("Submit")) && button != null)
+            if (Input.GetButtonDown("Submit") && button != null)
             {
                 button.OnPointerClick(null);
                 return;

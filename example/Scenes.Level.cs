@@ -1,0 +1,256 @@
+// The scene builder of the levels (1-1 to 2-4, 1-D): the level's managers and UI, the player with
+// every part its code finds, and a plain course from left to right with one station for each way of
+// moving (the README lists them with their x positions).
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class Scenes
+{
+    /// <summary>Where each station of the course starts (x), as the README lists them.</summary>
+    public static class Course
+    {
+        public const float Start = 0f, Wall = -8f, Slope = 20f, OneWay = 40f, Ladder = 55f, Hook = 70f,
+            Spring = 85f, MovingPlatform = 100f, Water = 120f, LowCeiling = 150f, End = 300f;
+    }
+
+    static readonly int GroundLayer = LayerMask.NameToLayer("Ground");
+
+    static void LevelScene()
+    {
+        Level();
+        EventSystemObject();
+        Make("PlayerInput", null).AddComponent<PlayerInput>();
+        GameObject managers = Make("LevelManagers", null);
+        Make("CheckpointManager", managers.transform).AddComponent<CheckpointManager>();
+        CollectibleManager collectibles = Make("CollectibleManager", null).AddComponent<CollectibleManager>();
+        Make("Gems", collectibles.transform);
+        Make("ChallengeCoins", collectibles.transform);
+        Make("EnemyManager", managers.transform).AddComponent<EnemyManager>();
+        Player();
+        LevelUI();
+        Camera();
+        Ground();
+    }
+
+    /// <summary>The level's UI: LevelUIMain's three canvases, the HUD, the swap wheel, the pause menu.</summary>
+    static void LevelUI()
+    {
+        LevelUIMain ui = PauseAndOptions();
+        ui.isLevel = true;
+        ui.worldCanvas.AddComponent<Canvas>();
+        ui.charWheel.gameObject.AddComponent<Canvas>();
+        Transform screen = ui.screenCanvas.transform;
+
+        LevelHUD hud = Make("HUD", screen).AddComponent<LevelHUD>();
+        Set(hud, "charWheel", ui.charWheel);
+        Parts(hud, hud.transform);
+        Set(hud, "coinPartsFilled", Objects("CoinFilled", hud.transform, 3));
+        Set(hud, "coinPartsOutlined", Objects("CoinOutlined", hud.transform, 3));
+
+        CharacterSwapUI swap = ui.charWheel.gameObject.AddComponent<CharacterSwapUI>();
+        ui.characterSwapUI = swap;
+        RectTransform glow = Make("RechargeGlow", swap.transform).AddComponent<RectTransform>();
+        glow.gameObject.AddComponent<Image>();
+        Set(swap, "rechargeGlowRect", glow);
+        Parts(swap, swap.transform, 4);
+    }
+
+    static void Camera()
+    {
+        GameObject camera = Make("Main Camera", null);
+        camera.tag = "MainCamera";
+        camera.transform.position = new Vector3(0f, 2f, -10f);
+        camera.AddComponent<Camera>();
+        camera.AddComponent<CameraShake>();
+        camera.AddComponent<CameraController>();
+    }
+
+    /// <summary>The player as its prefab holds it: the body, the movement parts, the four characters and their effects.</summary>
+    static Player Player()
+    {
+        GameObject root = Make("Player", null);
+        root.tag = "Player";
+        root.layer = LayerMask.NameToLayer("Player");
+        root.transform.position = new Vector3(Course.Start, 1f, 0f);
+        root.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+        BoxCollider2D body = root.AddComponent<BoxCollider2D>();
+        body.size = new Vector2(0.8f, 1.4f);
+        Controller2D controller = root.AddComponent<Controller2D>();
+        controller.collisionMask = LayerMask.GetMask("Ground", "Platforms", "Destructibles");
+
+        Transform sprite = Make("Sprite", root.transform).transform;
+        GameObject[] characters = new GameObject[4];
+        string[] names = { "Cardinal", "Azura", "Pistachio", "Banana" };
+        for (int i = 0; i < 4; i++)
+        {
+            characters[i] = Make(names[i], sprite);
+            characters[i].AddComponent<SpriteRenderer>().sprite = Placeholder(names[i]);
+            characters[i].AddComponent<Animator>();
+            characters[i].SetActive(i == 0);
+        }
+
+        Player player = root.AddComponent<Player>();
+        CharacterSwapping swapping = root.AddComponent<CharacterSwapping>();
+        Set(swapping, "characters", characters);
+        Set(swapping, "characterColors", new[] { Color.red, Color.blue, Color.green, Color.yellow });
+        swapping.playerMaterial = new Material(Shader.Find("Player"));
+        player.spriteContainer = sprite;
+        player.regularCollision = body;
+        player.slideCollisionTrigger = Box("SlideTrigger", root.transform, new Vector2(1f, 0.7f), new Vector2(0f, -0.35f), true);
+        player.slideCollisionTrigger.enabled = false;
+        player.slideCollisionCollider = Box("SlideCollision", root.transform, new Vector2(0.8f, 0.7f), new Vector2(0f, -0.35f), false);
+        player.slideCollisionCollider.enabled = false;
+        player.crawlCollider = Box("CrawlCollider", root.transform, new Vector2(0.4f, 0.7f), new Vector2(0.2f, -0.35f), false);
+        player.airKickHitbox = Box("AirKickHitbox", root.transform, new Vector2(1f, 0.6f), Vector2.zero, true);
+        player.airKickHitbox.enabled = false;
+        player.parasolLayers = LayerMask.GetMask("Ground", "Enemies");
+        player.slidePow = Make("SlidePow", root.transform);
+        player.slidePow.AddComponent<SpriteRenderer>();
+        player.slidePow.SetActive(false);
+        Transform effects = Make("Effects", root.transform).transform;
+        Make("AbilityRechargeSpark", effects).AddComponent<Animator>();
+
+        root.AddComponent<PlayerJump>();
+        root.AddComponent<PlayerClimb>();
+        root.AddComponent<PlayerSprint>();
+        root.AddComponent<PlayerCrawl>();
+        Set(root.AddComponent<PlayerUtils>(), "blinkPoses", new[] { Placeholder("CardinalBlink"), Placeholder("AzuraBlink"), Placeholder("PistachioBlink"), Placeholder("BananaBlink") });
+        Set(root.GetComponent<PlayerUtils>(), "groundLayer", (LayerMask)LayerMask.GetMask("Ground"));
+        PlayerDamage damage = root.AddComponent<PlayerDamage>();
+        GameObject death = Make("Death", root.transform);
+        Set(damage, "deathParticlesPoof", Make("Poof", death.transform).AddComponent<Animator>());
+        Set(damage, "deathParticleContainer", Objects("DeathParticles", death.transform, 4)[0].transform.parent);
+        death.SetActive(false);
+        root.AddComponent<PlayerBounce>();
+        root.AddComponent<PlayerSprite>();
+        PlayerSwim swim = root.AddComponent<PlayerSwim>();
+        Animator parasol = Make("Parasol", effects).AddComponent<Animator>();
+        parasol.gameObject.AddComponent<SpriteRenderer>();
+        Set(swim, "parasol", parasol);
+        root.AddComponent<PlayerSlideKick>();
+
+        CardinalAbilities cardinal = root.AddComponent<CardinalAbilities>();
+        Make("FlameTwirl", effects).AddComponent<Animator>();
+        Set(cardinal, "flameTwirl", effects.Find("FlameTwirl").gameObject);
+        AzuraAbilities azura = root.AddComponent<AzuraAbilities>();
+        GameObject waterJet = Make("WaterJet", effects);
+        waterJet.AddComponent<Animator>();
+        waterJet.AddComponent<SpriteRenderer>();
+        Set(azura, "waterJet", waterJet);
+        Set(azura, "squareParticleObject", Make("HomingRange", effects).AddComponent<ParticleSystem>().gameObject);
+        Set(azura, "homingAttackRaycastLayers", (LayerMask)LayerMask.GetMask("Ground"));
+        Set(azura, "enemyLayer", (LayerMask)LayerMask.GetMask("Enemies"));
+        PistachioAbilities pistachio = root.AddComponent<PistachioAbilities>();
+        Set(pistachio, "parasol", parasol);
+        Set(pistachio, "pistachioSprite", characters[2]);
+        Set(pistachio, "gooLayer", (LayerMask)LayerMask.GetMask("Enemies"));
+        BananaAbilities banana = root.AddComponent<BananaAbilities>();
+        Set(banana, "wallSlideLayer", (LayerMask)LayerMask.GetMask("Ground"));
+        foreach (string dash in new[] { "bananaSlamDash", "bananaSlamDashMetal" })
+        {
+            GameObject part = Make(dash, effects);
+            part.AddComponent<SpriteRenderer>();
+            Set(banana, dash, part);
+        }
+        Set(player, "cardinalAbilities", cardinal);
+        Set(player, "azuraAbilities", azura);
+        player.pistachioAbilities = pistachio;
+        player.bananaAbilities = banana;
+        foreach (Component part in new Component[] { swapping, player, damage, swim, root.GetComponent<PlayerSlideKick>(), root.GetComponent<PlayerSprite>(), root.GetComponent<PlayerBounce>(), cardinal, azura, pistachio, banana })
+        {
+            Parts(part, effects, 4);
+        }
+
+        GameObject orbs = Make("CharacterOrbs", null);
+        Objects("Orb", orbs.transform, 4);
+        foreach (Transform orb in orbs.transform) orb.gameObject.AddComponent<Animator>();
+        orbs.AddComponent<CharacterOrbs>();
+        player.playerOrbs = orbs;
+        return player;
+    }
+
+    /// <summary>The flat ground of the course, with a wall at its left end.</summary>
+    static void Ground()
+    {
+        Solid("Ground", new Vector2(Course.Wall, -10f), new Vector2(Course.End, 0f));
+        Solid("Wall", new Vector2(Course.Wall - 2f, 0f), new Vector2(Course.Wall, 10f));
+    }
+
+    /// <summary>A block of ground between two corners.</summary>
+    static BoxCollider2D Solid(string name, Vector2 min, Vector2 max)
+    {
+        GameObject block = Make(name, null);
+        block.tag = "Ground";
+        block.layer = GroundLayer;
+        block.transform.position = (min + max) * 0.5f;
+        BoxCollider2D box = block.AddComponent<BoxCollider2D>();
+        box.size = max - min;
+        return box;
+    }
+
+    static BoxCollider2D Box(string name, Transform parent, Vector2 size, Vector2 offset, bool trigger)
+    {
+        BoxCollider2D box = Make(name, parent).AddComponent<BoxCollider2D>();
+        box.size = size;
+        box.offset = offset;
+        box.isTrigger = trigger;
+        return box;
+    }
+
+    static GameObject[] Objects(string name, Transform parent, int count)
+    {
+        Transform container = Make(name, parent).transform;
+        GameObject[] made = new GameObject[count];
+        for (int i = 0; i < count; i++) made[i] = Make(name + i, container);
+        return made;
+    }
+
+    /// <summary>
+    /// Gives each serialized reference field the builder left empty a plain object of its own, named
+    /// after the field under the parent: effects, particles, lights, images and labels that the code
+    /// only shows, plays or sizes. Arrays get one entry per character.
+    /// </summary>
+    static void Parts(Component owner, Transform parent, int arrayLength = 0)
+    {
+        for (Type t = owner.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+        {
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null || f.GetCustomAttribute<HideInInspector>() != null) continue;
+                object value = f.GetValue(owner);
+                Type type = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+                if (!Plain(type)) continue;
+                if (f.FieldType.IsArray && (value == null || ((Array)value).Length == 0) && arrayLength > 0)
+                {
+                    Array parts = Array.CreateInstance(type, arrayLength);
+                    for (int i = 0; i < arrayLength; i++) parts.SetValue(Part(type, f.Name + i, parent), i);
+                    f.SetValue(owner, parts);
+                }
+                else if (!f.FieldType.IsArray && (value == null || (value is UnityEngine.Object o && !o)))
+                {
+                    f.SetValue(owner, Part(type, f.Name, parent));
+                }
+            }
+        }
+    }
+
+    /// <summary>An object, art or a component of the engine or a plug-in: not one of the game's own.</summary>
+    static bool Plain(Type type)
+    {
+        return type == typeof(GameObject) || type == typeof(Sprite) || type == typeof(Material)
+            || typeof(Component).IsAssignableFrom(type) && type.Assembly == typeof(GameObject).Assembly;
+    }
+
+    static object Part(Type type, string name, Transform parent)
+    {
+        if (type == typeof(Sprite)) return Placeholder(name);
+        if (type == typeof(Material)) return new Material(Shader.Find(name));
+        GameObject go = Make(name, parent);
+        if (type == typeof(GameObject)) return go;
+        if (type == typeof(Transform)) return go.transform;
+        if (typeof(Graphic).IsAssignableFrom(type) || type == typeof(RectTransform)) go.AddComponent<RectTransform>();
+        return type == typeof(RectTransform) ? go.transform : go.AddComponent(type);
+    }
+}

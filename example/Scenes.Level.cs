@@ -86,7 +86,9 @@ public static partial class Scenes
         for (int i = 0; i < 4; i++)
         {
             characters[i] = Make(names[i], sprite);
-            characters[i].AddComponent<SpriteRenderer>().sprite = Placeholder(names[i]);
+            SpriteRenderer look = characters[i].AddComponent<SpriteRenderer>();
+            look.sprite = Placeholder(names[i]);
+            look.sortingLayerName = "Player";
             characters[i].AddComponent<Animator>();
             characters[i].SetActive(i == 0);
         }
@@ -171,11 +173,76 @@ public static partial class Scenes
         return player;
     }
 
-    /// <summary>The flat ground of the course, with a wall at its left end.</summary>
+    /// <summary>The course: flat ground from a wall at its left end, and a station for each way of moving.</summary>
     static void Ground()
     {
         Solid("Ground", new Vector2(Course.Wall, -10f), new Vector2(Course.End, 0f));
         Solid("Wall", new Vector2(Course.Wall - 2f, 0f), new Vector2(Course.Wall, 10f));
+
+        // A hill: up a 30 degree slope, a top, and down again.
+        float rise = 3f, run = rise / Mathf.Tan(30f * Mathf.Deg2Rad);
+        Ramp("SlopeUp", new Vector2(Course.Slope, 0f), new Vector2(Course.Slope + run, rise));
+        Solid("SlopeTop", new Vector2(Course.Slope + run, 0f), new Vector2(Course.Slope + run + 4f, rise));
+        Ramp("SlopeDown", new Vector2(Course.Slope + run + 4f, rise), new Vector2(Course.Slope + 2f * run + 4f, 0f));
+
+        // A one-way platform that the player can walk under, jump up through and drop down through.
+        BoxCollider2D oneWay = Solid("OneWayPlatform", new Vector2(Course.OneWay, 1.7f), new Vector2(Course.OneWay + 4f, 2f));
+        oneWay.tag = "One-sided";
+        oneWay.gameObject.layer = LayerMask.NameToLayer("Platforms");
+
+        BoxCollider2D ladder = Solid("Ladder", new Vector2(Course.Ladder, 0f), new Vector2(Course.Ladder + 1f, 8f));
+        ladder.tag = "Untagged";
+        ladder.gameObject.layer = LayerMask.NameToLayer("Climbable");
+        ladder.isTrigger = true;
+
+        GameObject hook = Make("Hook", null);
+        hook.transform.position = new Vector3(Course.Hook, 3.5f);
+        hook.AddComponent<BoxCollider2D>().isTrigger = true;
+        GameObject ring = Make("Ring", hook.transform);
+        ring.AddComponent<Animator>();
+        Set(hook.AddComponent<Hooks>(), "ring", ring);
+
+        GameObject spring = Make("Spring", null);
+        spring.transform.position = new Vector3(Course.Spring, 0.25f);
+        spring.AddComponent<BoxCollider2D>().size = new Vector2(1f, 0.5f);
+        spring.GetComponent<BoxCollider2D>().isTrigger = true;
+        spring.AddComponent<Animator>();
+        spring.AddComponent<Spring>();
+
+        // A platform that waits, then eases 10 units right and back; its pivot sits under its top.
+        GameObject platform = Make("MovingPlatform", null);
+        platform.layer = LayerMask.NameToLayer("Platforms");
+        platform.transform.position = new Vector3(Course.MovingPlatform + 1.5f, 1.7f);
+        platform.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+        BoxCollider2D deck = platform.AddComponent<BoxCollider2D>();
+        deck.size = new Vector2(3f, 0.5f);
+        deck.offset = new Vector2(0f, 0.25f);
+        PlatformController moving = platform.AddComponent<PlatformController>();
+        moving.passengerMask = LayerMask.GetMask("Player");
+        moving.localWaypoints = new[] { Vector3.zero, new Vector3(10f, 0f) };
+        moving.speed = 3f;
+        moving.waitTime = 1f;
+        moving.easeAmount = 1f;
+
+        BoxCollider2D water = Solid("Water", new Vector2(Course.Water, 0f), new Vector2(Course.Water + 15f, 3f));
+        water.tag = "Untagged";
+        water.gameObject.layer = LayerMask.NameToLayer("Water");
+        water.isTrigger = true;
+
+        // A ceiling one unit above the ground: only a crawling player passes under it.
+        Solid("LowCeiling", new Vector2(Course.LowCeiling, 1f), new Vector2(Course.LowCeiling + 6f, 4f));
+    }
+
+    /// <summary>A block of ground whose top edge runs from one point to another.</summary>
+    static void Ramp(string name, Vector2 from, Vector2 to)
+    {
+        BoxCollider2D box = Solid(name, from, from);
+        Vector2 along = to - from;
+        Vector2 down = new Vector2(along.y, -along.x).normalized;
+        if (down.y > 0f) down = -down;
+        box.size = new Vector2(along.magnitude, 1f);
+        box.transform.position = (from + to) * 0.5f + down * 0.5f;
+        box.transform.rotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(along.y, along.x) * Mathf.Rad2Deg);
     }
 
     /// <summary>A block of ground between two corners.</summary>

@@ -156,7 +156,7 @@ public class PlayerCrawl : MonoBehaviour
 
         // Keep this here so crawling is smooth when directions switch
         if (player.crawling && player.faceDirection != 0f)
-            player.crawlCollider.offset = new Vector2(player.crawlCollider.offset.x * player.faceDirection, player.crawlCollider.offset.y);
+            player.crawlCollider.offset = new Vector2(Mathf.Abs(player.crawlCollider.offset.x) * player.faceDirection, player.crawlCollider.offset.y);
     }
 
     public void StopCrawl()

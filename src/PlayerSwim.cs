@@ -19,6 +19,9 @@ public class PlayerSwim : MonoBehaviour
     bool swimMoving;
     
     bool surfaced;
+    bool wasInWater;
+    float floatSpeed = 3f;
+    float waterDrag = 30f;
     void Start()
     {
         player = GetComponent<Player>();
@@ -154,6 +157,33 @@ public class PlayerSwim : MonoBehaviour
         if (player.exitWaterTimer > 0)
         {
             player.exitWaterTimer -= Time.deltaTime;
+        }
+
+        // Entering water starts swimming; leaving it restores the player
+        bool inWater = IsPlayerInWater();
+        if (inWater && !wasInWater)
+        {
+            player.swimming = true;
+            surfaced = false;
+            SetupSpriteOnSwim();
+        }
+        else if (!inWater && wasInWater)
+        {
+            player.swimming = false;
+            player.swimSurfaced = false;
+            player.exitWaterTimer = 0.25f;
+            player.ResetSpriteLayer();
+        }
+        wasInWater = inWater;
+
+        if (player.swimming)
+        {
+            player.swimSurfaced = !Physics2D.OverlapPoint(transform.position + Vector3.up * playerBoundHeight, waterLayer);
+            if (!player.ironOyster)
+            {
+                player.velocity.y = Mathf.MoveTowards(player.velocity.y, player.swimSurfaced ? 0 : floatSpeed, waterDrag * Time.deltaTime);
+                MoveInWater();
+            }
         }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for the Unity editor's project settings (Unity engine): the layer names and the Input
-// Manager's buttons and axes are the game's own, read from the ProjectSettings.json that ships
+// Stand-in for the Unity editor's project settings (Unity engine): the layer names, the Input
+// Manager's buttons and axes and the 2D physics query setting are the game's own, read from the ProjectSettings.json that ships
 // with it (beside the running program).
 using System;
 using System.Collections.Generic;
@@ -14,6 +14,7 @@ namespace UnityEngine
         {
             public Dictionary<string, int> layers { get; set; }
             public Dictionary<string, KeyCode[]> input { get; set; }
+            public bool queriesStartInColliders { get; set; }
         }
 
         static Data data;
@@ -28,6 +29,9 @@ namespace UnityEngine
         }
 
         internal static Dictionary<string, int> layers { get { return Read().layers; } }
+
+        // Whether ray and box casts that start inside a collider hit it (at distance 0).
+        internal static bool queriesStartInColliders { get { return Read().queriesStartInColliders; } }
 
         // The keys of an Input Manager button or axis; Unity's error for a name it lacks.
         internal static KeyCode[] Keys(string name)

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Physics2D (Unity engine): ray, box-cast and overlap queries against the
-// enabled colliders of active objects (triggers included, rays starting inside a collider hit it at
-// distance 0, as Unity's default query settings), and Simulate.
+// enabled colliders of active objects (triggers included; a cast starting inside a collider hits it
+// at distance 0 or passes it by, as the project's queriesStartInColliders says), and Simulate.
 using System;
 using System.Collections.Generic;
 
@@ -45,7 +45,8 @@ namespace UnityEngine
             {
                 if (s.Contains(origin))
                 {
-                    // Started inside: a hit at the origin; nothing can be nearer.
+                    // Started inside: a hit at the origin, nothing can be nearer; or no hit at all.
+                    if (!ProjectSettings.queriesStartInColliders) continue;
                     return new RaycastHit2D { collider = c, point = origin, normal = -dir, distance = 0f };
                 }
                 if (zero) continue;
@@ -66,6 +67,7 @@ namespace UnityEngine
             {
                 if (box.Overlaps(s, 0f))
                 {
+                    if (!ProjectSettings.queriesStartInColliders) continue;
                     return new RaycastHit2D { collider = c, point = s.ClosestPoint(origin), normal = -dir, distance = 0f };
                 }
                 if (dir.x == 0f && dir.y == 0f) continue;

@@ -31,7 +31,9 @@ public static class Program
         {
             if (line.StartsWith("@"))
             {
-                EventSystem.PointAt(GameObject.Find(line.Substring(1).Trim()));
+                GameObject target = GameObject.Find(line.Substring(1).Trim());
+                EventSystem.PointAt(target);
+                if (target != null && Camera.main != null) Input.mousePosition = Camera.main.WorldToScreenPoint(target.transform.position);
                 continue;
             }
             string[] parts = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);

@@ -42,7 +42,6 @@ public static partial class Scenes
         // The book: the worlds' pages, a sample page that is the template, and the page flips.
         RectTransform book = TitleRect("BookMain", canvas, 0f, 0f);
         book.sizeDelta = new Vector2(520f, 300f);
-        book.gameObject.AddComponent<Image>().sprite = Placeholder("Book");
         RectTransform worlds = TitleRect("Worlds", book, 0f, 0f);
         RectTransform page = TitleRect("PageTemplate", book, 0f, 0f);
         page.sizeDelta = book.sizeDelta;
@@ -111,7 +110,6 @@ public static partial class Scenes
     {
         RectTransform card = TitleRect("LevelCard", page, 0f, 0f);
         card.sizeDelta = new Vector2(120f, 64f);
-        card.gameObject.AddComponent<Image>().sprite = Placeholder("LevelCard");
         card.gameObject.AddComponent<Button>();
         TitleLabel("LevelName", card, "", 0f, 24f);
         TitleLabel("TimeText", TitleRect("TimeScoreCard", card, -30f, -20f), "", 0f, 0f);

@@ -8,21 +8,19 @@ public static partial class Scenes
     /// <summary>"Credits": the link buttons and the exit button, each grows under the pointer.</summary>
     static void Credits()
     {
-        EventSystem events = EventSystemObject();
         Transform canvas = CreditsCanvas();
         CreditsButton credits = canvas.gameObject.AddComponent<CreditsButton>();
         CreditsLink("YouTube", canvas, new Vector2(-300f, -200f), credits.YouTubeButton);
         CreditsLink("Twitter", canvas, new Vector2(-100f, -200f), credits.TwitterButton);
         CreditsLink("Discord", canvas, new Vector2(100f, -200f), credits.DiscordButton);
         CreditsLink("Kickstarter", canvas, new Vector2(300f, -200f), credits.Kickstarter);
-        events.firstSelectedGameObject = CreditsLink("Exit", canvas, new Vector2(0f, -300f), credits.ExitGame).gameObject;
+        CreditsLink("Exit", canvas, new Vector2(0f, -300f), credits.ExitGame);
         Level();
     }
 
     /// <summary>"Title": the legacy title screen with its menu, level select, control scheme and credits frames.</summary>
     static void LegacyTitle()
     {
-        EventSystem events = EventSystemObject();
         Transform canvas = CreditsCanvas();
         TitleScreen title = canvas.gameObject.AddComponent<TitleScreen>();
 
@@ -36,7 +34,6 @@ public static partial class Scenes
         Button exit = CreditsTextButton("Exit", menu, new Vector2(0f, -160f), title.ExitGame);
         Set(title, "buttonFrame", menu.gameObject);
         Set(title, "buttons", new[] { exit.gameObject, showCredits.gameObject, play.gameObject });
-        events.firstSelectedGameObject = play.gameObject;
 
         Transform levels = CreditsPart("LevelSelectFrame", canvas, Vector2.zero).transform;
         for (int index = 0; index < Build.Length; index++)

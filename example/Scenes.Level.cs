@@ -20,8 +20,6 @@ public static partial class Scenes
     static void LevelScene()
     {
         Level();
-        EventSystemObject();
-        Make("PlayerInput", null).AddComponent<PlayerInput>();
         GameObject managers = Make("LevelManagers", null);
         Make("CheckpointManager", managers.transform).AddComponent<CheckpointManager>();
         CollectibleManager collectibles = Make("CollectibleManager", null).AddComponent<CollectibleManager>();

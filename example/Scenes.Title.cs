@@ -9,8 +9,6 @@ public static partial class Scenes
     static void NewTitle()
     {
         Level();
-        EventSystem events = EventSystemObject();
-        Make("PlayerInput", null).AddComponent<PlayerInput>();
         Animator bird = TitleWorld();
         PauseAndOptions();
 
@@ -67,7 +65,6 @@ public static partial class Scenes
         Set(buttons, "playButton", play.gameObject);
         Set(buttons, "version", version.gameObject);
         Set(buttons, "copyright", copyright.gameObject);
-        events.firstSelectedGameObject = play.gameObject;
 
         // The save slots, numbered 1 to 3, with empty labels until a save file fills them.
         GameObject main = TitleRect("FileSelect", canvas.transform, 0f, 0f).gameObject;

@@ -12,8 +12,6 @@ public static partial class Scenes
     static void WorldMap()
     {
         Level();
-        EventSystemObject();
-        Make("PlayerInput", null).AddComponent<PlayerInput>();
         PauseAndOptions();
 
         // The canvas renders through the camera: 320 canvas units high are 20 world units.

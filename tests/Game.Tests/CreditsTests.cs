@@ -42,7 +42,7 @@ public class CreditsTests
         Assert.Equal(-40f, play.transform.localPosition.y, 3);
         Assert.Contains(Object.FindObjectsOfType<SpriteRenderer>(), s => s.name == "Wind(Clone)");
 
-        Press(KeyCode.Return);
+        Click("Canvas/ButtonFrame/Play");
         Click("Canvas/LevelSelectFrame/1-2");
         Click("Canvas/LevelSelectFrame/2-1");
         title.ExitGame();
@@ -56,8 +56,7 @@ public class CreditsTests
     {
         TitleScreen title = StartLegacyTitle();
         Play.Seconds(4f);
-        Press(KeyCode.DownArrow);
-        Press(KeyCode.Return);
+        Click("Canvas/ButtonFrame/Credits");
         Assert.True(title.Get<GameObject>("creditsFrame").activeSelf);
         Assert.False(title.Get<GameObject>("buttonFrame").activeSelf);
         Click("Canvas/CreditsFrame/Close");

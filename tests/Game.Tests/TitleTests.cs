@@ -27,7 +27,7 @@ public class TitleTests
         Assert.NotNull(GameObject.Find("Canvas/Menu/Play"));
         Assert.Null(GameObject.Find("Canvas/TitleCard/PressAnyButton"));
         Play.Seconds(0.5f);
-        Press(KeyCode.Return);
+        Click("Canvas/Menu/Play");
         Play.Seconds(1f);
         Assert.Null(GameObject.Find("Canvas/TitleCard"));
         Assert.NotNull(GameObject.Find("Canvas/Files/File3"));

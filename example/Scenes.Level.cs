@@ -8,12 +8,21 @@ using UnityEngine.UI;
 
 public static partial class Scenes
 {
-    /// <summary>Where each station of the course starts (x), as the README lists them.</summary>
-    public static class Course
+    /// <summary>
+    /// Where each station of the course starts (x), as the README lists them: the ways of moving up
+    /// to 160, then the level's own stations, the characters', the enemies' and the scenery's.
+    /// </summary>
+    public static partial class Course
     {
         public const float Start = 0f, Wall = -8f, Slope = 20f, OneWay = 40f, Ladder = 55f, Hook = 70f,
-            Spring = 85f, MovingPlatform = 100f, Water = 120f, LowCeiling = 150f, End = 300f;
+            Spring = 85f, MovingPlatform = 100f, Water = 120f, LowCeiling = 150f, End = 650f;
     }
+
+    // Each area's stations and parts, each in a file of its own.
+    static partial void LevelStations();
+    static partial void CharacterStations();
+    static partial void EnemyStations();
+    static partial void SceneryStations();
 
     static readonly int GroundLayer = LayerMask.NameToLayer("Ground");
 
@@ -30,6 +39,10 @@ public static partial class Scenes
         LevelUI();
         Camera();
         Ground();
+        LevelStations();
+        CharacterStations();
+        EnemyStations();
+        SceneryStations();
     }
 
     /// <summary>The level's UI: LevelUIMain's three canvases, the HUD, the swap wheel, the pause menu.</summary>

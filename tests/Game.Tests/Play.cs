@@ -33,6 +33,24 @@ public static class Play
         Host.Step(1f / 60f);
     }
 
+    /// <summary>Starts the game at a level, as the editor plays it, and waits for the player to land.</summary>
+    public static Player Level(string scene = "1-1", bool debug = false)
+    {
+        Start(scene, debug);
+        Until("Preload", 1f);
+        Until(scene, 1f);
+        Seconds(0.5f);
+        return Player.instance;
+    }
+
+    /// <summary>Holds the keys for the given seconds, then lets go.</summary>
+    public static void Hold(float seconds, params KeyCode[] keys)
+    {
+        Input.SetKeys(keys);
+        Seconds(seconds);
+        Input.SetKeys(new KeyCode[0]);
+    }
+
     public static void Seconds(float seconds)
     {
         for (float t = 0f; t < seconds; t += 1f / 60f) Host.Step(1f / 60f);

@@ -4,22 +4,9 @@ using Course = Scenes.Course;
 
 public class PlayerTests
 {
-    /// <summary>Starts the game at a level, as the editor plays it, and waits for the player to land.</summary>
-    static Player Level()
-    {
-        Play.Start("1-1");
-        Play.Until("Preload", 1f);
-        Play.Until("1-1", 1f);
-        Play.Seconds(0.5f);
-        return Player.instance;
-    }
+    static Player Level() => Play.Level();
 
-    static void Hold(float seconds, params KeyCode[] keys)
-    {
-        Input.SetKeys(keys);
-        Play.Seconds(seconds);
-        Input.SetKeys(new KeyCode[0]);
-    }
+    static void Hold(float seconds, params KeyCode[] keys) => Play.Hold(seconds, keys);
 
     /// <summary>Puts the player at a point of the course and lets it settle (a test may place what is shorter to reach).</summary>
     static void Place(Player p, float x, float y)

@@ -1,6 +1,7 @@
 // The start: plays Unity's part for the game's scripts on the stand-in engine. It sets the build's
 // scene list, registers the scene builders, builds the first scene, runs frames of 1/60 s and feeds
-// the keys read from standard input (and the pointer: "@path" points at an object); when it ends it
+// the keys read from standard input (and the pointer: "@path" points at an object; "text types into
+// the selected input field); when it ends it
 // lists what is on screen.
 using System;
 using System.Linq;
@@ -34,6 +35,12 @@ public static class Program
                 GameObject target = GameObject.Find(line.Substring(1).Trim());
                 EventSystem.PointAt(target);
                 if (target != null && Camera.main != null) Input.mousePosition = Camera.main.WorldToScreenPoint(target.transform.position);
+                continue;
+            }
+            if (line.StartsWith("\""))
+            {
+                Input.inputString = line.Substring(1);
+                Host.Step(FrameTime);
                 continue;
             }
             string[] parts = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);

@@ -35,18 +35,19 @@ public static partial class Scenes
         Make("Gems", collectibles.transform);
         Make("ChallengeCoins", collectibles.transform);
         Make("EnemyManager", managers.transform).AddComponent<EnemyManager>();
-        Player();
-        LevelUI();
+        Player player = Player();
+        LevelUIMain ui = LevelUI();
         Camera();
         Ground();
         LevelStations();
         CharacterStations();
         EnemyStations();
         SceneryStations();
+        DebugTools(ui, player);
     }
 
     /// <summary>The level's UI: LevelUIMain's three canvases, the HUD, the swap wheel, the pause menu.</summary>
-    static void LevelUI()
+    static LevelUIMain LevelUI()
     {
         LevelUIMain ui = PauseAndOptions();
         ui.isLevel = true;
@@ -66,6 +67,7 @@ public static partial class Scenes
         glow.gameObject.AddComponent<Image>();
         Set(swap, "rechargeGlowRect", glow);
         Parts(swap, swap.transform, 4);
+        return ui;
     }
 
     static void Camera()
@@ -177,8 +179,7 @@ public static partial class Scenes
         }
 
         GameObject orbs = Make("CharacterOrbs", null);
-        Objects("Orb", orbs.transform, 4);
-        foreach (Transform orb in orbs.transform) orb.gameObject.AddComponent<Animator>();
+        for (int i = 0; i < 4; i++) Make("Orb" + i, orbs.transform).AddComponent<Animator>();
         orbs.AddComponent<CharacterOrbs>();
         player.playerOrbs = orbs;
         return player;

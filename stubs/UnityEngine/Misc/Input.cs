@@ -58,6 +58,9 @@ namespace UnityEngine
             joystickNames = names ?? new string[0];
         }
 
+        // The characters typed this frame (the host sets them; gone at the end of the frame).
+        public static string inputString { get; set; } = "";
+
         public static Vector3 mousePosition
         {
             get { return mouse; }
@@ -125,6 +128,7 @@ namespace UnityEngine
             up.Clear();
             buttonsDown.Clear();
             mouseMoved = false;
+            inputString = "";
         }
 
         internal static void Clear()

@@ -241,6 +241,15 @@ namespace UnityEngine.UI
             set { m_OnValueChanged = value; }
         }
 
+        /// <summary>While selected, the field takes the characters typed this frame at its end.</summary>
+        private void Update()
+        {
+            if (Input.inputString.Length > 0 && EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject)
+            {
+                text = m_Text + Input.inputString;
+            }
+        }
+
         /// <summary>Moves the caret to the end of the text; the caret is not modelled, so nothing changes.</summary>
         public void MoveTextEnd(bool shift)
         {

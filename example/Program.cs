@@ -1,8 +1,7 @@
 // The start: plays Unity's part for the game's scripts on the stand-in engine. It sets the build's
 // scene list, registers the scene builders, builds the first scene, runs frames of 1/60 s and feeds
 // the keys read from standard input (and the pointer: "@path" points at an object; "text types into
-// the selected input field); when it ends it
-// lists what is on screen.
+// the selected input field); when it ends it lists what is on screen.
 using System;
 using System.Linq;
 using UnityEngine;

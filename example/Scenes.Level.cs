@@ -66,6 +66,19 @@ public static partial class Scenes
         glow.gameObject.AddComponent<Image>();
         Set(swap, "rechargeGlowRect", glow);
         Parts(swap, swap.transform, 4);
+
+        // The two ability icons of each character over the wheel, and Pistachio's stamina wheel.
+        CharacterAbilitiesUI abilities = swap.gameObject.AddComponent<CharacterAbilitiesUI>();
+        RectTransform icons = Make("AbilityIcons", swap.transform).AddComponent<RectTransform>();
+        Set(abilities, "abilityIconsContainer", icons);
+        Set(abilities, "charUIContainer", swap.Get<RectTransform>("charUI"));
+        for (int slot = 1; slot <= 2; slot++)
+        {
+            GameObject icon = Make("AbilitySlot" + slot, icons);
+            foreach (string name in new[] { "Cardinal", "Azura", "Pistachio", "Banana" }) Make(name + slot, icon.transform).AddComponent<Image>();
+            Set(abilities, "abilitySlot" + slot, icon);
+        }
+        Parts(abilities, icons, 2);
     }
 
     static void Camera()
@@ -141,12 +154,17 @@ public static partial class Scenes
         PlayerSwim swim = root.AddComponent<PlayerSwim>();
         Animator parasol = Make("Parasol", effects).AddComponent<Animator>();
         parasol.gameObject.AddComponent<SpriteRenderer>();
+        parasol.gameObject.SetActive(false);
         Set(swim, "parasol", parasol);
         root.AddComponent<PlayerSlideKick>();
 
         CardinalAbilities cardinal = root.AddComponent<CardinalAbilities>();
         Make("FlameTwirl", effects).AddComponent<Animator>();
         Set(cardinal, "flameTwirl", effects.Find("FlameTwirl").gameObject);
+        BoxCollider2D twirl = Box("TwirlCollision", root.transform, new Vector2(2f, 2f), Vector2.zero, true);
+        twirl.tag = "AttackCollision";
+        twirl.enabled = false;
+        Set(cardinal, "twirlCollision", twirl);
         AzuraAbilities azura = root.AddComponent<AzuraAbilities>();
         GameObject waterJet = Make("WaterJet", effects);
         waterJet.AddComponent<Animator>();
@@ -159,14 +177,24 @@ public static partial class Scenes
         Set(pistachio, "parasol", parasol);
         Set(pistachio, "pistachioSprite", characters[2]);
         Set(pistachio, "gooLayer", (LayerMask)LayerMask.GetMask("Enemies"));
+        PistachioParasolIdle idleParasol = root.AddComponent<PistachioParasolIdle>();
+        Set(idleParasol, "pistachioSprites", new[] { characters[2].GetComponent<SpriteRenderer>().sprite });
+        Set(idleParasol, "parasolSprites", new[] { Placeholder("PistachioParasol_0") });
+        Set(idleParasol, "parasol", parasol.gameObject);
         BananaAbilities banana = root.AddComponent<BananaAbilities>();
         Set(banana, "wallSlideLayer", (LayerMask)LayerMask.GetMask("Ground"));
-        foreach (string dash in new[] { "bananaSlamDash", "bananaSlamDashMetal" })
+        // The slam's after-images, smoke and explosion: prefabs the slam copies.
+        foreach (string dash in new[] { "bananaSlamDash", "bananaSlamDashMetal", "bananaSlamSmoke", "bananaSlamExplosion" })
         {
             GameObject part = Make(dash, effects);
             part.AddComponent<SpriteRenderer>();
+            if (dash.Contains("Dash")) part.AddComponent<SlamDashEffect>();
+            part.SetActive(false);
             Set(banana, dash, part);
         }
+        BoxCollider2D stomp = Box("StompCollider", root.transform, new Vector2(0.8f, 0.5f), new Vector2(0f, -0.6f), true);
+        stomp.tag = "AttackCollision";
+        Set(banana, "stompCollider", stomp);
         Set(player, "cardinalAbilities", cardinal);
         Set(player, "azuraAbilities", azura);
         player.pistachioAbilities = pistachio;
@@ -177,8 +205,7 @@ public static partial class Scenes
         }
 
         GameObject orbs = Make("CharacterOrbs", null);
-        Objects("Orb", orbs.transform, 4);
-        foreach (Transform orb in orbs.transform) orb.gameObject.AddComponent<Animator>();
+        for (int i = 0; i < 4; i++) Make("Orb" + i, orbs.transform).AddComponent<Animator>();
         orbs.AddComponent<CharacterOrbs>();
         player.playerOrbs = orbs;
         return player;

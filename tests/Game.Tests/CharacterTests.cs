@@ -1,0 +1,80 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Course = Scenes.Course;
+
+public class CharacterTests
+{
+    const float Frame = 1f / 60f;
+
+    static void Hold(float seconds, params KeyCode[] keys) => Play.Hold(seconds, keys);
+
+    static bool Playing(Sound[] sounds, string name) => sounds.Single(s => s.name == name).source.isPlaying;
+
+    static GameObject Find(string path) => GameObject.Find(path);
+
+    static void Place(Player p, float x, float y)
+    {
+        p.rb.position = new Vector2(x, y);
+        p.velocity = Vector2.zero;
+        Play.Seconds(0.3f);
+    }
+
+    [Fact]
+    public void ArrowKeysSwapAtOnceAndTheWheelSlowsTimeUntilAPick()
+    {
+        Player p = Play.Level();
+        Hold(Frame, KeyCode.RightArrow);
+        Assert.Equal(1, Player.currentCharacter);
+        Assert.True(Find("Player/Sprite/Azura").activeSelf);
+        Assert.False(p.spriteContainer.Find("Cardinal").gameObject.activeSelf);
+        Assert.True(Playing(AudioManager.instance.soundEffects.player, "CharacterSwap"));
+        Assert.Equal(Color.blue, p.characterSwapping.playerMaterial.GetColor("_Color"));
+        Play.Seconds(0.3f);
+        Transform orbs = CharacterOrbs.instance.transform;
+        Assert.Equal(new[] { true, false, true, true }, Enumerable.Range(0, 4).Select(i => orbs.GetChild(i).gameObject.activeSelf));
+        Assert.Equal(1f, Find("AbilitySlot1/Azura1").GetComponent<Image>().color.a);
+        Assert.Equal(0f, Find("AbilitySlot1/Cardinal1").GetComponent<Image>().color.a);
+
+        Hold(Frame, KeyCode.Q);
+        Assert.True(CharacterSwapUI.slowmo);
+        Assert.Equal(0.1f, Time.timeScale);
+        Play.Seconds(0.5f);
+        Hold(Frame, KeyCode.LeftArrow);
+        Assert.Equal(2, Player.currentCharacter);
+        Assert.Equal(1f, Time.timeScale);
+
+        Hold(Frame, KeyCode.Q);
+        Play.Seconds(1.9f);
+        Assert.Equal(0.1f, Time.timeScale);
+        Play.Seconds(0.2f);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(2, Player.currentCharacter);
+    }
+
+    [Fact]
+    public void AfterASwapInTheAirAndAnAbilitySwappingIsDeniedUntilLanding()
+    {
+        Player p = Play.Level();
+        Hold(0.3f, KeyCode.Space);
+        Hold(Frame, KeyCode.Space);
+        Assert.True(p.doubleJumped);
+        Hold(Frame, KeyCode.RightArrow);
+        Assert.Equal(1, Player.currentCharacter);
+        Hold(Frame, KeyCode.Space);
+        Assert.True(p.dashing);
+
+        Hold(Frame, KeyCode.LeftArrow);
+        Assert.Equal(1, Player.currentCharacter);
+        Assert.True(Playing(AudioManager.instance.soundEffects.UI, "Denied"));
+        Assert.True(Find("LevelUI/CharWheel/lockIcon").activeSelf);
+        Play.Seconds(0.05f);
+        Assert.NotEqual(0f, CharacterSwapUI.instance.Get<RectTransform>("charUI").anchoredPosition.x);
+
+        while (!p.controller.collisions.below) Play.Seconds(Frame);
+        Play.Seconds(0.3f);
+        Hold(Frame, KeyCode.LeftArrow);
+        Assert.Equal(2, Player.currentCharacter);
+    }
+}

@@ -161,6 +161,7 @@ public static partial class Scenes
         CardinalAbilities cardinal = root.AddComponent<CardinalAbilities>();
         Make("FlameTwirl", effects).AddComponent<Animator>();
         Set(cardinal, "flameTwirl", effects.Find("FlameTwirl").gameObject);
+        effects.Find("FlameTwirl").gameObject.SetActive(false);
         BoxCollider2D twirl = Box("TwirlCollision", root.transform, new Vector2(2f, 2f), Vector2.zero, true);
         twirl.tag = "AttackCollision";
         twirl.enabled = false;

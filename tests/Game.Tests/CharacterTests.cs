@@ -4,9 +4,19 @@ using UnityEngine.UI;
 using Xunit;
 using Course = Scenes.Course;
 
-public class CharacterTests
+public class CharacterTests : System.IDisposable
 {
     const float Frame = 1f / 60f;
+
+    // The current character and the swap lock are static, as in the game: each test starts and
+    // leaves them as a fresh start has them.
+    public CharacterTests() => Dispose();
+
+    public void Dispose()
+    {
+        Player.currentCharacter = 0;
+        Player.canSwapCharacter = true;
+    }
 
     static void Hold(float seconds, params KeyCode[] keys) => Play.Hold(seconds, keys);
 
@@ -76,5 +86,41 @@ public class CharacterTests
         Play.Seconds(0.3f);
         Hold(Frame, KeyCode.LeftArrow);
         Assert.Equal(2, Player.currentCharacter);
+    }
+
+    [Fact]
+    public void CardinalDoubleJumpsOnceAndAirKicksUntilHeTurnsOrLands()
+    {
+        Player p = Play.Level();
+        Hold(0.3f, KeyCode.Space);
+        Hold(Frame, KeyCode.Space);
+        Assert.True(p.doubleJumped);
+        Assert.True(p.velocity.y > 18f);
+        Assert.True(Playing(AudioManager.instance.soundEffects.player, "DoubleJump"));
+        Assert.True(p.transform.Find("Effects/FlameTwirl").gameObject.activeSelf);
+        Play.Seconds(0.2f);
+        Hold(Frame, KeyCode.Space);
+        Assert.True(p.velocity.y < 15f);
+
+        Hold(Frame, KeyCode.LeftShift);
+        Assert.True(p.airKicking);
+        Assert.Equal(15f, p.velocity.x, 0);
+        Assert.True(p.airKickHitbox.enabled);
+        Hold(0.2f);
+        Assert.True(p.airKicking);
+        Assert.True(p.velocity.x >= 6f);
+        Hold(Frame, KeyCode.A);
+        Assert.False(p.airKicking);
+        Hold(Frame, KeyCode.LeftShift);
+        Assert.False(p.airKicking);
+
+        while (!p.controller.collisions.below) Play.Seconds(Frame);
+        Assert.False(p.airKicked || p.doubleJumped);
+        Hold(0.3f, KeyCode.Space);
+        Hold(Frame, KeyCode.LeftShift);
+        Assert.True(p.airKicking);
+        while (!p.controller.collisions.below) Play.Seconds(Frame);
+        Play.Seconds(Frame);
+        Assert.False(p.airKicking);
     }
 }

@@ -74,7 +74,7 @@ public static partial class Scenes
         }
     }
 
-    /// <summary>The shared interact prompts that every Interact moves and shows, unless the level UI has them.</summary>
+    /// <summary>The shared interact prompts that every Interact moves and shows, unless the level UI has them (the keyboard one shown: Interact finds its label at Awake).</summary>
     static void InteractPrompt(LevelUIMain ui)
     {
         if (ui.keyboardInteractButton != null) return;
@@ -82,7 +82,6 @@ public static partial class Scenes
         ui.keyboardInteractButton = Make("KeyboardInteract", Make("KeyboardPrompt", world).transform);
         Make("Door", ui.keyboardInteractButton.transform);
         Make("Text", ui.keyboardInteractButton.transform).AddComponent<Text>();
-        ui.keyboardInteractButton.SetActive(false);
         Transform gamepad = Make("GamepadPrompt", world).transform;
         ui.gamepadInteractButton = Make("GamepadInteract", gamepad);
         ui.gamepadInteractButton.AddComponent<SpriteRenderer>();

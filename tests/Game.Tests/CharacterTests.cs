@@ -123,4 +123,34 @@ public class CharacterTests : System.IDisposable
         Play.Seconds(Frame);
         Assert.False(p.airKicking);
     }
+
+    [Fact]
+    public void AzuraDashesSteeredUpAndDownAndHomesInOnAnEnemyAhead()
+    {
+        Player p = Play.Level();
+        Hold(Frame, KeyCode.RightArrow);
+        Hold(0.2f, KeyCode.Space);
+        Hold(Frame, KeyCode.Space);
+        Assert.True(p.dashing);
+        Assert.True(Playing(AudioManager.instance.soundEffects.player, "Dash"));
+        Hold(0.1f, KeyCode.W);
+        Assert.Equal(15f, p.velocity.x, 1);
+        Assert.Equal(5f, p.velocity.y, 1);
+        Hold(0.1f, KeyCode.S);
+        Assert.Equal(-5f, p.velocity.y, 1);
+        Play.Seconds(0.3f);
+        Assert.False(p.dashing);
+
+        Place(p, Course.HomingTarget - 6f, 1f);
+        Enemy enemy = Find("HomingTarget").GetComponent<Enemy>();
+        Hold(0.15f, KeyCode.Space);
+        Assert.True(enemy.transform.Find("homingAttackTarget").gameObject.activeSelf);
+        Assert.True(Playing(AudioManager.instance.soundEffects.player, "HomingAttackLockOn"));
+        Hold(Frame, KeyCode.LeftShift);
+        Assert.True(p.homingAttacking);
+        while (p.homingAttacking) Play.Seconds(Frame);
+        Assert.True(enemy.dead);
+        Assert.Equal(Course.HomingTarget, p.rb.position.x, 0);
+        Assert.True(p.velocity.y > 20f);
+    }
 }

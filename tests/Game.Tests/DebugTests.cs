@@ -87,6 +87,7 @@ public class DebugTests
         Press(KeyCode.H);
         Command("quit");
         Assert.True(Application.quitRequested);
+        Press(KeyCode.Escape);
     }
 
     [Fact]

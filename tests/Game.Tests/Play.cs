@@ -23,6 +23,10 @@ public static class Play
     /// <summary>A fresh engine and data folder with the example's scenes, started at the given scene.</summary>
     public static void Start(string scene = "Preload", bool debug = false)
     {
+        // The game's statics as a new process has them: a test may end mid-level or with the console open.
+        CleanUpLevel.ResetLevel();
+        DeveloperConsole.isOpen = false;
+        CharacterSwapUI.slowmo = false;
         Host.Reset();
         DataFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataFolder);

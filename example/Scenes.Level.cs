@@ -57,7 +57,9 @@ public static partial class Scenes
         LevelHUD hud = Make("HUD", screen).AddComponent<LevelHUD>();
         Set(hud, "charWheel", ui.charWheel);
         Parts(hud, hud.transform);
-        Set(hud, "coinPartsFilled", Objects("CoinFilled", hud.transform, 3));
+        GameObject[] coinsFilled = Objects("CoinFilled", hud.transform, 4);
+        foreach (GameObject part in coinsFilled) part.SetActive(false);
+        Set(hud, "coinPartsFilled", coinsFilled);
         Set(hud, "coinPartsOutlined", Objects("CoinOutlined", hud.transform, 3));
 
         CharacterSwapUI swap = ui.charWheel.gameObject.AddComponent<CharacterSwapUI>();

@@ -1,0 +1,81 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Course = Scenes.Course;
+
+public class LevelTests
+{
+    /// <summary>Puts the player at a point of the course and lets it settle.</summary>
+    static void Place(Player p, float x, float y = 1f)
+    {
+        p.rb.position = new Vector2(x, y);
+        p.velocity = Vector2.zero;
+        Play.Seconds(0.3f);
+    }
+
+    static string HUDText(string name) => GameObject.Find("LevelUI/Main/HUD/" + name).GetComponent<UnityEngine.UI.Text>().text;
+
+    [Fact]
+    public void GemsAreCollectedOnceCountedAndComeBackAfterADeathUnlessSaved()
+    {
+        Player p = Play.Level(debug: true);
+        Place(p, Course.Gems - 2f);
+        Play.Hold(0.5f, KeyCode.D);
+        Assert.Equal("x3", HUDText("gemCounterText"));
+        Assert.Equal(3, CollectibleManager.instance.gemsCollected.Count);
+        Assert.Contains(AudioManager.instance.soundEffects.collectibles, s => s.name == "Gem" && s.source.isPlaying);
+        Play.Hold(0.5f, KeyCode.A);
+        Assert.Equal(3, CollectibleManager.instance.GetTotalGemsCollectedInLevel());
+
+        // A death before a checkpoint gives the gems back; after one they stay collected.
+        Place(p, Course.Hazard - 1f);
+        Play.Hold(0.3f, KeyCode.D);
+        Assert.True(p.dead);
+        p = Respawned();
+        Assert.Equal("x0", HUDText("gemCounterText"));
+        Place(p, Course.Gems - 2f);
+        Play.Hold(0.5f, KeyCode.D);
+        Place(p, Course.Checkpoint1 - 1f);
+        Play.Hold(0.2f, KeyCode.D);
+        Place(p, Course.Hazard - 1f);
+        Play.Hold(0.3f, KeyCode.D);
+        p = Respawned();
+        Assert.Equal("x3", HUDText("gemCounterText"));
+        Assert.Equal(Course.Checkpoint1 - 1.6f, p.rb.position.x, 1);
+    }
+
+    [Fact]
+    public void ChallengeCoinsFillTheirSlotsTheCrescentsMergeAndSavedCoinsShowAsGhosts()
+    {
+        Player p = Play.Level(debug: true);
+        Place(p, Course.Coins - 2f);
+        Play.Hold(0.4f, KeyCode.D);
+        Play.Seconds(0.5f);
+        Assert.Single(CollectibleManager.instance.savedCoins);
+        Assert.True(Slot("CoinFilled0").activeSelf);
+        Assert.False(Slot("CoinOutlined0").activeSelf);
+        Play.Hold(1.2f, KeyCode.D);
+        Play.Seconds(0.5f);
+        Assert.Equal(new[] { false, false, true, true }, new[] { 0, 1, 2, 3 }.Select(i => Slot("CoinFilled" + i).activeSelf));
+        Assert.Equal(3, CollectibleManager.instance.savedCoins.Count);
+
+        PlayerData.playerValues.playerLevelStats.Add(new PlayerLevelStats("1-1", 0, 60f, 0) { challengeCoins = { "ChallengeCoin" } });
+        PauseMenu.instance.RestartLevel();
+        Respawned();
+        ChallengeCoin coin = CollectibleManager.instance.transform.Find("ChallengeCoins/ChallengeCoin").GetComponent<ChallengeCoin>();
+        Assert.Equal("Ghost_Coin", coin.GetComponent<Animator>().Get<string>("stateName"));
+        Assert.True(Slot("CoinFilled2").activeSelf);
+        Assert.False(Slot("CoinFilled3").activeSelf);
+    }
+
+    static GameObject Slot(string name) => LevelHUD.instance.transform.Find(name.Substring(0, name.Length - 1) + "/" + name).gameObject;
+
+    /// <summary>Waits for the level to reload after a death and gives the new player.</summary>
+    static Player Respawned()
+    {
+        Player dead = Player.instance;
+        for (int i = 0; i < 600 && (Player.instance == dead || !Player.instance || PlayerInput.instance.inputDisabled || Transitions.TransitionPlaying); i++) Play.Seconds(1f / 60f);
+        Play.Seconds(0.3f);
+        return Player.instance;
+    }
+}

@@ -20,7 +20,7 @@ public static partial class Scenes
         for (int i = 0; i < coins.Length; i++) CoinStation(collectibles.Find("ChallengeCoins"), coins[i], (ChallengeCoinType)i, Course.Coins + 3f * i);
 
         CheckpointStation("Checkpoint1", Course.Checkpoint1, 1);
-        CheckpointStation("Checkpoint2", Course.Checkpoint2, -1);
+        Set(CheckpointStation("Checkpoint2", Course.Checkpoint2, -1), "musicToSet", "1-Cave");
 
         GameObject hazard = Make("Hazard", null);
         hazard.transform.position = new Vector3(Course.Hazard, 0.25f);
@@ -57,7 +57,7 @@ public static partial class Scenes
     }
 
     /// <summary>A checkpoint's campfire; dir is the way the player faces when it respawns there.</summary>
-    static void CheckpointStation(string name, float x, int dir)
+    static Checkpoint CheckpointStation(string name, float x, int dir)
     {
         GameObject root = Make(name, null);
         root.transform.position = new Vector3(x, 1f);
@@ -73,5 +73,6 @@ public static partial class Scenes
         Set(checkpoint, "trigger", body);
         Parts(checkpoint, root.transform);
         root.transform.Find("smoke").gameObject.SetActive(false);
+        return checkpoint;
     }
 }

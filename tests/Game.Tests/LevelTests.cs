@@ -68,6 +68,40 @@ public class LevelTests
         Assert.False(Slot("CoinFilled3").activeSelf);
     }
 
+    [Fact]
+    public void AHazardHurtsWithTheFairyKillsWithoutItAndTheLevelRestartsAtTheLastCheckpoint()
+    {
+        Player p = Play.Level(debug: true);
+        GameObject fairy = Scenes.Make("Fairy", null);
+        fairy.AddComponent<SpriteRenderer>();
+        fairy.AddComponent<Animator>();
+        Fairy f = fairy.AddComponent<Fairy>();
+        Scenes.Set(f, "fairyLight", Scenes.Make("Light", fairy.transform));
+        foreach (string part in new[] { "sparklesParticle", "poofParticle", "poofParticleLarge" }) Scenes.Set(f, part, Scenes.Make(part, fairy.transform).AddComponent<ParticleSystem>());
+        Place(p, Course.Hazard - 1.5f);
+        Play.Hold(0.25f, KeyCode.D);
+        Assert.True(p.takingDamage);
+        Assert.Null(p.fairy);
+        Assert.True(p.velocity.x < 0f);
+        Play.Seconds(0.3f);
+        Assert.True(p.invincible);
+        bool shown = p.sprite.enabled;
+        Play.Seconds(1f / 60f);
+        Assert.NotEqual(shown, p.sprite.enabled);
+        Assert.False(p.dead);
+
+        Place(p, Course.Checkpoint2 - 2f);
+        Play.Hold(0.3f, KeyCode.D);
+        Place(p, Course.Hazard - 1.5f);
+        Play.Hold(0.3f, KeyCode.D);
+        Assert.True(p.dead);
+        p = Respawned();
+        Assert.Equal(Course.Checkpoint2 - 1.6f, p.rb.position.x, 1);
+        Assert.Equal(-1, p.faceDirection);
+        Assert.Equal("1-Cave", CheckpointManager.instance.musicToSet);
+        Assert.Equal(1, PlayerData.playerValues.deaths);
+    }
+
     static GameObject Slot(string name) => LevelHUD.instance.transform.Find(name.Substring(0, name.Length - 1) + "/" + name).gameObject;
 
     /// <summary>Waits for the level to reload after a death and gives the new player.</summary>

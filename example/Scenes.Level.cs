@@ -61,6 +61,9 @@ public static partial class Scenes
         foreach (GameObject part in coinsFilled) part.SetActive(false);
         Set(hud, "coinPartsFilled", coinsFilled);
         Set(hud, "coinPartsOutlined", Objects("CoinOutlined", hud.transform, 3));
+        LevelTimer timer = Make("Timer", screen).AddComponent<LevelTimer>();
+        timer.gameObject.AddComponent<RectTransform>();
+        Set(timer, "timer", timer.gameObject.AddComponent<Text>());
 
         CharacterSwapUI swap = ui.charWheel.gameObject.AddComponent<CharacterSwapUI>();
         ui.characterSwapUI = swap;

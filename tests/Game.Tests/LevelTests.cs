@@ -13,7 +13,7 @@ public class LevelTests
         Play.Seconds(0.3f);
     }
 
-    static string HUDText(string name) => GameObject.Find("LevelUI/Main/HUD/" + name).GetComponent<UnityEngine.UI.Text>().text;
+    static string HUDText(string name) => GameObject.Find("LevelUI/Main/" + name).GetComponent<UnityEngine.UI.Text>().text;
 
     [Fact]
     public void GemsAreCollectedOnceCountedAndComeBackAfterADeathUnlessSaved()
@@ -21,7 +21,7 @@ public class LevelTests
         Player p = Play.Level(debug: true);
         Place(p, Course.Gems - 2f);
         Play.Hold(0.5f, KeyCode.D);
-        Assert.Equal("x3", HUDText("gemCounterText"));
+        Assert.Equal("x3", HUDText("HUD/gemCounterText"));
         Assert.Equal(3, CollectibleManager.instance.gemsCollected.Count);
         Assert.Contains(AudioManager.instance.soundEffects.collectibles, s => s.name == "Gem" && s.source.isPlaying);
         Play.Hold(0.5f, KeyCode.A);
@@ -32,7 +32,7 @@ public class LevelTests
         Play.Hold(0.3f, KeyCode.D);
         Assert.True(p.dead);
         p = Respawned();
-        Assert.Equal("x0", HUDText("gemCounterText"));
+        Assert.Equal("x0", HUDText("HUD/gemCounterText"));
         Place(p, Course.Gems - 2f);
         Play.Hold(0.5f, KeyCode.D);
         Place(p, Course.Checkpoint1 - 1f);
@@ -40,7 +40,7 @@ public class LevelTests
         Place(p, Course.Hazard - 1f);
         Play.Hold(0.3f, KeyCode.D);
         p = Respawned();
-        Assert.Equal("x3", HUDText("gemCounterText"));
+        Assert.Equal("x3", HUDText("HUD/gemCounterText"));
         Assert.Equal(Course.Checkpoint1 - 1.6f, p.rb.position.x, 1);
     }
 
@@ -101,6 +101,34 @@ public class LevelTests
         Assert.Equal("1-Cave", CheckpointManager.instance.musicToSet);
         Assert.Equal(1, PlayerData.playerValues.deaths);
     }
+
+    [Fact]
+    public void TheHUDSlidesInWhenStillOutWhenMovingAndAGemShowsItsCountForTwoSecondsTheTimerRunsFromTheFirstMove()
+    {
+        Player p = Play.Level(debug: true);
+        RectTransform gems = LevelHUD.instance.transform.Find("gemHUD").GetComponent<RectTransform>();
+        Assert.Equal("", HUDText("Timer"));
+        Assert.Equal(0f, LevelTimer.GetLevelTime(false));
+        Place(p, Course.Gems - 2f);
+        Play.Seconds(1.5f);
+        Assert.Equal("0,0", At(gems));
+
+        Play.Hold(0.9f, KeyCode.D);
+        Assert.Equal("0,0", At(gems));
+        Assert.Matches(@"^0:0\d\.\d\d$", HUDText("Timer"));
+        Play.Hold(2f, KeyCode.D);
+        Assert.Equal("16,40", At(gems));
+        Play.Seconds(2f);
+        Assert.Equal("0,0", At(gems));
+        Assert.Matches(@"^0:0[67]\.\d\d$", HUDText("Timer"));
+
+        Time.timeScale = 0f;
+        float stopped = LevelTimer.GetLevelTime(false);
+        Play.Seconds(0.5f);
+        Assert.Equal(stopped, LevelTimer.GetLevelTime(false));
+    }
+
+    static string At(RectTransform r) => $"{r.anchoredPosition.x:0.#},{r.anchoredPosition.y:0.#}";
 
     static GameObject Slot(string name) => LevelHUD.instance.transform.Find(name.Substring(0, name.Length - 1) + "/" + name).gameObject;
 

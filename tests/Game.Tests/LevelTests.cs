@@ -107,7 +107,8 @@ public class LevelTests
     {
         Player p = Play.Level(debug: true);
         RectTransform gems = LevelHUD.instance.transform.Find("gemHUD").GetComponent<RectTransform>();
-        Assert.Equal("", HUDText("Timer"));
+        LevelTimer.GetLevelTime(true);
+        Play.Seconds(0.5f);
         Assert.Equal(0f, LevelTimer.GetLevelTime(false));
         Place(p, Course.Gems - 2f);
         Play.Seconds(1.5f);

@@ -153,4 +153,52 @@ public class CharacterTests : System.IDisposable
         Assert.Equal(Course.HomingTarget, p.rb.position.x, 0);
         Assert.True(p.velocity.y > 20f);
     }
+
+    [Fact]
+    public void PistachioGlidesOnHerStaminaAndStabsHerParasolDownToBounce()
+    {
+        Player p = Play.Level();
+        GameObject parasol = p.transform.Find("Effects/Parasol").gameObject;
+        Hold(2 * Frame, KeyCode.LeftArrow);
+        Assert.True(parasol.activeSelf);
+        Assert.Equal("PistachioParasol_0", parasol.GetComponent<SpriteRenderer>().sprite.name);
+
+        Hold(0.6f, KeyCode.Space);
+        Input.SetKeys(new[] { KeyCode.Space });
+        Play.Seconds(0.1f);
+        Assert.True(p.gliding);
+        Assert.Equal(p.glideVelocity, p.velocity.y, 1);
+        float stamina = p.glideTimer;
+        Play.Seconds(1f);
+        Assert.Equal(stamina - 1f, p.glideTimer, 1);
+        Assert.Equal(p.glideTimer / p.timeGlide, p.pistachioAbilities.staminaGreen.fillAmount, 2);
+        Input.SetKeys(new KeyCode[0]);
+        Play.Seconds(Frame);
+        Assert.False(p.gliding);
+        while (!p.controller.collisions.below) Play.Seconds(Frame);
+        Play.Seconds(0.5f);
+        Assert.Equal(p.timeGlide, p.glideTimer);
+
+        p.rb.position = new Vector2(Course.HomingTarget, 7f);
+        Play.Seconds(Frame);
+        Hold(Frame, KeyCode.LeftShift);
+        Assert.True(p.parasolStabbing);
+        Input.SetKeys(new[] { KeyCode.LeftShift });
+        while (p.velocity.y <= 0f && !p.controller.collisions.below) Play.Seconds(Frame);
+        Input.SetKeys(new KeyCode[0]);
+        Assert.True(p.velocity.y > 5f);
+        Assert.True(Playing(AudioManager.instance.soundEffects.player, "ParasolStab"));
+        Assert.True(Find("HomingTarget").GetComponent<Enemy>().dead);
+
+        InputControl.instance.vineStabDown = true;
+        Place(p, Course.TutorialSign + 10f, 1f);
+        Hold(0.3f, KeyCode.Space);
+        Hold(Frame, KeyCode.S);
+        Assert.True(p.parasolStabbing);
+        Play.Seconds(Frame);
+        Assert.False(p.parasolStabbing);
+
+        Hold(2 * Frame, KeyCode.UpArrow);
+        Assert.False(parasol.activeSelf);
+    }
 }

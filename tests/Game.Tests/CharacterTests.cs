@@ -201,4 +201,45 @@ public class CharacterTests : System.IDisposable
         Hold(2 * Frame, KeyCode.UpArrow);
         Assert.False(parasol.activeSelf);
     }
+
+    [Fact]
+    public void BananaSlamsIntoTheGroundOrHopsOutAndWallJumpsOffAWall()
+    {
+        Player p = Play.Level();
+        Hold(2 * Frame, KeyCode.DownArrow);
+        Hold(0.3f, KeyCode.Space);
+        Hold(Frame, KeyCode.LeftShift);
+        Assert.True(p.slamming);
+        Assert.True(Playing(AudioManager.instance.soundEffects.player, "GroundSlamLeap"));
+        Play.Seconds(0.4f);
+        SpriteRenderer afterImage = Object.FindObjectsOfType<SlamDashEffect>().First().GetComponent<SpriteRenderer>();
+        while (!p.controller.collisions.below) Play.Seconds(Frame);
+        Assert.Equal(5.5f, p.transform.Find("StompCollider").GetComponent<BoxCollider2D>().size.x);
+        Assert.True(Camera.main.GetComponent<CameraShake>().Get<bool>("shakeEnabled"));
+        Assert.True(Playing(AudioManager.instance.soundEffects.player, "GroundSlam"));
+        Assert.Equal(2, Object.FindObjectsOfType<SpriteRenderer>().Count(r => r.name == "bananaSlamSmoke(Clone)"));
+        Play.Seconds(0.3f);
+        Assert.True(afterImage == null || afterImage.color.a == 0f);
+        Play.Seconds(0.2f);
+        Assert.True(afterImage == null);
+
+        Hold(0.3f, KeyCode.Space);
+        Hold(Frame, KeyCode.LeftShift);
+        Play.Seconds(0.1f);
+        Hold(Frame, KeyCode.LeftShift);
+        Assert.False(p.slamming);
+        Assert.InRange(p.velocity.y, 7f, p.minJumpVelocity);
+        Assert.True(Playing(AudioManager.instance.soundEffects.player, "DoubleJump"));
+
+        Place(p, Course.WallJumpWall - 3f, 1f);
+        Input.SetKeys(new[] { KeyCode.D, KeyCode.Space });
+        for (int i = 0; i < 90 && !p.wallSliding; i++) Play.Seconds(Frame);
+        Assert.True(p.wallSliding);
+        Input.SetKeys(new[] { KeyCode.D });
+        Play.Seconds(0.1f);
+        Assert.Equal(-3f, p.velocity.y, 1);
+        Hold(Frame, KeyCode.D, KeyCode.Space);
+        Assert.True(p.wallJumping);
+        Assert.True(p.velocity.x < 0f && p.velocity.y > 0f);
+    }
 }

@@ -242,4 +242,44 @@ public class CharacterTests : System.IDisposable
         Assert.True(p.wallJumping);
         Assert.True(p.velocity.x < 0f && p.velocity.y > 0f);
     }
+
+    [Fact]
+    public void ABarrierSwapsAndLocksTheCharacterUntilANoneSideAndOutlivesARespawn()
+    {
+        Player p = Play.Level(debug: true);
+        Hold(Frame, KeyCode.RightArrow);
+        Place(p, Course.LockBarrier - 2f, 1f);
+        Hold(0.6f, KeyCode.D);
+        Assert.Equal(0, Player.currentCharacter);
+        Assert.False(Player.canSwapCharacter);
+        Hold(Frame, KeyCode.RightArrow);
+        Assert.Equal(0, Player.currentCharacter);
+        Assert.True(Playing(AudioManager.instance.soundEffects.UI, "Denied"));
+
+        BarrierManager manager = BarrierManager.instance;
+        Transform parts = manager.transform.GetChild(0).Find("Barriers");
+        Assert.True(parts.GetChild(1).gameObject.activeSelf);
+        p.KillPlayer();
+        while (Player.instance == p) Play.Seconds(Frame);
+        Play.Seconds(1f);
+        Assert.Same(manager, BarrierManager.instance);
+        Assert.Single(Object.FindObjectsOfType<BarrierManager>());
+        Assert.True(parts.GetChild(0).gameObject.activeSelf);
+        Assert.False(parts.GetChild(1).gameObject.activeSelf);
+        Assert.True(Player.canSwapCharacter);
+
+        p = Player.instance;
+        Place(p, Course.LockBarrier - 2f, 1f);
+        Hold(0.6f, KeyCode.D);
+        Assert.False(Player.canSwapCharacter);
+        Hold(1f, KeyCode.D);
+        Assert.True(Player.canSwapCharacter);
+        Hold(Frame, KeyCode.RightArrow);
+        Assert.Equal(1, Player.currentCharacter);
+
+        CleanUpLevel.ResetLevel();
+        Play.Seconds(Frame);
+        Assert.True(manager == null);
+        Assert.Null(BarrierManager.instance);
+    }
 }

@@ -17,8 +17,7 @@ public static partial class Scenes
 
     static partial void CharacterStations()
     {
-        // A sign that bobs until the player stands by it, with a board for the jump key and one for
-        // Pistachio's vine stab.
+        // A sign that bobs until the player stands by it, with a board for the jump key.
         InteractPrompt(SceneManager.GetActiveScene().GetRootGameObjects().Select(o => o.GetComponent<LevelUIMain>()).First(ui => ui));
         GameObject post = Make("TutorialSignPost", null);
         post.transform.position = new Vector3(Course.TutorialSign, 1f);
@@ -28,8 +27,6 @@ public static partial class Scenes
         post.AddComponent<Interact>();
         Make("Sign", post.transform).AddComponent<SpriteRenderer>().gameObject.AddComponent<TutorialSign>();
         Board("JumpBoard", new Vector3(Course.TutorialSign + 3f, 2f), "Jump");
-        TutorialBoardText stab = Board("VineStabBoard", new Vector3(Course.TutorialSign + 6f, 2f), "Attack");
-        Set(stab.gameObject.AddComponent<TutorialBoardPistachioVineStab>(), "down", Make("Down", stab.transform));
 
         // A wall hanging from y 2 to 10: the player runs under it, Banana slides down it and jumps off.
         Solid("WallJumpWall", new Vector2(Course.WallJumpWall, 2f), new Vector2(Course.WallJumpWall + 1f, 10f));
@@ -58,7 +55,8 @@ public static partial class Scenes
         Barrier(barriers.transform, Course.LockBarrier, Character.None, Character.Cardinal);
         Barrier(barriers.transform, Course.UnlockBarrier, Character.Cardinal, Character.None);
 
-        // The ghosts, each with the board of its move, above the ground.
+        // The ghosts, each with the board of its move, above the ground; the parasol stab's board
+        // follows the vine-stab setting.
         var ghosts = new (System.Type type, string control)[]
         {
             (typeof(TutorialGhost_DoubleJump), "Jump"), (typeof(TutorialGhost_Dash), "Jump"),
@@ -70,7 +68,9 @@ public static partial class Scenes
         {
             float x = Course.TutorialGhosts + i * 3f;
             Ghost(ghosts[i].type, new Vector3(x, 5f));
-            Board(ghosts[i].type.Name + "Board", new Vector3(x, 3f), ghosts[i].control);
+            TutorialBoardText board = Board(ghosts[i].type.Name + "Board", new Vector3(x, 3f), ghosts[i].control);
+            if (ghosts[i].type == typeof(TutorialGhost_PistachioStab))
+                Set(board.gameObject.AddComponent<TutorialBoardPistachioVineStab>(), "down", Make("Down", board.transform));
         }
     }
 

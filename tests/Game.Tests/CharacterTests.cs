@@ -8,14 +8,16 @@ public class CharacterTests : System.IDisposable
 {
     const float Frame = 1f / 60f;
 
-    // The current character and the swap lock are static, as in the game: each test starts and
-    // leaves them as a fresh start has them.
+    // The current character, the swap lock, the barriers' manager and the transition's cover are
+    // static, as in the game: each test starts and leaves them as a fresh start has them.
     public CharacterTests() => Dispose();
 
     public void Dispose()
     {
         Player.currentCharacter = 0;
         Player.canSwapCharacter = true;
+        BarrierManager.instance = null;
+        Transitions.ScreenCovered = false;
     }
 
     static void Hold(float seconds, params KeyCode[] keys) => Play.Hold(seconds, keys);
@@ -281,5 +283,39 @@ public class CharacterTests : System.IDisposable
         Play.Seconds(Frame);
         Assert.True(manager == null);
         Assert.Null(BarrierManager.instance);
+    }
+
+    [Fact]
+    public void GhostsLoopTheirMovesBoardsFollowTheBindingsAndTheSignBobsUntilThePlayerIsNear()
+    {
+        Player p = Play.Level();
+        Transform ghost = Find("TutorialGhost_DoubleJump").transform;
+        Assert.Equal(0.5f, ghost.Find("cardinal").GetComponent<SpriteRenderer>().color.a, 1);
+        Play.Seconds(1f);
+        Assert.True(ghost.position.y > 6f);
+        Play.Seconds(1.2f);
+        Assert.Equal(12f, ghost.position.y, 1);
+        Assert.True(ghost.Find("flameTwirlAnim").gameObject.activeSelf);
+        Play.Seconds(0.7f);
+        Assert.Equal(5f, ghost.position.y, 1);
+
+        Text jump = Find("JumpBoard").GetComponent<Text>(), stab = Find("TutorialGhost_PistachioStabBoard").GetComponent<Text>();
+        Assert.Equal("Space", jump.text);
+        Assert.Equal("LShift", stab.text);
+        PlayerPrefs.SetString("Jump Keyboard", "J");
+        InputControl.instance.vineStabDown = true;
+        Play.Seconds(2 * Frame);
+        Assert.Equal("J", jump.text);
+        Assert.Equal("S", stab.text);
+
+        Transform sign = Find("TutorialSignPost/Sign").transform;
+        float low = 1f, high = -1f;
+        for (int i = 0; i < 180; i++) { Play.Seconds(Frame); low = System.Math.Min(low, sign.localPosition.y); high = System.Math.Max(high, sign.localPosition.y); }
+        Assert.True(high - low > 0.4f);
+        Place(p, Course.TutorialSign, 1f);
+        Play.Seconds(3f);
+        Assert.Equal(0f, sign.localPosition.y, 2);
+        Play.Seconds(1f);
+        Assert.Equal(0f, sign.localPosition.y, 2);
     }
 }

@@ -1,6 +1,6 @@
-// The characters' stations on the level course (x 300 to 400): a tutorial sign with its boards, a
+// The characters' stations on the level course (x 300 to 400): a tutorial sign with its board, a
 // wall for Banana's wall jumps, an enemy for Azura's homing attack, two character-lock barriers
-// under their BarrierManager, and a tutorial ghost of each kind with its board.
+// under their BarrierManager and a ceiling, and a tutorial ghost of each kind with its board.
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -50,6 +50,8 @@ public static partial class Scenes
 
         // Going right past the first barrier makes the player Cardinal and locks swapping; past the
         // second, swapping is free again.
+        // A barrier reaches up to the ceiling above it.
+        Solid("BarrierCeiling", new Vector2(Course.LockBarrier - 1f, 12f), new Vector2(Course.UnlockBarrier + 1f, 13f));
         GameObject barriers = Make("BarrierManager", null);
         barriers.AddComponent<BarrierManager>();
         Barrier(barriers.transform, Course.LockBarrier, Character.None, Character.Cardinal);

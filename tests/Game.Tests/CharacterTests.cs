@@ -8,14 +8,16 @@ public class CharacterTests : System.IDisposable
 {
     const float Frame = 1f / 60f;
 
-    // The current character and the swap lock are static, as in the game: each test starts and
-    // leaves them as a fresh start has them.
+    // The current character, the swap lock, the barriers' manager and the transition's cover are
+    // static, as in the game: each test starts and leaves them as a fresh start has them.
     public CharacterTests() => Dispose();
 
     public void Dispose()
     {
         Player.currentCharacter = 0;
         Player.canSwapCharacter = true;
+        BarrierManager.instance = null;
+        Transitions.ScreenCovered = false;
     }
 
     static void Hold(float seconds, params KeyCode[] keys) => Play.Hold(seconds, keys);
@@ -152,5 +154,168 @@ public class CharacterTests : System.IDisposable
         Assert.True(enemy.dead);
         Assert.Equal(Course.HomingTarget, p.rb.position.x, 0);
         Assert.True(p.velocity.y > 20f);
+    }
+
+    [Fact]
+    public void PistachioGlidesOnHerStaminaAndStabsHerParasolDownToBounce()
+    {
+        Player p = Play.Level();
+        GameObject parasol = p.transform.Find("Effects/Parasol").gameObject;
+        Hold(2 * Frame, KeyCode.LeftArrow);
+        Assert.True(parasol.activeSelf);
+        Assert.Equal("PistachioParasol_0", parasol.GetComponent<SpriteRenderer>().sprite.name);
+
+        Hold(0.6f, KeyCode.Space);
+        Input.SetKeys(new[] { KeyCode.Space });
+        Play.Seconds(0.1f);
+        Assert.True(p.gliding);
+        Assert.Equal(p.glideVelocity, p.velocity.y, 1);
+        float stamina = p.glideTimer;
+        Play.Seconds(1f);
+        Assert.Equal(stamina - 1f, p.glideTimer, 1);
+        Assert.Equal(p.glideTimer / p.timeGlide, p.pistachioAbilities.staminaGreen.fillAmount, 2);
+        Input.SetKeys(new KeyCode[0]);
+        Play.Seconds(Frame);
+        Assert.False(p.gliding);
+        while (!p.controller.collisions.below) Play.Seconds(Frame);
+        Play.Seconds(0.5f);
+        Assert.Equal(p.timeGlide, p.glideTimer);
+
+        p.rb.position = new Vector2(Course.HomingTarget, 7f);
+        Play.Seconds(Frame);
+        Hold(Frame, KeyCode.LeftShift);
+        Assert.True(p.parasolStabbing);
+        Input.SetKeys(new[] { KeyCode.LeftShift });
+        while (p.velocity.y <= 0f && !p.controller.collisions.below) Play.Seconds(Frame);
+        Input.SetKeys(new KeyCode[0]);
+        Assert.True(p.velocity.y > 5f);
+        Assert.True(Playing(AudioManager.instance.soundEffects.player, "ParasolStab"));
+        Assert.True(Find("HomingTarget").GetComponent<Enemy>().dead);
+
+        InputControl.instance.vineStabDown = true;
+        Place(p, Course.TutorialSign + 10f, 1f);
+        Hold(0.3f, KeyCode.Space);
+        Hold(Frame, KeyCode.S);
+        Assert.True(p.parasolStabbing);
+        Play.Seconds(Frame);
+        Assert.False(p.parasolStabbing);
+
+        Hold(2 * Frame, KeyCode.UpArrow);
+        Assert.False(parasol.activeSelf);
+    }
+
+    [Fact]
+    public void BananaSlamsIntoTheGroundOrHopsOutAndWallJumpsOffAWall()
+    {
+        Player p = Play.Level();
+        Hold(2 * Frame, KeyCode.DownArrow);
+        Hold(0.3f, KeyCode.Space);
+        Hold(Frame, KeyCode.LeftShift);
+        Assert.True(p.slamming);
+        Assert.True(Playing(AudioManager.instance.soundEffects.player, "GroundSlamLeap"));
+        Play.Seconds(0.4f);
+        SpriteRenderer afterImage = Object.FindObjectsOfType<SlamDashEffect>().First().GetComponent<SpriteRenderer>();
+        while (!p.controller.collisions.below) Play.Seconds(Frame);
+        Assert.Equal(5.5f, p.transform.Find("StompCollider").GetComponent<BoxCollider2D>().size.x);
+        Assert.True(Camera.main.GetComponent<CameraShake>().Get<bool>("shakeEnabled"));
+        Assert.True(Playing(AudioManager.instance.soundEffects.player, "GroundSlam"));
+        Assert.Equal(2, Object.FindObjectsOfType<SpriteRenderer>().Count(r => r.name == "bananaSlamSmoke(Clone)"));
+        Play.Seconds(0.3f);
+        Assert.True(afterImage == null || afterImage.color.a == 0f);
+        Play.Seconds(0.2f);
+        Assert.True(afterImage == null);
+
+        Hold(0.3f, KeyCode.Space);
+        Hold(Frame, KeyCode.LeftShift);
+        Play.Seconds(0.1f);
+        Hold(Frame, KeyCode.LeftShift);
+        Assert.False(p.slamming);
+        Assert.InRange(p.velocity.y, 7f, p.minJumpVelocity);
+        Assert.True(Playing(AudioManager.instance.soundEffects.player, "DoubleJump"));
+
+        Place(p, Course.WallJumpWall - 3f, 1f);
+        Input.SetKeys(new[] { KeyCode.D, KeyCode.Space });
+        for (int i = 0; i < 90 && !p.wallSliding; i++) Play.Seconds(Frame);
+        Assert.True(p.wallSliding);
+        Input.SetKeys(new[] { KeyCode.D });
+        Play.Seconds(0.1f);
+        Assert.Equal(-3f, p.velocity.y, 1);
+        Hold(Frame, KeyCode.D, KeyCode.Space);
+        Assert.True(p.wallJumping);
+        Assert.True(p.velocity.x < 0f && p.velocity.y > 0f);
+    }
+
+    [Fact]
+    public void ABarrierSwapsAndLocksTheCharacterUntilANoneSideAndOutlivesARespawn()
+    {
+        Player p = Play.Level(debug: true);
+        Hold(Frame, KeyCode.RightArrow);
+        Place(p, Course.LockBarrier - 2f, 1f);
+        Hold(0.6f, KeyCode.D);
+        Assert.Equal(0, Player.currentCharacter);
+        Assert.False(Player.canSwapCharacter);
+        Hold(Frame, KeyCode.RightArrow);
+        Assert.Equal(0, Player.currentCharacter);
+        Assert.True(Playing(AudioManager.instance.soundEffects.UI, "Denied"));
+
+        BarrierManager manager = BarrierManager.instance;
+        Transform parts = manager.transform.GetChild(0).Find("Barriers");
+        Assert.True(parts.GetChild(1).gameObject.activeSelf);
+        p.KillPlayer();
+        while (Player.instance == p) Play.Seconds(Frame);
+        Play.Seconds(1f);
+        Assert.Same(manager, BarrierManager.instance);
+        Assert.Single(Object.FindObjectsOfType<BarrierManager>());
+        Assert.True(parts.GetChild(0).gameObject.activeSelf);
+        Assert.False(parts.GetChild(1).gameObject.activeSelf);
+        Assert.True(Player.canSwapCharacter);
+
+        p = Player.instance;
+        Place(p, Course.LockBarrier - 2f, 1f);
+        Hold(0.6f, KeyCode.D);
+        Assert.False(Player.canSwapCharacter);
+        Hold(1f, KeyCode.D);
+        Assert.True(Player.canSwapCharacter);
+        Hold(Frame, KeyCode.RightArrow);
+        Assert.Equal(1, Player.currentCharacter);
+
+        CleanUpLevel.ResetLevel();
+        Play.Seconds(Frame);
+        Assert.True(manager == null);
+        Assert.Null(BarrierManager.instance);
+    }
+
+    [Fact]
+    public void GhostsLoopTheirMovesBoardsFollowTheBindingsAndTheSignBobsUntilThePlayerIsNear()
+    {
+        Player p = Play.Level();
+        Transform ghost = Find("TutorialGhost_DoubleJump").transform;
+        Assert.Equal(0.5f, ghost.Find("cardinal").GetComponent<SpriteRenderer>().color.a, 1);
+        Play.Seconds(1f);
+        Assert.True(ghost.position.y > 6f);
+        Play.Seconds(1.2f);
+        Assert.Equal(12f, ghost.position.y, 1);
+        Assert.True(ghost.Find("flameTwirlAnim").gameObject.activeSelf);
+        Play.Seconds(0.7f);
+        Assert.Equal(5f, ghost.position.y, 1);
+
+        Text jump = Find("JumpBoard").GetComponent<Text>(), stab = Find("TutorialGhost_PistachioStabBoard").GetComponent<Text>();
+        Assert.Equal("Space", jump.text);
+        Assert.Equal("LShift", stab.text);
+        PlayerPrefs.SetString("Jump Keyboard", "J");
+        InputControl.instance.vineStabDown = true;
+        Play.Seconds(2 * Frame);
+        Assert.Equal("J", jump.text);
+        Assert.Equal("S", stab.text);
+
+        Transform sign = Find("TutorialSignPost/Sign").transform;
+        float low = 1f, high = -1f;
+        for (int i = 0; i < 180; i++) { Play.Seconds(Frame); low = System.Math.Min(low, sign.localPosition.y); high = System.Math.Max(high, sign.localPosition.y); }
+        Assert.True(high - low > 0.4f);
+        Place(p, Course.TutorialSign, 1f);
+        Play.Seconds(3f);
+        Assert.Equal(0f, sign.localPosition.y, 2);
+        Play.Seconds(1f);
+        Assert.Equal(0f, sign.localPosition.y, 2);
     }
 }

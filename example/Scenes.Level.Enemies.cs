@@ -1,0 +1,86 @@
+// The enemies' stations of the level course (x 400 to 540): each enemy as its prefab holds it, the
+// Leafly spawners and a despawner, hazards, a breakable rock, fairy bottles and the minigame.
+using UnityEngine;
+
+public static partial class Scenes
+{
+    public static partial class Course
+    {
+        public const float Leafly = 405f, LeaflyWalk = 412f, LeaflyStream = 422f, LeaflyOnEntry = 430f;
+    }
+
+    // The prefabs, assets: kept under an inactive holder so that only their copies are live.
+    static Transform enemyPrefabs;
+
+    static partial void EnemyStations()
+    {
+        enemyPrefabs = Make("EnemyPrefabs", null).transform;
+        enemyPrefabs.gameObject.SetActive(false);
+
+        // A Leafly asleep on the ground; one with its arrow walking on a block two units high, eight
+        // long, that turns at the block's left edge and at a wall on its right.
+        Leafly("Leafly", new Vector2(Course.Leafly, 0.5f), 0f);
+        Solid("LeaflyBlock", new Vector2(Course.LeaflyWalk - 3f, 0f), new Vector2(Course.LeaflyWalk + 5f, 2f));
+        Solid("LeaflyWall", new Vector2(Course.LeaflyWalk + 5f, 0f), new Vector2(Course.LeaflyWalk + 5.5f, 3.5f));
+        LeaflyAINew walker = Leafly("LeaflyWalking", new Vector2(Course.LeaflyWalk, 2.5f), 2f);
+        GameObject arrow = Make("Arrow", walker.transform);
+        arrow.transform.localPosition = new Vector3(0f, 1.25f);
+        arrow.AddComponent<SpriteRenderer>();
+        arrow.AddComponent<LeaflyArrow>();
+
+        // A stream of Leaflies floating down on their leaves from y 12, removed by a despawner at y 6,
+        // and a spawner that drops one Leafly when the player enters it.
+        GameObject prefab = Leafly("Leafly", Vector2.zero, 0f).gameObject;
+        prefab.transform.SetParent(enemyPrefabs);
+        LeaflySpawner stream = Make("LeaflySpawnerStream", null).AddComponent<LeaflySpawner>();
+        stream.transform.position = new Vector3(Course.LeaflyStream, 12f);
+        Set(stream, "enemyToSpawn", prefab);
+        GameObject despawner = Make("LeaflyDespawner", null);
+        despawner.transform.position = new Vector3(Course.LeaflyStream, 6f);
+        despawner.AddComponent<BoxCollider2D>().size = new Vector2(2f, 0.5f);
+        despawner.GetComponent<BoxCollider2D>().isTrigger = true;
+        despawner.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+        despawner.AddComponent<LeaflyDespawner>();
+        LeaflySpawner once = Make("LeaflySpawnerOnEntry", null).AddComponent<LeaflySpawner>();
+        once.transform.position = new Vector3(Course.LeaflyOnEntry + 2f, 6f);
+        Set(once, "enemyToSpawn", prefab);
+        Set(once, "continuousSpawn", false);
+        BoxCollider2D entry = once.gameObject.AddComponent<BoxCollider2D>();
+        entry.isTrigger = true;
+        entry.size = new Vector2(1f, 12f);
+        entry.offset = new Vector2(-2f, 0f);
+    }
+
+    /// <summary>The parts every enemy's prefab holds: body, trigger collider, controller, sprite with its animator (its particles are given by Parts once the rest is set).</summary>
+    static T Enemy<T>(string name, Vector2 position, Vector2 size) where T : Enemy
+    {
+        GameObject root = Make(name, null);
+        root.tag = "Enemy";
+        root.layer = LayerMask.NameToLayer("Enemies");
+        root.transform.position = position;
+        root.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+        BoxCollider2D box = root.AddComponent<BoxCollider2D>();
+        box.size = size;
+        box.isTrigger = true;
+        root.AddComponent<Controller2D>().collisionMask = LayerMask.GetMask("Ground", "Platforms", "Destructibles", "EnemyBoundaries");
+        Set(root.AddComponent<DamageTrigger>(), "checkTrigger", false);
+        GameObject sprite = Make("Sprite", root.transform);
+        sprite.AddComponent<SpriteRenderer>().sprite = Placeholder(name);
+        sprite.AddComponent<Animator>();
+        root.AddComponent<SpriteSquish2D>();
+        T enemy = root.AddComponent<T>();
+        enemy.mainCollision = box;
+        return enemy;
+    }
+
+    static LeaflyAINew Leafly(string name, Vector2 position, float speed)
+    {
+        LeaflyAINew leafly = Enemy<LeaflyAINew>(name, position, new Vector2(0.8f, 0.8f));
+        leafly.moveSpeed = speed;
+        BoxCollider2D leaf = Box("Leaf", leafly.transform, new Vector2(1.2f, 1.2f), Vector2.zero, true);
+        leaf.enabled = false;
+        Set(leafly, "leafCollision", leaf);
+        Parts(leafly, leafly.transform);
+        return leafly;
+    }
+}

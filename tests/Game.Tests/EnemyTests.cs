@@ -1,0 +1,106 @@
+using UnityEngine;
+using Xunit;
+using Course = Scenes.Course;
+
+public class EnemyTests
+{
+    static Player Level() => Play.Level(debug: true);
+
+    static void Hold(float seconds, params KeyCode[] keys) => Play.Hold(seconds, keys);
+
+    /// <summary>Puts the player at a point of the course, brings the camera along and lets it settle.</summary>
+    static void Place(Player p, float x, float y, float settle = 0.3f)
+    {
+        p.rb.position = new Vector2(x, y);
+        p.velocity = Vector2.zero;
+        CameraController.instance.ResetCameraToPlayerPosition();
+        Play.Seconds(settle);
+    }
+
+    /// <summary>Waits until the walking Leafly on its block has turned at the ledge and is halfway to the wall.</summary>
+    static void WaitWalkingRight(Enemy walker)
+    {
+        for (int i = 0; i < 600 && (walker.GetComponent<LeaflyAINew>().moveDirection < 0 || walker.rb.position.x < Course.LeaflyWalk); i++) Play.Seconds(1f / 60f);
+    }
+
+    static T Find<T>(string name) where T : Component => GameObject.Find(name)?.GetComponent<T>();
+
+    [Fact]
+    public void ALandingStompsAnEnemyASlideKicksItFlyingAndThePauseFreezesThem()
+    {
+        Player p = Level();
+        LeaflyAINew sleeper = Find<LeaflyAINew>("Leafly"), walker = Find<LeaflyAINew>("LeaflyWalking");
+        Place(p, Course.Leafly, 3f, 0.1f);
+        Play.Seconds(0.2f);
+        Assert.True(sleeper.dead);
+        Assert.Equal("Stomped", sleeper.anim.Get<string>("stateName"));
+        Assert.True(p.velocity.y > 0f);
+        Play.Seconds(1.6f);
+        Assert.True(sleeper == null);
+
+        EnemyManager.instance.pauseEnemies = true;
+        float x = walker.rb.position.x;
+        Play.Seconds(0.5f);
+        Assert.Equal(x, walker.rb.position.x);
+        Assert.Equal(0f, walker.anim.speed);
+        EnemyManager.instance.pauseEnemies = false;
+
+        WaitWalkingRight(walker);
+        Place(p, Course.LeaflyWalk - 2.5f, 2.7f, 0.1f);
+        Hold(0.5f, KeyCode.D, KeyCode.LeftShift);
+        Assert.True(walker.kicked);
+        Assert.True(walker.velocity.x > 10f);
+        Play.Seconds(1f);
+        Assert.True(walker == null || walker.poofed);
+    }
+
+    [Fact]
+    public void ADeadEnemyIgnoresTheLandingPlayerAndASideTouchHurts()
+    {
+        Player p = Level();
+        LeaflyAINew sleeper = Find<LeaflyAINew>("Leafly"), walker = Find<LeaflyAINew>("LeaflyWalking");
+        Place(p, Course.Leafly, 3f, 0f);
+        for (int i = 0; i < 30 && !sleeper.dead; i++) Play.Seconds(1f / 60f);
+        Play.Seconds(0.4f);
+        Assert.Equal(0.7f, p.rb.position.y, 2);
+        Assert.False(sleeper.poofed);
+        Assert.False(p.takingDamage || p.dead);
+
+        WaitWalkingRight(walker);
+        Place(p, Course.LeaflyWalk - 2.5f, 2.7f, 0f);
+        Hold(1f, KeyCode.D);
+        Assert.True(p.dead);
+        Assert.False(walker.dead || walker.kicked);
+    }
+
+    [Fact]
+    public void LeafliesFloatDownOnLeavesFromTheSpawnersAndLoseTheLeafToTheFirstStomp()
+    {
+        Player p = Level();
+        Assert.True(Find<LeaflyAINew>("LeaflyWalking").transform.Find("Arrow").GetComponent<SpriteRenderer>().enabled);
+        Place(p, Course.LeaflyOnEntry - 2f, 0.7f);
+        Hold(0.3f, KeyCode.D);
+        Hold(0.3f, KeyCode.A);
+        Hold(0.3f, KeyCode.D);
+        LeaflyAINew[] dropped = System.Array.FindAll(Object.FindObjectsOfType<LeaflyAINew>(), l => l.transform.position.x > Course.LeaflyOnEntry);
+        Assert.Single(dropped);
+        LeaflyAINew leafly = dropped[0];
+        Assert.True(leafly.rb.position.y > 3f);
+        Assert.Equal("Fly", leafly.anim.Get<string>("stateName"));
+
+        int deaths = 0;
+        leafly.Get<UnityEngine.Events.UnityEvent>("OnLeaflyDeath").AddListener(() => deaths++);
+        Place(p, leafly.rb.position.x, leafly.rb.position.y + 1.5f, 0f);
+        for (int i = 0; i < 30 && leafly.Get<bool>("hasLeaf"); i++) Play.Seconds(1f / 60f);
+        Assert.False(leafly.Get<bool>("hasLeaf") || leafly.dead);
+        Assert.Equal("Walk", leafly.anim.Get<string>("stateName"));
+        Play.Seconds(1f);
+        Assert.True(leafly == null || leafly.dead);
+        Assert.Equal(1, deaths);
+
+        Play.Seconds(4f);
+        LeaflyAINew[] stream = System.Array.FindAll(Object.FindObjectsOfType<LeaflyAINew>(), l => l.transform.position.x == Course.LeaflyStream);
+        Assert.InRange(stream.Length, 1, 2);
+        Assert.All(stream, l => Assert.InRange(l.rb.position.y, 6f, 12f));
+    }
+}

@@ -1,8 +1,9 @@
 // The start: plays Unity's part for the game's scripts on the stand-in engine. It sets the build's
 // scene list, registers the scene builders, builds the first scene, runs frames of 1/60 s and feeds
-// the keys read from standard input (and the pointer: "@path" points at an object); when it ends it
-// lists what is on screen.
+// the keys and gamepad axes read from standard input (and the pointer: "@path" points at an object);
+// --joystick=NAME presents a joystick; when it ends it lists what is on screen.
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -23,10 +24,12 @@ public static class Program
             Console.Error.WriteLine("No scene named '" + start + "' in the build: " + string.Join(", ", SceneManager.buildScenes));
             return 1;
         }
+        Input.SetJoystickNames(args.Where(a => a.StartsWith("--joystick=")).Select(a => a.Substring(11)).ToArray());
         SceneManager.LoadScene(start ?? SceneManager.buildScenes[0]);
         Host.Step(FrameTime);
 
         string line;
+        string[] axes = new string[0];
         while (Console.IsInputRedirected && (line = Console.In.ReadLine()) != null && !Application.quitRequested)
         {
             if (line.StartsWith("@"))
@@ -38,7 +41,11 @@ public static class Program
             }
             string[] parts = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 0) continue;
-            KeyCode[] keys = parts[0] == "-" ? new KeyCode[0] : parts[0].Split('+').Select(k => Enum.Parse<KeyCode>(k, true)).ToArray();
+            string[] held = parts[0] == "-" ? new string[0] : parts[0].Split('+');
+            KeyCode[] keys = held.Where(k => !k.Contains('=')).Select(k => Enum.Parse<KeyCode>(k, true)).ToArray();
+            foreach (string axis in axes) Input.SetAxis(axis, 0f);
+            axes = held.Where(k => k.Contains('=')).Select(k => k.Split('=')[0]).ToArray();
+            foreach (string axis in held.Where(k => k.Contains('='))) Input.SetAxis(axis.Split('=')[0], float.Parse(axis.Split('=')[1], CultureInfo.InvariantCulture));
             int frames = parts.Length > 1 ? int.Parse(parts[1]) : 1;
             Input.SetKeys(new KeyCode[0]);
             for (int i = 0; i < frames && !Application.quitRequested; i++)

@@ -167,7 +167,7 @@ public static partial class Scenes
 
     /// <summary>
     /// The pause menu and the options frame as the title holds them (LevelUIMain outside a level):
-    /// only the objects PauseMenu.OpenOptions and OptionsMain's opening and closing read.
+    /// the objects PauseMenu.OpenOptions reads; the options menu and the help book are in Scenes.Options.cs.
     /// </summary>
     static LevelUIMain PauseAndOptions()
     {
@@ -187,6 +187,7 @@ public static partial class Scenes
         GameObject small = TitleRect("Small", container, 0f, 0f).gameObject;
         GameObject normal = TitleRect("Normal", container, 0f, 0f).gameObject;
         Transform characters = TitleRect("Characters", pauseMenu.transform, -300f, 0f);
+        foreach (string name in new[] { "Cardinal", "Azura", "Pistachio", "Banana" }) TitleRect(name, characters, 0f, 0f);
         RectTransform pauseButtons = TitleRect("Buttons", pauseMenu.transform, 0f, 0f);
         Button resume = TitleUIButton("Resume", pauseButtons, "RESUME", 0f, 0f, pause.Resume);
         Button options = TitleUIButton("Options", pauseButtons, "OPTIONS", 0f, -60f, pause.OpenOptions);
@@ -211,22 +212,12 @@ public static partial class Scenes
         optionsCanvas.AddComponent<CanvasScaler>();
         OptionsMain optionsMain = optionsCanvas.AddComponent<OptionsMain>();
         GameObject frame = TitleRect("Frame", optionsCanvas.transform, 0f, 0f).gameObject;
-        Button general = TitleUIButton("General", frame.transform, "GENERAL", -200f, 200f, null);
-        OptionsTabTooltip tab = general.gameObject.AddComponent<OptionsTabTooltip>();
-        RectTransform tooltip = TitleRect("Tooltip", frame.transform, 0f, 150f);
-        TitleLabel("Text", tooltip, "", 0f, 0f);
-        tab.tooltip = tooltip;
-        Image controls = TitleRect("ControlsImage", frame.transform, 0f, 0f).gameObject.AddComponent<Image>();
-        TitleUIButton("Back", frame.transform, "BACK", 0f, -250f, optionsMain.CloseOptions);
+        OptionsMenu(optionsMain, frame);
         frame.SetActive(false);
         Set(pause, "options", optionsMain);
-        Set(optionsMain, "optionsTabTooltip", tab);
         Set(optionsMain, "optionsFrame", frame);
         Set(optionsMain, "pauseMenuOptionsButton", options.gameObject);
-        Set(optionsMain, "generalButton", general.gameObject);
-        Set(optionsMain, "controlsImage", controls);
-        Set(optionsMain, "keyboardSprite", Placeholder("KeyboardControls"));
-        Set(optionsMain, "controllerSprite", Placeholder("GamepadControls"));
+        HelpBook(screen.transform, pauseButtons);
         return ui;
     }
 

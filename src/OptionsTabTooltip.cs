@@ -25,7 +25,7 @@ public class OptionsTabTooltip : MonoBehaviour, IPointerEnterHandler, IPointerEx
     private void Start()
     {
         tooltipRect = tooltip.gameObject.GetComponent<RectTransform>();
-        tooltipText = tooltip.GetComponentInChildren<Text>();
+        tooltipText = tooltip.GetComponentInChildren<Text>(true);
 
         tooltip.gameObject.SetActive(false);
 

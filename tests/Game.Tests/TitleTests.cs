@@ -52,7 +52,7 @@ public class TitleTests
         Assert.NotNull(GameObject.Find("LevelUI/Main/Options/Frame"));
         Assert.Null(GameObject.Find("Canvas/TitleCard"));
         Assert.False(PauseMenu.instance.canOpen);
-        Click("LevelUI/Main/Options/Frame/Back");
+        Click("LevelUI/Main/Options/Frame/Tabs/ExitAndSaveTab");
         Assert.Null(GameObject.Find("LevelUI/Main/Options/Frame"));
         Assert.NotNull(GameObject.Find("Canvas/Menu"));
         Assert.NotNull(GameObject.Find("Canvas/TitleCard"));

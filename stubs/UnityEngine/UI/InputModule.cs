@@ -1,5 +1,6 @@
 // Stand-in for Unity's standalone input module (Unity UI): the Submit button submits to the selected button,
-// the arrow keys move the selection by Navigation, and the pointer that the host moves over an
+// the arrow keys move the selection by Navigation (left and right move a selected slider by a tenth, as
+// Slider.OnMove does), a click on a dropdown opens its list and a click on an item picks it; the pointer that the host moves over an
 // object sends enter, exit and click.
 using System.Collections.Generic;
 using UnityEngine.UI;
@@ -82,6 +83,11 @@ namespace UnityEngine.EventSystems
         {
             Selectable from = currentSelected != null ? currentSelected.GetComponent<Selectable>() : null;
             if (from == null || !from.isActiveAndEnabled) return;
+            if (from is Slider slider && direction.y == 0f)
+            {
+                slider.Step(direction.x);
+                return;
+            }
             Navigation nav = from.navigation;
             Selectable to = null;
             if (nav.mode == Navigation.Mode.Explicit)
@@ -117,6 +123,62 @@ namespace UnityEngine.UI
         public void OnPointerClick(EventSystems.PointerEventData eventData)
         {
             if (isActiveAndEnabled && interactable) onClick.Invoke();
+        }
+    }
+
+    public partial class Slider
+    {
+        internal void Step(float direction)
+        {
+            Set(m_Value + direction * (m_MaxValue - m_MinValue) * 0.1f);
+        }
+    }
+
+    /// <summary>As Unity's: a click shows the list, "Dropdown List" with an "Item i: text" child per option; a click on an item sets the value and hides the list.</summary>
+    public partial class Dropdown : EventSystems.IPointerClickHandler
+    {
+        GameObject list;
+
+        public void OnPointerClick(EventSystems.PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && interactable) Show();
+        }
+
+        public void Show()
+        {
+            if (list != null) return;
+            list = new GameObject("Dropdown List");
+            list.transform.SetParent(transform, false);
+            for (int i = 0; i < m_Options.Count; i++)
+            {
+                GameObject item = new GameObject("Item " + i + ": " + m_Options[i].text);
+                item.transform.SetParent(list.transform, false);
+                item.AddComponent<DropdownItem>().Set(this, i);
+            }
+        }
+
+        public void Hide()
+        {
+            if (list != null) Destroy(list);
+            list = null;
+        }
+
+        class DropdownItem : MonoBehaviour, EventSystems.IPointerClickHandler
+        {
+            Dropdown owner;
+            int index;
+
+            public void Set(Dropdown dropdown, int i)
+            {
+                owner = dropdown;
+                index = i;
+            }
+
+            public void OnPointerClick(EventSystems.PointerEventData eventData)
+            {
+                owner.value = index;
+                owner.Hide();
+            }
         }
     }
 }

@@ -151,6 +151,11 @@ namespace UnityEngine.UI
         {
             [SerializeField]
             private string m_Text;
+
+            internal string text
+            {
+                get { return m_Text; }
+            }
         }
 
         [Serializable]
@@ -191,10 +196,6 @@ namespace UnityEngine.UI
             set { m_OnValueChanged = value; }
         }
 
-        /// <summary>Closes the option list; no list is shown here, so nothing changes.</summary>
-        public void Hide()
-        {
-        }
     }
 
     public partial class InputField : Selectable

@@ -1,0 +1,119 @@
+using System.IO;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class OptionsTests
+{
+    const string Frame = "LevelUI/Main/Options/Frame/";
+
+    /// <summary>Starts the title, waits out its intro, presses a key and opens the options from the menu.</summary>
+    static void TitleOptions(bool started = false)
+    {
+        if (!started) Play.Start("NewTitle");
+        Play.Until("Preload", 1f);
+        Play.Until("NewTitle", 1f);
+        Play.Seconds(4f);
+        Press(KeyCode.Space);
+        Play.Seconds(1f);
+        Click("Canvas/Menu/Options");
+    }
+
+    /// <summary>Starts a level, pauses it and opens the options from the pause menu.</summary>
+    static void LevelOptions()
+    {
+        Play.Level();
+        Press(KeyCode.Escape);
+        Click("LevelUI/Main/PauseMenu/Buttons/Options");
+    }
+
+    static void Press(params KeyCode[] keys)
+    {
+        Input.SetKeys(keys);
+        Host.Step(1f / 60f);
+        Input.SetKeys(new KeyCode[0]);
+        Play.Seconds(0.1f);
+    }
+
+    static void Click(string path)
+    {
+        GameObject target = GameObject.Find(path);
+        Assert.NotNull(target);
+        EventSystem.PointAt(target);
+        Press(KeyCode.Mouse0);
+    }
+
+    static bool Shown(string path) => GameObject.Find(path) != null;
+
+    static string Text(string path) => GameObject.Find(path).GetComponent<Text>().text;
+
+    static string Prefs() => File.ReadAllText(Path.Combine(Play.DataFolder, "PlayerPrefs.json"));
+
+    [Fact]
+    public void OptionsOpenFromTheTitleAndThePauseMenuAndCloseBackToEach()
+    {
+        TitleOptions();
+        Assert.True(Shown(Frame + "General"));
+        EventSystem.PointAt(GameObject.Find(Frame + "Tabs/VideoTab"));
+        Assert.Equal("Screen and camera", Text(Frame + "Tabs/VideoTab/Tooltip/Text"));
+        Click(Frame + "Tabs/AudioTab");
+        Assert.True(Shown(Frame + "Audio") && !Shown(Frame + "General"));
+        Press(KeyCode.Escape);
+        Assert.False(Shown(Frame));
+        Assert.True(Shown("Canvas/Menu"));
+
+        LevelOptions();
+        Assert.False(Shown("LevelUI/Main/PauseMenu"));
+        Click(Frame + "Tabs/ExitAndSaveTab");
+        Assert.False(Shown(Frame));
+        Assert.True(Shown("LevelUI/Main/PauseMenu"));
+        Assert.Equal(0f, Time.timeScale);
+    }
+
+    [Fact]
+    public void WithAGamepadTheFirstPressSelectsTheFirstTabAndTheShouldersChangeTabsWithTheSquare()
+    {
+        Play.Start("NewTitle");
+        PlayerPrefs.SetInt("GamepadEnabled", 1);
+        TitleOptions(true);
+        Press(KeyCode.JoystickButton5);
+        Assert.Equal("GeneralTab", EventSystem.current.currentSelectedGameObject.name);
+        Press(KeyCode.JoystickButton5);
+        Assert.Equal("AudioTab", EventSystem.current.currentSelectedGameObject.name);
+        Assert.True(Shown(Frame + "Tabs/AudioTab/Tooltip") && Shown(Frame + "Tabs/AudioTab/SelectionSquare"));
+        Assert.True(Shown(Frame + "Audio"));
+        Press(KeyCode.JoystickButton5);
+        Assert.True(Shown(Frame + "Gamepad") && !Shown(Frame + "Keyboard"));
+        Press(KeyCode.JoystickButton4);
+        Press(KeyCode.JoystickButton4);
+        Press(KeyCode.JoystickButton4);
+        Assert.Equal("GeneralTab", EventSystem.current.currentSelectedGameObject.name);
+        Assert.True(Shown(Frame + "General"));
+    }
+
+    [Fact]
+    public void AudioSlidersSetTheVolumesAtOnceAndTheyAreAppliedAgainAtStart()
+    {
+        TitleOptions();
+        Click(Frame + "Tabs/AudioTab");
+        Click(Frame + "Audio/Master/Slider");
+        Press(KeyCode.LeftArrow);
+        Press(KeyCode.LeftArrow);
+        Assert.Equal(0.3f, AudioListener.volume, 3);
+        Click(Frame + "Audio/Music/Slider");
+        Press(KeyCode.RightArrow);
+        Assert.Equal(0.6f, AudioManager.instance.musicVolumeMultiplier, 3);
+        Assert.Equal("60%", Text(Frame + "Audio/Music/Percentage"));
+        Assert.Contains("\"Music volume\": {\n    \"type\": \"float\",\n    \"value\": 0.6", Prefs().Replace("\r", ""));
+
+        Play.Start("NewTitle");
+        PlayerPrefs.SetFloat("Master volume", 0.3f);
+        PlayerPrefs.SetFloat("Music volume", 0.6f);
+        Play.Until("Preload", 1f);
+        Play.Until("NewTitle", 1f);
+        Play.Seconds(0.1f);
+        Assert.Equal(0.3f, AudioListener.volume);
+        Assert.Equal(0.6f, AudioManager.instance.musicVolumeMultiplier);
+    }
+}

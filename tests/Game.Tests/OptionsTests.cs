@@ -116,4 +116,42 @@ public class OptionsTests
         Assert.Equal(0.3f, AudioListener.volume);
         Assert.Equal(0.6f, AudioManager.instance.musicVolumeMultiplier);
     }
+
+    static void Pick(string dropdown, string item)
+    {
+        Click(Frame + "Video/" + dropdown);
+        Click(Frame + "Video/" + dropdown + "/Dropdown List/" + item);
+    }
+
+    [Fact]
+    public void VideoSettingsApplyAtOnceAndAnUnconfirmedResolutionRevertsAfterFiveSeconds()
+    {
+        LevelOptions();
+        Click(Frame + "Tabs/VideoTab");
+        Pick("WindowMode", "Item 2: Windowed");
+        Assert.Equal(FullScreenMode.Windowed, Screen.fullScreenMode);
+
+        Pick("Resolution", "Item 1: 1024x768");
+        Assert.Equal(1024, Screen.width);
+        Play.Seconds(1f);
+        Assert.Equal("Do you want to keep this resolution?\n (4)", Text("LevelUI/Main/Options/Prompt/Text"));
+        Play.Seconds(4.5f);
+        Assert.False(Shown("LevelUI/Main/Options/Prompt"));
+        Assert.Equal(1920, Screen.width);
+        Assert.Equal(7, GameObject.Find(Frame + "Video/Resolution").GetComponent<Dropdown>().value);
+        Assert.Contains("\"ScreenWidth\": {\n    \"type\": \"int\",\n    \"value\": 1920", Prefs().Replace("\r", ""));
+
+        Pick("Resolution", "Item 3: 1366x768");
+        Click("LevelUI/Main/Options/Prompt/Yes");
+        Play.Seconds(6f);
+        Assert.Equal(1366, Screen.width);
+        Assert.Equal(FullScreenMode.Windowed, Screen.fullScreenMode);
+
+        Click(Frame + "Video/UIScale/Slider");
+        Press(KeyCode.RightArrow);
+        Assert.Equal(new Vector2(800f, 577.5f), GameObject.Find("LevelUI/Main/Options").GetComponent<CanvasScaler>().referenceResolution);
+        Click(Frame + "Video/CameraZoom/Slider");
+        Press(KeyCode.LeftArrow);
+        Assert.Equal(0.975f, CameraController.instance.defaultZoomFactor, 3);
+    }
 }

@@ -154,4 +154,26 @@ public class OptionsTests
         Press(KeyCode.LeftArrow);
         Assert.Equal(0.975f, CameraController.instance.defaultZoomFactor, 3);
     }
+
+    [Fact]
+    public void EachGeneralToggleChangesTheLiveSettingAndIsSaved()
+    {
+        LevelOptions();
+        foreach (string toggle in new[] { "AutoSprint", "DoubleTap", "LockCharacterWheel", "HideAbilityIcons", "Gamepad", "VineStabDown" })
+        {
+            Click(Frame + "General/" + toggle);
+        }
+        Assert.False(PlayerInput.instance.autoSprint);
+        Assert.True(PlayerInput.instance.doubleTapToSprint);
+        Assert.True(LevelHUD.instance.lockCharacterWheel && LevelHUD.instance.hideAbilityUI);
+        Assert.True(InputControl.instance.gamepadEnabled && InputControl.instance.vineStabDown);
+        Assert.False(Shown(Frame + "General/AutoSprint/Checkmark"));
+        Assert.True(Shown(Frame + "General/VineStabDown/Checkmark"));
+        foreach (string key in new[] { "DoubleTapSprint", "LockCharacterWheel", "HideAbilityIcons", "GamepadEnabled", "VineStabDown" })
+        {
+            Assert.Equal(1, PlayerPrefs.GetInt(key));
+        }
+        Assert.Equal(0, PlayerPrefs.GetInt("AutoSprint"));
+        Assert.Contains("\"AutoSprint\": {\n    \"type\": \"int\",\n    \"value\": 0", Prefs().Replace("\r", ""));
+    }
 }

@@ -111,9 +111,9 @@ public class MusicFunctions : MonoBehaviour
                 // The new track starts at the old one's playback time, e.g. 12.5 s into the old
                 // loop gives 12.5 s into the new loop; the old track always fades out over 1
                 // second.
-                startTime = currentMusic.loopMusicSource.isPlaying ? currentMusic.loopMusicSource.time : currentMusic.startMusicSource.time;
+                startTime = currentMusic.loopMusicSource.isPlaying || currentMusic.startMusicSource == null ? currentMusic.loopMusicSource.time : currentMusic.startMusicSource.time;
 
-                playIntro = currentMusic.startMusicSource.isPlaying;
+                playIntro = currentMusic.startMusicSource != null && currentMusic.startMusicSource.isPlaying;
 
                 FadeOut(currentMusic, 1f);
             }

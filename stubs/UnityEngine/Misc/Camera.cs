@@ -1,5 +1,10 @@
 // Stand-in for UnityEngine.Camera (Unity engine): an orthographic camera at its transform looking along +z,
-// viewing orthographicSize world units above and below its centre, over its rect of the Screen.
+// viewing orthographicSize world units above and below its centre, over its rect of the Screen. Each
+// frame, after LateUpdate, an enabled camera hands its blank image through the OnRenderImage of its
+// object's enabled scripts, in order, as Unity's image effects.
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
 namespace UnityEngine
 {
     public sealed partial class Camera : Behaviour
@@ -58,6 +63,41 @@ namespace UnityEngine
             float vy = px.height != 0f ? (position.y - px.y) / px.height : 0.5f;
             var local = new Vector3((vx - 0.5f) * 2f * HalfWidth(), (vy - 0.5f) * 2f * orthographicSize, position.z);
             return transform.position + transform.rotation * local;
+        }
+    }
+
+    static class CameraRendering
+    {
+#pragma warning disable CA2255 // the stand-in engine hooks itself up when the assembly loads
+        [ModuleInitializer]
+        internal static void Subscribe()
+        {
+            Host.EndOfFrame += Render;
+        }
+#pragma warning restore CA2255
+
+        static void Render()
+        {
+            foreach (Camera cam in Object.FindObjectsOfType<Camera>())
+            {
+                if (!cam.enabled) continue;
+                RenderTexture image = new RenderTexture();
+                foreach (MonoBehaviour effect in cam.GetComponents<MonoBehaviour>())
+                {
+                    MethodInfo m = effect.GetType().GetMethod("OnRenderImage", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    if (m == null || !effect.isActiveAndEnabled) continue;
+                    RenderTexture output = new RenderTexture();
+                    try
+                    {
+                        m.Invoke(effect, new object[] { image, output });
+                    }
+                    catch (TargetInvocationException e)
+                    {
+                        Debug.LogException(e.InnerException);
+                    }
+                    image = output;
+                }
+            }
         }
     }
 }

@@ -1,0 +1,189 @@
+using System;
+using System.IO;
+using System.Linq;
+using MEC;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+using Course = Scenes.Course;
+
+public class AudioTests
+{
+    /// <summary>A new game: no level, track or background left from an earlier test's game.</summary>
+    static void NewGame()
+    {
+        CleanUpLevel.ResetLevel();
+        MusicFunctions.StopMusic(null);
+        ParallaxBackgroundContainer.currentBG = null;
+    }
+
+    static Player Level()
+    {
+        NewGame();
+        return Play.Level();
+    }
+
+    /// <summary>Enters level 1-1 from the map, as the game does (started at a level, the editor's way, its MusicPlayer has already run before the boot).</summary>
+    static Player LevelFromMap()
+    {
+        NewGame();
+        Play.Start("WorldMap", debug: true);
+        WorldMap.PageGenerator.LevelDataReset();
+        Transitions.TransitionPlaying = false;
+        Play.Until("Preload", 1f);
+        Play.Until("WorldMap", 1f);
+        Play.Seconds(0.1f);
+        EventSystem.PointAt(GameObject.Find("Canvas/BookMain/Worlds/World1/1A/1-1"));
+        Press(KeyCode.Mouse0);
+        Play.Until("1-1", 3f);
+        return Player.instance;
+    }
+
+    static void Press(KeyCode key)
+    {
+        Input.SetKeys(new[] { key });
+        Host.Step(1f / 60f);
+        Input.SetKeys(new KeyCode[0]);
+        Host.Step(1f / 60f);
+    }
+
+    static void Place(Player p, float x, float y = 1f)
+    {
+        p.rb.position = new Vector2(x, y);
+        p.velocity = Vector2.zero;
+        Play.Seconds(0.3f);
+    }
+
+    static Music Track(string name) => AudioManager.instance.music.Single(m => m.name == name);
+
+    static Sound Sound(Sound[] category, string name) => category.Single(s => s.name == name);
+
+    static Color Darkness => Lighting2D.commonSettings.darknessColor;
+
+    // J54
+    [Fact]
+    public void TheLevelsTrackPlaysItsIntroThenItsLoopPausesAndAMusicTriggerSwitchesIt()
+    {
+        Player p = LevelFromMap();
+        Music level = Track("1-1");
+        Assert.True(level.startMusicSource.isPlaying);
+        Assert.False(level.loopMusicSource.isPlaying);
+        Assert.Equal(0.25f, level.startMusicSource.volume, 3);
+        Play.Seconds(2f);
+        Assert.False(level.startMusicSource.isPlaying);
+        Assert.True(level.loopMusicSource.isPlaying);
+
+        AudioManager.instance.PauseMusic();
+        Play.Seconds(0.5f);
+        Assert.False(level.loopMusicSource.isPlaying);
+        AudioManager.instance.UnpauseMusic();
+        Assert.True(level.loopMusicSource.isPlaying);
+
+        Place(p, Course.MusicTrigger + 1f);
+        Play.Seconds(1f);
+        Assert.False(level.loopMusicSource.isPlaying);
+        // Played again each frame in the trigger, the track goes on: 1.3 s into its looping 1 s clip.
+        Assert.True(Track("2-1").loopMusicSource.isPlaying);
+        Assert.InRange(Track("2-1").loopMusicSource.time, 0.2f, 0.4f);
+        Assert.Equal("2-1", CheckpointManager.instance.musicToSet);
+    }
+
+    [Fact]
+    public void AMissingNameOnlyWarnsWithNoTrackPlayingButASoundLooksItsEntryUp()
+    {
+        Level();
+        var log = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            AudioManager.instance.StopMusic();
+            AudioManager.instance.PlayMusic("Nope");
+            Assert.Throws<NullReferenceException>(() => AudioManager.instance.PlaySound(SoundEffects.UI, "Nope"));
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        Assert.Contains("Music: Nope not found!", log.ToString());
+        Assert.Contains("Sound: Nope not found!", log.ToString());
+        Assert.DoesNotContain(AudioManager.instance.music, m => m.loopMusicSource.isPlaying);
+    }
+
+    [Fact]
+    public void ThePlayAndStopBuildersFadeATrackInAndOut()
+    {
+        Level();
+        Music track = Track("1-2");
+        Timing.RunCoroutine(new PlayMusic().FadeIn(1f).Run(track));
+        Play.Seconds(0.5f);
+        Assert.True(track.loopMusicSource.isPlaying);
+        Assert.InRange(track.loopMusicSource.volume, 0.1f, 0.15f);
+        Play.Seconds(0.6f);
+        Assert.Equal(0.25f, track.loopMusicSource.volume, 3);
+
+        Timing.RunCoroutine(new StopMusic().FadeOut(0.5f).Run(null));
+        Play.Seconds(0.3f);
+        Assert.True(track.loopMusicSource.volume < 0.25f);
+        Play.Seconds(0.3f);
+        Assert.False(track.loopMusicSource.isPlaying);
+        Assert.Equal(0.25f, track.loopMusicSource.volume, 3);
+    }
+
+    // J55
+    [Fact]
+    public void ASoundAtAPointIsQuieterFartherFromTheCameraSilentPast30UnitsAndGoesAfterItsClip()
+    {
+        Player p = Level();
+        Vector2 camera = CameraController.instance.transform.position;
+        AudioSource near = AudioManager.instance.PlaySoundAtPoint(SoundEffects.Enemies, "Stomp", camera + new Vector2(4f, 0f));
+        AudioSource far = AudioManager.instance.PlaySoundAtPoint(SoundEffects.Enemies, "Stomp", camera + new Vector2(16f, 0f));
+        AudioSource gone = AudioManager.instance.PlaySoundAtPoint(SoundEffects.Enemies, "Stomp", camera + new Vector2(31f, 0f));
+        Assert.Equal(new[] { 0.5f, 0.25f, 0f }, new[] { near.volume, far.volume, gone.volume });
+        Assert.True(near.isPlaying);
+
+        GameObject bush = GameObject.Find("Bush");
+        bush.GetComponent<PlaySound>().PlayEnemySFXFromEnemy("LeafPoof");
+        AudioSource rustle = bush.transform.Find("AudioSource: LeafPoof").GetComponent<AudioSource>();
+        Play.Seconds(0.1f);
+        Assert.Equal(0f, rustle.volume);
+        AudioManager.instance.SetSoundVolumes(1f);
+        Play.Seconds(0.1f);
+        Assert.Equal(1f, near.volume);
+        Play.Seconds(1.4f);
+        Assert.False(near);
+        Assert.DoesNotContain(AudioManager.instance.instantiatedSounds, s => s == near || s == far || s == gone);
+    }
+
+    // J56
+    [Fact]
+    public void InTheCaveTheDarknessDeepensTheLightComesOnAndTheMusicCrossFadesAndACheckpointKeepsTheDarkness()
+    {
+        Player p = Level();
+        AudioManager.instance.PlayMusic("1-1");
+        Play.Seconds(1.5f);
+        GameObject light = p.transform.Find("PlayerLight").gameObject;
+        Place(p, Course.Cave + 2f);
+        Assert.Equal(0.5f, Darkness.r, 2);
+        Assert.True(light.activeSelf);
+        Assert.False(Track("1-Cave").loopMusicSource.isPlaying);
+
+        Place(p, Course.Cave + 8f);
+        Assert.Equal(0f, Darkness.r, 2);
+        Assert.True(Track("1-Cave").loopMusicSource.isPlaying);
+        Play.Seconds(1.2f);
+        Assert.False(Track("1-1").loopMusicSource.isPlaying);
+        Assert.Equal(0.25f, Track("1-Cave").loopMusicSource.volume, 3);
+        CheckpointManager.instance.NewCheckpoint();
+
+        // Back from the cave's track, which has no intro, to the level's.
+        Place(p, Course.CaveExit + 2f);
+        Assert.Equal(1f, Darkness.r, 2);
+        Assert.False(light.activeSelf);
+        Assert.True(Track("1-1").loopMusicSource.isPlaying);
+        Play.Seconds(1.2f);
+        Assert.False(Track("1-Cave").loopMusicSource.isPlaying);
+        CheckpointManager.instance.OnRespawn();
+        Assert.Equal(0f, Darkness.r, 2);
+    }
+}

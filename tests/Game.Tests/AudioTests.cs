@@ -186,4 +186,20 @@ public class AudioTests
         CheckpointManager.instance.OnRespawn();
         Assert.Equal(0f, Darkness.r, 2);
     }
+
+    // J58
+    [Fact]
+    public void RunningPastTheBushShakesItTheBirdsFlyAwayLeavesFollowThePlayerAndTheCaveFrontHides()
+    {
+        Player p = Level();
+        Place(p, Course.Bush - 8f);
+        Play.Hold(1.5f, KeyCode.D);
+        Assert.True(GameObject.Find("Birds").GetComponent<BirdDecorationMaster>().alerted);
+        Play.Hold(2f, KeyCode.D);
+        Assert.Equal("BushShake", GameObject.Find("Bush").GetComponent<Animator>().Get<string>("stateName"));
+        Assert.Same(p.transform, GameObject.Find("Player/LeafParticles").transform.parent);
+        Assert.Null(GameObject.Find("CaveFront"));
+        Play.Seconds(3f);
+        Assert.Empty(GameObject.Find("Birds").GetComponentsInChildren<BirdDecorations>());
+    }
 }

@@ -130,6 +130,25 @@ public class AudioTests
         Assert.Equal(0.25f, track.loopMusicSource.volume, 3);
     }
 
+    [Fact]
+    public void APauseButtonSoundsOnceWhenHoveredAndLetsGoOfItsSelectionWhenThePointerLeaves()
+    {
+        Level();
+        GameObject help = GameObject.Find("LevelUI").transform.Find("Main/PauseMenu/Buttons/Help").gameObject;
+        help.transform.parent.parent.gameObject.SetActive(true);
+        Play.Seconds(0.05f);
+        AudioSource over = Sound(AudioManager.instance.soundEffects.UI, "MouseOver").source;
+        EventSystem.PointAt(help);
+        Assert.True(over.isPlaying);
+        over.Stop();
+        EventSystem.current.SetSelectedGameObject(help);
+        Assert.False(over.isPlaying);
+        EventSystem.PointAt(null);
+        Assert.Null(EventSystem.current.currentSelectedGameObject);
+        EventSystem.current.SetSelectedGameObject(help);
+        Assert.True(over.isPlaying);
+    }
+
     // J55
     [Fact]
     public void ASoundAtAPointIsQuieterFartherFromTheCameraSilentPast30UnitsAndGoesAfterItsClip()
@@ -187,6 +206,40 @@ public class AudioTests
         Assert.Equal(0f, Darkness.r, 2);
     }
 
+    // J57
+    [Fact]
+    public void BackgroundsFollowTheCameraAtTheirSpeedAndWrapTheParallaxOnesSwitchAndCloudsDriftAndWrap()
+    {
+        Level();
+        Transform cam = CameraController.instance.transform;
+        CameraController.instance.camEnabled = false;
+        Transform hills = BackgroundMain.instance.transform.Find("Hills");
+        Transform trees = GameObject.Find("ParallaxBackgrounds/Forest/Trees").transform;
+        Transform[] clouds = cam.Find("Clouds").Cast<Transform>().ToArray();
+        float[] cloudX = clouds.Select(c => c.localPosition.x).ToArray();
+        float treesX = trees.localPosition.x;
+        cam.position = new Vector3(25f, cam.position.y, cam.position.z);
+        Play.Seconds(1f);
+        Assert.Equal(12.5f, hills.localPosition.x, 3);
+        Assert.Equal(52.5f, hills.Find("Hills0").position.x, 3);
+        Assert.Equal(4f, BackgroundMain.instance.transform.position.y);
+        Assert.Equal(treesX + 12.5f, trees.localPosition.x, 3);
+        Assert.Equal(25f, GameObject.Find("ParallaxBackgrounds/Forest/Sky").transform.position.x);
+        Assert.True(clouds.Length > 5);
+        for (int i = 0; i < clouds.Length; i++)
+        {
+            float moved = clouds[i].localPosition.x - cloudX[i];
+            Assert.True(moved >= 0.5f && moved <= 1.55f || clouds[i].localPosition.x < cloudX[i] && clouds[i].localPosition.x < -18f);
+        }
+
+        ParallaxBackgroundContainer.instance.ChangeBackground("Night");
+        Assert.Null(GameObject.Find("ParallaxBackgrounds/Forest"));
+        Assert.NotNull(GameObject.Find("ParallaxBackgrounds/Night/Trees"));
+        CleanUpLevel.ResetLevel();
+        Play.Seconds(0.1f);
+        Assert.True(BackgroundMain.instance == null);
+    }
+
     // J58
     [Fact]
     public void RunningPastTheBushShakesItTheBirdsFlyAwayLeavesFollowThePlayerAndTheCaveFrontHides()
@@ -201,5 +254,22 @@ public class AudioTests
         Assert.Null(GameObject.Find("CaveFront"));
         Play.Seconds(3f);
         Assert.Empty(GameObject.Find("Birds").GetComponentsInChildren<BirdDecorations>());
+    }
+
+    // J59
+    [Fact]
+    public void TheDistortionFollowsTheCameraAndThePhysicsStepsOncePerFrame()
+    {
+        Level();
+        Transform cam = CameraController.instance.transform;
+        CameraController.instance.camEnabled = false;
+        cam.position = new Vector3(10f, cam.position.y, cam.position.z);
+        Play.Seconds(1f / 60f);
+        Material distortion = cam.GetComponent<DistortionShader>().distortionMaterial;
+        Assert.Equal(Mathf.Sin(10f / Camera.main.orthographicSize) / 2f, distortion.GetFloat("_Position"), 5);
+
+        Rigidbody2D body = new GameObject("Falling").AddComponent<Rigidbody2D>();
+        for (int i = 0; i < 3; i++) Host.Step(1f / 60f);
+        Assert.Equal(-9.81f * 3f / 60f, body.velocity.y, 4);
     }
 }

@@ -245,15 +245,46 @@ public class AudioTests
     public void RunningPastTheBushShakesItTheBirdsFlyAwayLeavesFollowThePlayerAndTheCaveFrontHides()
     {
         Player p = Level();
+        GameObject front = GameObject.Find("CaveFront");
         Place(p, Course.Bush - 8f);
         Play.Hold(1.5f, KeyCode.D);
         Assert.True(GameObject.Find("Birds").GetComponent<BirdDecorationMaster>().alerted);
         Play.Hold(2f, KeyCode.D);
         Assert.Equal("BushShake", GameObject.Find("Bush").GetComponent<Animator>().Get<string>("stateName"));
         Assert.Same(p.transform, GameObject.Find("Player/LeafParticles").transform.parent);
-        Assert.Null(GameObject.Find("CaveFront"));
+        Assert.False(front.activeSelf);
         Play.Seconds(3f);
         Assert.Empty(GameObject.Find("Birds").GetComponentsInChildren<BirdDecorations>());
+        front.GetComponent<DestroyAfterAnimation>().DestroyObject();
+        Play.Seconds(1f / 60f);
+        Assert.True(front == null);
+    }
+
+    [Fact]
+    public void TreesSwayGrassWavesByItsPositionAndAJumpAndItsLandingSquashThePlayer()
+    {
+        Player p = Level();
+        Transform tree = GameObject.Find("Tree2").transform, palm = GameObject.Find("PalmTree").transform;
+        float treeX = tree.localPosition.x;
+        Quaternion palmTurn = palm.localRotation;
+        Play.Seconds(0.3f);
+        Assert.InRange(tree.localPosition.x, Course.Trees - 0.075f, Course.Trees + 0.075f);
+        Assert.NotEqual(treeX, tree.localPosition.x);
+        Assert.NotEqual(palmTurn, palm.localRotation);
+        float Grass(int i) => GameObject.Find("Grass/Grass" + i).GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime;
+        Assert.Equal(0.25f, Grass(1) - Grass(0), 3);
+        Assert.Equal(0.75f, Grass(3) - Grass(0), 3);
+
+        Play.Hold(0.05f, KeyCode.Space);
+        Assert.True(p.spriteContainer.localScale.y > 1.2f);
+        float widest = 0f;
+        for (int i = 0; i < 90; i++)
+        {
+            Play.Seconds(1f / 60f);
+            widest = Math.Max(widest, p.spriteContainer.localScale.x);
+        }
+        Assert.InRange(widest, 1.2f, 1.4f);
+        Assert.Equal(Vector3.one, p.spriteContainer.localScale);
     }
 
     // J59

@@ -21,7 +21,8 @@ public static partial class Scenes
         Camera cam = mainCamera.AddComponent<Camera>();
         cam.orthographicSize = 10f;
         PixelateImageEffect pixelate = mainCamera.AddComponent<PixelateImageEffect>();
-        pixelate.effectMaterial = new Material(Shader.Find("Pixelate"));
+        CustomTransitions transitions = Object.FindObjectOfType<CustomTransitions>();
+        pixelate.effectMaterial = transitions != null ? transitions.Get<Material>("pixelateMaterial") : new Material(Shader.Find("Pixelate"));
         pixelate.enabled = false;
 
         RectTransform canvas = TitleRect("Canvas", null, 0f, 0f);

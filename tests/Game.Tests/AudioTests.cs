@@ -26,6 +26,14 @@ public class AudioTests
     /// <summary>Enters level 1-1 from the map, as the game does (started at a level, the editor's way, its MusicPlayer has already run before the boot).</summary>
     static Player LevelFromMap()
     {
+        ClickLevelOnTheMap();
+        Play.Until("1-1", 3f);
+        return Player.instance;
+    }
+
+    /// <summary>Starts at the map with every card unlocked (debug) and clicks level 1-1's card.</summary>
+    static void ClickLevelOnTheMap()
+    {
         NewGame();
         Play.Start("WorldMap", debug: true);
         WorldMap.PageGenerator.LevelDataReset();
@@ -35,8 +43,6 @@ public class AudioTests
         Play.Seconds(0.1f);
         EventSystem.PointAt(GameObject.Find("Canvas/BookMain/Worlds/World1/1A/1-1"));
         Press(KeyCode.Mouse0);
-        Play.Until("1-1", 3f);
-        return Player.instance;
     }
 
     static void Press(KeyCode key)
@@ -302,5 +308,15 @@ public class AudioTests
         Rigidbody2D body = new GameObject("Falling").AddComponent<Rigidbody2D>();
         for (int i = 0; i < 3; i++) Host.Step(1f / 60f);
         Assert.Equal(-9.81f * 3f / 60f, body.velocity.y, 4);
+    }
+
+    [Fact]
+    public void TheMapsPixelateEffectDrawsWithTheMaterialTheTransitionAnimates()
+    {
+        ClickLevelOnTheMap();
+        PixelateImageEffect pixelate = Camera.main.GetComponent<PixelateImageEffect>();
+        Play.Seconds(0.2f);
+        Assert.True(pixelate.enabled);
+        Assert.InRange(pixelate.effectMaterial.GetFloat("_Columns"), 10.5f, 399f);
     }
 }

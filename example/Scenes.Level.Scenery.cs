@@ -1,7 +1,7 @@
 // The level's sound and scenery (the README lists the stations): the music player, the sounds of
 // the pause buttons, the player's cave light, backgrounds and clouds that follow the camera, the
-// camera's distortion effect, and on the course a bush, birds, trees and grass, falling leaves, a cave
-// with its CaveLight and a music trigger.
+// camera's distortion effect, the physics stepped by the game, and on the course a bush, birds,
+// trees and grass, falling leaves, a cave with its CaveLight and a music trigger.
 using UnityEngine;
 
 public static partial class Scenes
@@ -25,14 +25,17 @@ public static partial class Scenes
         Set(trigger, "setCheckpointMusic", true);
     }
 
-    /// <summary>The level's music (MusicPlayer plays the level's track, MusicFunctions hands intros over to loops); the pause buttons' sounds.</summary>
+    /// <summary>
+    /// The level's music (MusicPlayer plays the level's track, MusicFunctions hands intros over to
+    /// loops), the physics step, the pause buttons' sounds and the camera's distortion.
+    /// </summary>
     static void SceneryMusic()
     {
         // Each level's scene names its own track (while it loads additively, the active scene is still the one it replaces).
         GameObject music = Make("Music", null);
         Set(music.AddComponent<MusicPlayer>(), "musicToPlay", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         music.AddComponent<MusicFunctions>();
-        music.AddComponent<UpdatePhysics>();
+        Make("Physics", null).AddComponent<UpdatePhysics>();
 
         Transform buttons = GameObject.Find("LevelUI").transform.Find("Main/PauseMenu/Buttons");
         foreach (Transform button in buttons) button.gameObject.AddComponent<UISoundOnMouse>();

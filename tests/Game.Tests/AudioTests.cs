@@ -68,13 +68,18 @@ public class AudioTests
 
     // J54
     [Fact]
-    public void TheLevelsTrackPlaysItsIntroThenItsLoopPausesAndAMusicTriggerSwitchesIt()
+    public void TheLevelsTrackPlaysItsIntroThenItsLoopEachPausedInTurnAndAMusicTriggerSwitchesIt()
     {
         Player p = LevelFromMap();
         Music level = Track("1-1");
         Assert.True(level.startMusicSource.isPlaying);
         Assert.False(level.loopMusicSource.isPlaying);
         Assert.Equal(0.25f, level.startMusicSource.volume, 3);
+        AudioManager.instance.PauseMusic();
+        Play.Seconds(1.5f);
+        Assert.False(level.loopMusicSource.isPlaying);
+        AudioManager.instance.UnpauseMusic();
+        Assert.True(level.startMusicSource.isPlaying);
         Play.Seconds(2f);
         Assert.False(level.startMusicSource.isPlaying);
         Assert.True(level.loopMusicSource.isPlaying);
@@ -95,7 +100,7 @@ public class AudioTests
     }
 
     [Fact]
-    public void AMissingNameOnlyWarnsWithNoTrackPlayingButASoundLooksItsEntryUp()
+    public void AMissingTrackNameOnlyWarnsButAMissingSoundNameThrowsAfterItsWarning()
     {
         Level();
         var log = new StringWriter();

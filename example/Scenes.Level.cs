@@ -65,6 +65,17 @@ public static partial class Scenes
         timer.gameObject.AddComponent<RectTransform>();
         Set(timer, "timer", timer.gameObject.AddComponent<Text>());
 
+        // The intro's bars and title, over the level when it is entered from the map or restarted.
+        GameObject intro = Make("LevelIntroduction", ui.transform);
+        intro.AddComponent<Canvas>();
+        LevelIntroduction introduction = intro.AddComponent<LevelIntroduction>();
+        introduction.levelNamesAndTitles = Array.FindAll(Build, n => n.Contains("-"));
+        Set(introduction, "top", TitleRect("Top", intro.transform, 0f, 0f));
+        Set(introduction, "bottom", TitleRect("Bottom", intro.transform, 0f, 0f));
+        Set(introduction, "levelText", TitleLabel("LevelText", intro.transform, "", 0f, 0f));
+        introduction.transform.Find("Top").gameObject.SetActive(false);
+        introduction.transform.Find("Bottom").gameObject.SetActive(false);
+
         CharacterSwapUI swap = ui.charWheel.gameObject.AddComponent<CharacterSwapUI>();
         ui.characterSwapUI = swap;
         RectTransform glow = Make("RechargeGlow", swap.transform).AddComponent<RectTransform>();

@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Course = Scenes.Course;
 
@@ -127,6 +128,31 @@ public class LevelTests
         float stopped = LevelTimer.GetLevelTime(false);
         Play.Seconds(0.5f);
         Assert.Equal(stopped, LevelTimer.GetLevelTime(false));
+    }
+
+    [Fact]
+    public void ALevelEnteredAgainPlaysItsIntroThenGivesControl()
+    {
+        Player p = Play.Level(debug: true);
+        Vector3 start = p.transform.position;
+        PauseMenu.instance.RestartLevel();
+        for (int i = 0; i < 600 && Player.instance == p; i++) Play.Seconds(1f / 60f);
+        p = Player.instance;
+        Play.Seconds(0.6f);
+        Text title = GameObject.Find("LevelUI/LevelIntroduction/LevelText").GetComponent<Text>();
+        Assert.Equal("1-1", title.text);
+        Assert.NotNull(GameObject.Find("LevelUI/LevelIntroduction/Top"));
+        Assert.True(p.physicsDisabled);
+        Assert.True(PlayerInput.instance.inputDisabled);
+        Assert.True(p.transform.position.y < start.y - 5f);
+
+        Play.Seconds(3f);
+        Assert.Equal(start.x, p.transform.position.x, 1);
+        Assert.False(p.physicsDisabled);
+        Assert.False(PlayerInput.instance.inputDisabled);
+        Assert.Null(GameObject.Find("LevelUI/LevelIntroduction/Top"));
+        Play.Hold(0.5f, KeyCode.D);
+        Assert.True(p.transform.position.x > start.x + 1f);
     }
 
     static string At(RectTransform r) => $"{r.anchoredPosition.x:0.#},{r.anchoredPosition.y:0.#}";

@@ -155,6 +155,44 @@ public class LevelTests
         Assert.True(p.transform.position.x > start.x + 1f);
     }
 
+    [Fact]
+    public void ThePauseKeyStopsTheGameAndItsButtonsDoWhatTheySay()
+    {
+        Player p = Play.Level(debug: true);
+        Play.Hold(0.05f, KeyCode.Escape);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(PauseMenu.instance.isOpen);
+        Assert.Contains(AudioManager.instance.soundEffects.UI, s => s.name == "Pause" && s.source.isPlaying);
+        Assert.NotNull(GameObject.Find("LevelUI/Main/PauseMenu/Characters/Cardinal"));
+        Vector3 at = p.transform.position;
+        Play.Hold(0.5f, KeyCode.D);
+        Assert.Equal(at, p.transform.position);
+
+        Click("PauseMenu/Buttons/Help");
+        Assert.NotNull(GameObject.Find("LevelUI/Main/Help/HelpMain/Tabs/Moves"));
+        Assert.Null(GameObject.Find("LevelUI/Main/PauseMenu"));
+        Click("Help/HelpMain/Bookmarks/Characters");
+        Assert.Null(GameObject.Find("LevelUI/Main/Help/HelpMain/Tabs/Moves"));
+        Click("Help/HelpMain/Bookmarks/Close");
+        Click("PauseMenu/Buttons/Options");
+        Assert.NotNull(GameObject.Find("LevelUI/Main/Options/Frame"));
+        Click("Options/Frame/Back");
+        Click("PauseMenu/Buttons/Resume");
+        Assert.Equal(1f, Time.timeScale);
+        Play.Hold(0.5f, KeyCode.D);
+        Assert.True(p.transform.position.x > at.x + 1f);
+
+        Play.Hold(0.05f, KeyCode.Escape);
+        Click("PauseMenu/Buttons/ReturnToMap");
+        Play.Until("WorldMap", 5f);
+    }
+
+    static void Click(string button)
+    {
+        GameObject.Find("LevelUI/Main/" + button).GetComponent<Button>().onClick.Invoke();
+        Play.Seconds(0.1f);
+    }
+
     static string At(RectTransform r) => $"{r.anchoredPosition.x:0.#},{r.anchoredPosition.y:0.#}";
 
     static GameObject Slot(string name) => LevelHUD.instance.transform.Find(name.Substring(0, name.Length - 1) + "/" + name).gameObject;

@@ -27,6 +27,24 @@ public static partial class Scenes
         hazard.AddComponent<BoxCollider2D>().size = new Vector2(1f, 0.5f);
         hazard.GetComponent<BoxCollider2D>().isTrigger = true;
         hazard.AddComponent<DamageTrigger>();
+
+        GoalStation();
+    }
+
+    /// <summary>The goal balloon with the parts its code finds by name; its beam is copied six times.</summary>
+    static void GoalStation()
+    {
+        GameObject balloon = Make("GoalBalloon", null);
+        balloon.transform.position = new Vector3(Course.Goal, 2f);
+        balloon.AddComponent<BoxCollider2D>().size = new Vector2(2f, 4f);
+        balloon.GetComponent<BoxCollider2D>().isTrigger = true;
+        Sprite("Sprite", balloon.transform, Vector3.zero).material = new Material(Shader.Find("GoalBalloon"));
+        Make("ConfettiParticle", balloon.transform).AddComponent<ParticleSystem>();
+        Sprite("Ray", Make("Beam", balloon.transform).transform, Vector3.zero);
+        Transform bursts = Make("BurstParticles", balloon.transform).transform;
+        for (int i = 0; i < 2; i++) Make("Burst" + i, bursts).AddComponent<ParticleSystem>();
+        Make("Flash", balloon.transform).SetActive(false);
+        balloon.AddComponent<GoalBalloon>();
     }
 
     /// <summary>A gem as its prefab holds it: a container with the gem and its collect effect.</summary>

@@ -58,7 +58,7 @@ public class GoalBalloon : MonoBehaviour
 				b.transform.rotation = Quaternion.Euler(0, 0, rot);
 			}
 
-			beams[i] = b.GetComponentInChildren<SpriteRenderer>();
+			beams[i] = b.GetComponentInChildren<SpriteRenderer>(true);
 		}
 	}
 

@@ -73,7 +73,7 @@ namespace EndCard
         private void Start()
         {
             LevelScoreData lvlDataScriptable = GetComponent<LevelScoreDatabase>().GetLevelScoreStruct(levelName);
-            if (lvlDataScriptable.levelName.Length == 0)
+            if (string.IsNullOrEmpty(lvlDataScriptable.levelName))
             {
                 Debug.LogError("No level data found for level: " + levelName + "!");
                 return;

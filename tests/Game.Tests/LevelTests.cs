@@ -187,6 +187,57 @@ public class LevelTests
         Play.Until("WorldMap", 5f);
     }
 
+    [Fact]
+    public void TheGoalBalloonEndsTheLevelTheEndCardGradesAndSavesItAndAnyKeyReturnsToTheMap()
+    {
+        Player p = Play.Level(debug: true);
+        LevelTimer.GetLevelTime(true);
+        Place(p, Course.Gems - 2f);
+        Play.Hold(0.6f, KeyCode.D);
+        Place(p, Course.Goal - 3f);
+        Play.Hold(0.6f, KeyCode.D);
+        Assert.Equal(0.01f, Time.timeScale);
+        Play.Until("EndCard", 10f);
+
+        PlayerLevelStats stats = PlayerData.GetLevelStats("1-1");
+        Assert.Equal(3, stats.bestGemScore);
+        Assert.InRange(stats.bestTime, 1f, 3f);
+        string save = System.IO.File.ReadAllText(System.IO.Path.Combine(Play.DataFolder, "DEMO3DATA1.txt"));
+        Assert.Contains("\"highScore\": " + stats.highScore, save);
+        Assert.Equal(3, PlayerData.playerValues.gems);
+
+        // The flippers count up unless a key skips them; then the grade is stamped and any key leaves.
+        SpriteRenderer grade = GameObject.Find("EndCard/Board/Score/Grade").GetComponent<SpriteRenderer>();
+        for (int i = 0; i < 60 && grade.color.a < 1f; i++) { Play.Hold(0.05f, KeyCode.Return); Play.Seconds(0.25f); }
+        Play.Seconds(1f);
+        Assert.Equal("Grade" + (int)EndCard.EndCardMain.GetLevelGrade(stats.highScore), grade.sprite.name);
+        Assert.Equal("Number" + stats.highScore % 10, GameObject.Find("EndCard/Board/Score/Score/Digit3/NewNumber").GetComponent<SpriteRenderer>().sprite.name);
+        Play.Hold(0.1f, KeyCode.Space);
+        Play.Until("WorldMap", 5f);
+    }
+
+    [Fact]
+    public void AnEndCardForALevelWithoutScoreDataLogsAnErrorAndSavesNothing()
+    {
+        EndCard.EndCardMain.LevelCompleted(1, 3, 0, 50f, "2-5", 0, new string[0]);
+        System.IO.TextWriter console = System.Console.Out;
+        var log = new System.IO.StringWriter();
+        System.Console.SetOut(log);
+        try
+        {
+            Play.Start("EndCard", debug: true);
+            Play.Until("EndCard", 2f);
+            Play.Seconds(0.5f);
+        }
+        finally
+        {
+            System.Console.SetOut(console);
+        }
+        Assert.Contains("No level data found for level: 2-5!", log.ToString());
+        Assert.DoesNotContain("EndCardMain.Start", log.ToString());
+        Assert.Null(PlayerData.GetLevelStats("2-5"));
+    }
+
     static void Click(string button)
     {
         GameObject.Find("LevelUI/Main/" + button).GetComponent<Button>().onClick.Invoke();

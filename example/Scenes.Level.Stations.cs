@@ -7,7 +7,8 @@ public static partial class Scenes
 {
     public static partial class Course
     {
-        public const float Gems = 165f, Coins = 175f, Checkpoint1 = 190f, Hazard = 200f, Checkpoint2 = 210f, Goal = 620f;
+        public const float Gems = 165f, Coins = 175f, Checkpoint1 = 190f, Hazard = 200f, Checkpoint2 = 210f,
+            CameraZoom = 270f, CameraBoundsTrigger = 280f, Goal = 620f;
     }
 
     static partial void LevelStations()
@@ -28,7 +29,46 @@ public static partial class Scenes
         hazard.GetComponent<BoxCollider2D>().isTrigger = true;
         hazard.AddComponent<DamageTrigger>();
 
+        CameraStations();
         GoalStation();
+    }
+
+    /// <summary>
+    /// The camera's bounds (blocks on the CameraBounds layer around the course, hidden as a tilemap)
+    /// and the triggers that change its zoom and bounds.
+    /// </summary>
+    static void CameraStations()
+    {
+        GameObject bounds = Make("CameraBounds", null);
+        bounds.AddComponent<CreativeSpore.SuperTilemapEditor.STETilemap>();
+        bounds.AddComponent<HideCameraBounds>();
+        int layer = LayerMask.NameToLayer("CameraBounds");
+        foreach (BoxCollider2D side in new[] { Solid("Left", new Vector2(Course.Wall - 10f, -20f), new Vector2(Course.Wall, 60f)),
+            Solid("Right", new Vector2(Course.End, -20f), new Vector2(Course.End + 10f, 60f)),
+            Solid("Bottom", new Vector2(Course.Wall, -20f), new Vector2(Course.End, -3f)),
+            Solid("Top", new Vector2(Course.Wall, 50f), new Vector2(Course.End, 60f)) })
+        {
+            side.transform.SetParent(bounds.transform, true);
+            side.gameObject.layer = layer;
+            side.tag = "Untagged";
+        }
+
+        GameObject zoom = Make("CameraZoom", null);
+        zoom.transform.position = new Vector3(Course.CameraZoom, 5f);
+        zoom.AddComponent<BoxCollider2D>().size = new Vector2(1f, 10f);
+        zoom.GetComponent<BoxCollider2D>().isTrigger = true;
+        UpdateCameraZoom zoomTrigger = zoom.AddComponent<UpdateCameraZoom>();
+        Set(zoomTrigger, "zoomRight", 1.75f);
+        Set(zoomTrigger, "zoomLeft", 1.25f);
+
+        GameObject section = Make("CameraSection", null);
+        section.transform.position = new Vector3(Course.CameraBoundsTrigger, 5f);
+        section.AddComponent<BoxCollider2D>().size = new Vector2(1f, 10f);
+        section.GetComponent<BoxCollider2D>().isTrigger = true;
+        UpdateCameraBounds boundsTrigger = section.AddComponent<UpdateCameraBounds>();
+        boundsTrigger.topLeft = new Vector2(Course.CameraBoundsTrigger, 20f);
+        boundsTrigger.bottomRight = new Vector2(Course.End, -3f);
+        Set(Make("CameraBoundsData", null).AddComponent<CameraBoundsData>(), "cameraBounds", new[] { boundsTrigger });
     }
 
     /// <summary>The goal balloon with the parts its code finds by name; its beam is copied six times.</summary>

@@ -115,7 +115,9 @@ public static partial class Scenes
         camera.transform.position = new Vector3(0f, 2f, -10f);
         camera.AddComponent<Camera>();
         camera.AddComponent<CameraShake>();
-        camera.AddComponent<CameraController>();
+        CameraController controller = camera.AddComponent<CameraController>();
+        controller.hasBounds = true;
+        controller.camHeight = 2f;
     }
 
     /// <summary>The player as its prefab holds it: the body, the movement parts, the four characters and their effects.</summary>

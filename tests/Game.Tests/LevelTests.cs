@@ -238,6 +238,37 @@ public class LevelTests
         Assert.Null(PlayerData.GetLevelStats("2-5"));
     }
 
+    [Fact]
+    public void TheCameraLooksAheadStaysInsideItsBoundsShakesAndAZoomTriggerZooms()
+    {
+        Player p = Play.Level(debug: true);
+        CameraController cam = CameraController.instance;
+        Play.Hold(1f, KeyCode.A);
+        Play.Seconds(1f);
+        Assert.Equal(Course.Wall + cam.horizontalExtent, cam.transform.position.x, 1);
+        Place(p, Course.Hook - 8f);
+        cam.ResetCameraToPlayerPosition();
+        Play.Hold(1.5f, KeyCode.D);
+        Play.Seconds(1f);
+        float ahead = cam.transform.position.x - p.rb.position.x;
+        Play.Hold(1.5f, KeyCode.A);
+        Play.Seconds(1f);
+        Assert.InRange(ahead - (cam.transform.position.x - p.rb.position.x), 1f, 2.5f);
+
+        cam.ShakeCamera(0.3f, 0.2f);
+        Vector3 at = cam.transform.position;
+        Play.Seconds(1f / 60f);
+        Assert.NotEqual(at, cam.transform.position);
+
+        float size = cam.cam.orthographicSize;
+        Place(p, Course.CameraZoom - 2f);
+        cam.ResetCameraToPlayerPosition();
+        Play.Hold(0.6f, KeyCode.D);
+        Play.Seconds(1.2f);
+        Assert.Equal(1.75f, cam.extraZoom);
+        Assert.Equal(size * 1.75f / 1.25f, cam.cam.orthographicSize, 2);
+    }
+
     static void Click(string button)
     {
         GameObject.Find("LevelUI/Main/" + button).GetComponent<Button>().onClick.Invoke();

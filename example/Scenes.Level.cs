@@ -66,6 +66,41 @@ public static partial class Scenes
         timer.gameObject.AddComponent<RectTransform>();
         Set(timer, "timer", timer.gameObject.AddComponent<Text>());
 
+        // The pause menu's help book: a close bookmark and a bookmark for each tab.
+        HelpUI help = Make("Help", screen).AddComponent<HelpUI>();
+        GameObject helpMain = TitleRect("HelpMain", help.transform, 0f, 0f).gameObject;
+        Transform tabs = TitleRect("Tabs", helpMain.transform, 0f, 0f);
+        Transform bookmarks = TitleRect("Bookmarks", helpMain.transform, 0f, 200f);
+        TitleUIButton("Close", bookmarks, "X", -200f, 0f, help.CloseHelpUI);
+        foreach (string tab in new[] { "Moves", "Characters" })
+        {
+            TitleLabel("Text", TitleRect(tab, tabs, 0f, 0f), tab.ToUpper(), 0f, 0f).transform.parent.gameObject.SetActive(false);
+            GameObject page = tabs.Find(tab).gameObject;
+            TitleUIButton(tab, bookmarks, tab.ToUpper(), 0f, 0f, () => help.SwitchTab(page));
+        }
+        helpMain.SetActive(false);
+        Button helpButton = screen.Find("PauseMenu/Buttons/Help").GetComponent<Button>();
+        helpButton.onClick.AddListener(help.OpenHelpUI);
+        Set(help, "main", helpMain);
+        Set(help, "pauseMenuOptionsButton", helpButton.gameObject);
+        Set(help, "tabContainer", tabs);
+        Set(help, "bookmarkContainer", bookmarks);
+        Set(help, "vineStabText", TitleLabel("VineStab", tabs.Find("Moves"), "", 0f, -100f));
+        Parts(help, help.transform);
+        foreach (string character in new[] { "Cardinal", "Azura", "Pistachio", "Banana" }) TitleRect(character, screen.Find("PauseMenu/Characters"), 0f, 0f).gameObject.AddComponent<Image>().sprite = Placeholder(character);
+        TitleLabel("PauseText", screen.Find("PauseMenu/PauseContainer/Normal"), "PAUSED", 0f, 0f).gameObject.AddComponent<PauseText>();
+
+        // The intro's bars and title, over the level when it is entered from the map or restarted.
+        GameObject intro = Make("LevelIntroduction", ui.transform);
+        intro.AddComponent<Canvas>();
+        LevelIntroduction introduction = intro.AddComponent<LevelIntroduction>();
+        introduction.levelNamesAndTitles = Array.FindAll(Build, n => n.Contains("-"));
+        Set(introduction, "top", TitleRect("Top", intro.transform, 0f, 0f));
+        Set(introduction, "bottom", TitleRect("Bottom", intro.transform, 0f, 0f));
+        Set(introduction, "levelText", TitleLabel("LevelText", intro.transform, "", 0f, 0f));
+        introduction.transform.Find("Top").gameObject.SetActive(false);
+        introduction.transform.Find("Bottom").gameObject.SetActive(false);
+
         CharacterSwapUI swap = ui.charWheel.gameObject.AddComponent<CharacterSwapUI>();
         ui.characterSwapUI = swap;
         RectTransform glow = Make("RechargeGlow", swap.transform).AddComponent<RectTransform>();
@@ -95,7 +130,9 @@ public static partial class Scenes
         camera.transform.position = new Vector3(0f, 2f, -10f);
         camera.AddComponent<Camera>();
         camera.AddComponent<CameraShake>();
-        camera.AddComponent<CameraController>().hasBounds = true;
+        CameraController controller = camera.AddComponent<CameraController>();
+        controller.hasBounds = true;
+        controller.camHeight = 2f;
     }
 
     /// <summary>The player as its prefab holds it: the body, the movement parts, the four characters and their effects.</summary>

@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Course = Scenes.Course;
 
@@ -127,6 +128,151 @@ public class LevelTests
         float stopped = LevelTimer.GetLevelTime(false);
         Play.Seconds(0.5f);
         Assert.Equal(stopped, LevelTimer.GetLevelTime(false));
+    }
+
+    [Fact]
+    public void ALevelEnteredAgainPlaysItsIntroThenGivesControl()
+    {
+        Player p = Play.Level(debug: true);
+        Vector3 start = p.transform.position;
+        PauseMenu.instance.RestartLevel();
+        for (int i = 0; i < 600 && Player.instance == p; i++) Play.Seconds(1f / 60f);
+        p = Player.instance;
+        Play.Seconds(0.6f);
+        Text title = GameObject.Find("LevelUI/LevelIntroduction/LevelText").GetComponent<Text>();
+        Assert.Equal("1-1", title.text);
+        Assert.NotNull(GameObject.Find("LevelUI/LevelIntroduction/Top"));
+        Assert.True(p.physicsDisabled);
+        Assert.True(PlayerInput.instance.inputDisabled);
+        Assert.True(p.transform.position.y < start.y - 5f);
+
+        Play.Seconds(3f);
+        Assert.Equal(start.x, p.transform.position.x, 1);
+        Assert.False(p.physicsDisabled);
+        Assert.False(PlayerInput.instance.inputDisabled);
+        Assert.Null(GameObject.Find("LevelUI/LevelIntroduction/Top"));
+        Play.Hold(0.5f, KeyCode.D);
+        Assert.True(p.transform.position.x > start.x + 1f);
+    }
+
+    [Fact]
+    public void ThePauseKeyStopsTheGameAndItsButtonsDoWhatTheySay()
+    {
+        Player p = Play.Level(debug: true);
+        Play.Hold(0.05f, KeyCode.Escape);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(PauseMenu.instance.isOpen);
+        Assert.Contains(AudioManager.instance.soundEffects.UI, s => s.name == "Pause" && s.source.isPlaying);
+        Assert.NotNull(GameObject.Find("LevelUI/Main/PauseMenu/Characters/Cardinal"));
+        Vector3 at = p.transform.position;
+        Play.Hold(0.5f, KeyCode.D);
+        Assert.Equal(at, p.transform.position);
+
+        Click("PauseMenu/Buttons/Help");
+        Assert.NotNull(GameObject.Find("LevelUI/Main/Help/HelpMain/Tabs/Moves"));
+        Assert.Null(GameObject.Find("LevelUI/Main/PauseMenu"));
+        Click("Help/HelpMain/Bookmarks/Characters");
+        Assert.Null(GameObject.Find("LevelUI/Main/Help/HelpMain/Tabs/Moves"));
+        Click("Help/HelpMain/Bookmarks/Close");
+        Click("PauseMenu/Buttons/Options");
+        Assert.NotNull(GameObject.Find("LevelUI/Main/Options/Frame"));
+        Click("Options/Frame/Back");
+        Click("PauseMenu/Buttons/Resume");
+        Assert.Equal(1f, Time.timeScale);
+        Play.Hold(0.5f, KeyCode.D);
+        Assert.True(p.transform.position.x > at.x + 1f);
+
+        Play.Hold(0.05f, KeyCode.Escape);
+        Click("PauseMenu/Buttons/ReturnToMap");
+        Play.Until("WorldMap", 5f);
+    }
+
+    [Fact]
+    public void TheGoalBalloonEndsTheLevelTheEndCardGradesAndSavesItAndAnyKeyReturnsToTheMap()
+    {
+        Player p = Play.Level(debug: true);
+        LevelTimer.GetLevelTime(true);
+        Place(p, Course.Gems - 2f);
+        Play.Hold(0.6f, KeyCode.D);
+        Place(p, Course.Goal - 3f);
+        Play.Hold(0.6f, KeyCode.D);
+        Assert.Equal(0.01f, Time.timeScale);
+        Play.Until("EndCard", 10f);
+
+        PlayerLevelStats stats = PlayerData.GetLevelStats("1-1");
+        Assert.Equal(3, stats.bestGemScore);
+        Assert.InRange(stats.bestTime, 1f, 3f);
+        string save = System.IO.File.ReadAllText(System.IO.Path.Combine(Play.DataFolder, "DEMO3DATA1.txt"));
+        Assert.Contains("\"highScore\": " + stats.highScore, save);
+        Assert.Equal(3, PlayerData.playerValues.gems);
+
+        // The flippers count up unless a key skips them; then the grade is stamped and any key leaves.
+        SpriteRenderer grade = GameObject.Find("EndCard/Board/Score/Grade").GetComponent<SpriteRenderer>();
+        for (int i = 0; i < 60 && grade.color.a < 1f; i++) { Play.Hold(0.05f, KeyCode.Return); Play.Seconds(0.25f); }
+        Play.Seconds(1f);
+        Assert.Equal("Grade" + (int)EndCard.EndCardMain.GetLevelGrade(stats.highScore), grade.sprite.name);
+        Assert.Equal("Number" + stats.highScore % 10, GameObject.Find("EndCard/Board/Score/Score/Digit3/NewNumber").GetComponent<SpriteRenderer>().sprite.name);
+        Play.Hold(0.1f, KeyCode.Space);
+        Play.Until("WorldMap", 5f);
+    }
+
+    [Fact]
+    public void AnEndCardForALevelWithoutScoreDataLogsAnErrorAndSavesNothing()
+    {
+        EndCard.EndCardMain.LevelCompleted(1, 3, 0, 50f, "2-5", 0, new string[0]);
+        System.IO.TextWriter console = System.Console.Out;
+        var log = new System.IO.StringWriter();
+        System.Console.SetOut(log);
+        try
+        {
+            Play.Start("EndCard", debug: true);
+            Play.Until("EndCard", 2f);
+            Play.Seconds(0.5f);
+        }
+        finally
+        {
+            System.Console.SetOut(console);
+        }
+        Assert.Contains("No level data found for level: 2-5!", log.ToString());
+        Assert.DoesNotContain("EndCardMain.Start", log.ToString());
+        Assert.Null(PlayerData.GetLevelStats("2-5"));
+    }
+
+    [Fact]
+    public void TheCameraLooksAheadStaysInsideItsBoundsShakesAndAZoomTriggerZooms()
+    {
+        Player p = Play.Level(debug: true);
+        CameraController cam = CameraController.instance;
+        Play.Hold(1f, KeyCode.A);
+        Play.Seconds(1f);
+        Assert.Equal(Course.Wall + cam.horizontalExtent, cam.transform.position.x, 1);
+        Place(p, Course.Hook - 8f);
+        cam.ResetCameraToPlayerPosition();
+        Play.Hold(1.5f, KeyCode.D);
+        Play.Seconds(1f);
+        float ahead = cam.transform.position.x - p.rb.position.x;
+        Play.Hold(1.5f, KeyCode.A);
+        Play.Seconds(1f);
+        Assert.InRange(ahead - (cam.transform.position.x - p.rb.position.x), 1f, 2.5f);
+
+        cam.ShakeCamera(0.3f, 0.2f);
+        Vector3 at = cam.transform.position;
+        Play.Seconds(1f / 60f);
+        Assert.NotEqual(at, cam.transform.position);
+
+        float size = cam.cam.orthographicSize;
+        Place(p, Course.CameraZoom - 2f);
+        cam.ResetCameraToPlayerPosition();
+        Play.Hold(0.6f, KeyCode.D);
+        Play.Seconds(1.2f);
+        Assert.Equal(1.75f, cam.extraZoom);
+        Assert.Equal(size * 1.75f / 1.25f, cam.cam.orthographicSize, 2);
+    }
+
+    static void Click(string button)
+    {
+        GameObject.Find("LevelUI/Main/" + button).GetComponent<Button>().onClick.Invoke();
+        Play.Seconds(0.1f);
     }
 
     static string At(RectTransform r) => $"{r.anchoredPosition.x:0.#},{r.anchoredPosition.y:0.#}";

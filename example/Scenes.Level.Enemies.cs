@@ -6,7 +6,8 @@ public static partial class Scenes
 {
     public static partial class Course
     {
-        public const float Leafly = 405f, LeaflyWalk = 412f, LeaflyStream = 422f, LeaflyOnEntry = 430f;
+        public const float Leafly = 405f, LeaflyWalk = 412f, LeaflyStream = 422f, LeaflyOnEntry = 430f,
+            Seedle = 445f;
     }
 
     // The prefabs, assets: kept under an inactive holder so that only their copies are live.
@@ -49,6 +50,22 @@ public static partial class Scenes
         entry.isTrigger = true;
         entry.size = new Vector2(1f, 12f);
         entry.offset = new Vector2(-2f, 0f);
+
+        // A leaf pile: entering it shakes the pile and a Seedle jumps out and chases the player.
+        SeedleAI seedle = Enemy<SeedleAI>("Seedle", Vector2.zero, new Vector2(0.8f, 0.8f));
+        seedle.moveSpeed = 5f;
+        seedle.range = 12f;
+        seedle.updateGravityFromEnemyScript = false;
+        Parts(seedle, seedle.transform);
+        seedle.transform.SetParent(enemyPrefabs);
+        SeedleSpawner pile = Make("SeedleSpawner", null).AddComponent<SeedleSpawner>();
+        pile.transform.position = new Vector3(Course.Seedle, 1f);
+        BoxCollider2D pileBox = pile.gameObject.AddComponent<BoxCollider2D>();
+        pileBox.size = new Vector2(1.5f, 1f);
+        pileBox.isTrigger = true;
+        Make("Pile", pile.transform).AddComponent<Animator>();
+        Set(pile, "seedle", seedle.gameObject);
+        Parts(pile, pile.transform);
     }
 
     /// <summary>The parts every enemy's prefab holds: body, trigger collider, controller, sprite with its animator (its particles are given by Parts once the rest is set).</summary>

@@ -103,4 +103,23 @@ public class EnemyTests
         Assert.InRange(stream.Length, 1, 2);
         Assert.All(stream, l => Assert.InRange(l.rb.position.y, 6f, 12f));
     }
+
+    [Fact]
+    public void EnteringTheLeafPileShakesItAndTheSeedleJumpsOutAndChasesThePlayer()
+    {
+        Player p = Level();
+        SeedleSpawner pile = Find<SeedleSpawner>("SeedleSpawner");
+        Assert.Equal(0.5f, pile.transform.position.y, 2);
+        Place(p, Course.Seedle - 1.1f, 0.7f, 0.05f);
+        SeedleAI seedle = pile.GetComponentInChildren<SeedleAI>();
+        Assert.True(pile.GetComponentInChildren<Animator>().GetBool("Shaking"));
+        Hold(0.2f, KeyCode.A);
+        Assert.True(seedle.rb.position.y > 1.5f);
+        Hold(0.3f, KeyCode.A);
+        Play.Seconds(1f);
+        Assert.Single(pile.GetComponentsInChildren<SeedleAI>());
+        Assert.True(seedle.velocity.x < -1f);
+        Assert.True(seedle.rb.position.x < Course.Seedle - 1f);
+        Assert.Equal(0.4f, seedle.rb.position.y, 2);
+    }
 }

@@ -1,5 +1,6 @@
 // The enemies' stations of the level course (x 400 to 540): each enemy as its prefab holds it, the
 // Leafly spawners and a despawner, hazards, a breakable rock, fairy bottles and the minigame.
+using CreativeSpore.SuperTilemapEditor;
 using UnityEngine;
 
 public static partial class Scenes
@@ -7,7 +8,7 @@ public static partial class Scenes
     public static partial class Course
     {
         public const float Leafly = 405f, LeaflyWalk = 412f, LeaflyStream = 422f, LeaflyOnEntry = 430f,
-            Seedle = 445f;
+            Seedle = 445f, Brachin = 455f, Goo = 462f;
     }
 
     // The prefabs, assets: kept under an inactive holder so that only their copies are live.
@@ -66,6 +67,28 @@ public static partial class Scenes
         Make("Pile", pile.transform).AddComponent<Animator>();
         Set(pile, "seedle", seedle.gameObject);
         Parts(pile, pile.transform);
+
+        // A Brachin easing up and down between y 1 and 4, waiting half a second at each end.
+        GameObject brachin = Make("Brachin", null);
+        brachin.transform.position = new Vector3(Course.Brachin, 1f);
+        brachin.AddComponent<SpriteRenderer>().sprite = Placeholder("Brachin");
+        brachin.AddComponent<Animator>();
+        brachin.AddComponent<BoxCollider2D>().isTrigger = true;
+        Brachin moving = brachin.AddComponent<Brachin>();
+        moving.stationary = false;
+        moving.localWaypoints = new[] { Vector3.zero, new Vector3(0f, 3f) };
+        moving.waitTime = 0.5f;
+        moving.easeAmount = 1f;
+
+        // A goo tilemap three units long on the ground, and a Leafly that the environment kills
+        // walking into it from the right.
+        GameObject goo = Make("BrachinGoo", null);
+        goo.transform.position = new Vector3(Course.Goo + 1.5f, 0.25f);
+        goo.AddComponent<STETilemap>();
+        goo.AddComponent<BoxCollider2D>().size = new Vector2(3f, 0.5f);
+        goo.AddComponent<BrachinGoo>();
+        LeaflyAINew gooLeafly = Leafly("LeaflyByTheGoo", new Vector2(Course.Goo + 5f, 0.5f), 2f);
+        gooLeafly.environmentKills = true;
     }
 
     /// <summary>The parts every enemy's prefab holds: body, trigger collider, controller, sprite with its animator (its particles are given by Parts once the rest is set).</summary>

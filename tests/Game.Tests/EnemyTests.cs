@@ -122,4 +122,22 @@ public class EnemyTests
         Assert.True(seedle.rb.position.x < Course.Seedle - 1f);
         Assert.Equal(0.4f, seedle.rb.position.y, 2);
     }
+
+    [Fact]
+    public void TheBrachinMovesAlongItsWaypointsAndHurtsAndTheGooKillsAnEnemy()
+    {
+        Player p = Level();
+        Brachin brachin = Find<Brachin>("Brachin");
+        LeaflyAINew leafly = Find<LeaflyAINew>("LeaflyByTheGoo");
+        Place(p, Course.Goo - 2f, 0.7f, 1.4f);
+        Assert.True(brachin.transform.position.y > 3f);
+        Assert.True(leafly.poofed);
+        Assert.InRange(leafly.rb.position.x, Course.Goo, Course.Goo + 3.5f);
+        Assert.Equal(LayerMask.NameToLayer("Enemies"), Find<BrachinGoo>("BrachinGoo").gameObject.layer);
+        Play.Seconds(2f);
+        Assert.Equal(1f, brachin.transform.position.y, 1);
+
+        Hold(1f, KeyCode.A);
+        Assert.True(p.dead);
+    }
 }

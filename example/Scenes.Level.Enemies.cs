@@ -8,7 +8,8 @@ public static partial class Scenes
     public static partial class Course
     {
         public const float Leafly = 405f, LeaflyWalk = 412f, LeaflyStream = 422f, LeaflyOnEntry = 430f,
-            Seedle = 445f, Brachin = 455f, Goo = 462f;
+            Seedle = 445f, Brachin = 455f, Goo = 462f,
+            Flathead = 490f;
     }
 
     // The prefabs, assets: kept under an inactive holder so that only their copies are live.
@@ -89,6 +90,41 @@ public static partial class Scenes
         goo.AddComponent<BrachinGoo>();
         LeaflyAINew gooLeafly = Leafly("LeaflyByTheGoo", new Vector2(Course.Goo + 5f, 0.5f), 2f);
         gooLeafly.environmentKills = true;
+
+        // A Flathead Bopper: a head one unit wide on its stalk, easing from y 1 up to y 4 and back.
+        Flathead();
+    }
+
+    static void Flathead()
+    {
+        GameObject root = Make("FlatheadBopper", null);
+        root.transform.position = new Vector3(Course.Flathead, 0.75f);
+        GameObject head = Make("Head", root.transform);
+        head.layer = GroundLayer;
+        head.tag = "Ground";
+        head.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+        head.AddComponent<BoxCollider2D>().size = new Vector2(1.5f, 0.5f);
+        head.AddComponent<SpriteRenderer>();
+        head.AddComponent<Animator>();
+        GameObject stalk = Make("Stalk", root.transform);
+        stalk.AddComponent<SpriteRenderer>();
+        GameObject damage = Make("DamageTrigger", root.transform);
+        damage.AddComponent<BoxCollider2D>().isTrigger = true;
+        Set(damage.AddComponent<DamageTrigger>(), "checkTrigger", false);
+        damage.AddComponent<FlatheadBopperDamageTrigger>();
+        GameObject above = Make("AboveTrigger", head.transform);
+        above.transform.localPosition = new Vector3(0f, 1.5f);
+        above.AddComponent<BoxCollider2D>().size = new Vector2(1.5f, 2.5f);
+        above.GetComponent<BoxCollider2D>().isTrigger = true;
+        FlatheadBopperAI flathead = root.AddComponent<FlatheadBopperAI>();
+        flathead.collisionMask = LayerMask.GetMask("Ground");
+        flathead.moveTo = 3f;
+        Set(flathead, "passengerMask", (LayerMask)LayerMask.GetMask("Player"));
+        Set(flathead, "stalkTemplate", stalk);
+        Set(flathead, "damageTrigger", damage.transform);
+        Set(flathead, "stalkSprites", new[] { Placeholder("Stalk0"), Placeholder("Stalk1") });
+        Set(above.AddComponent<FlatheadBopperTrigger>(), "main", flathead);
+        Parts(flathead, root.transform);
     }
 
     /// <summary>The parts every enemy's prefab holds: body, trigger collider, controller, sprite with its animator (its particles are given by Parts once the rest is set).</summary>

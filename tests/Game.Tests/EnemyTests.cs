@@ -82,7 +82,7 @@ public class EnemyTests
         Hold(0.3f, KeyCode.D);
         Hold(0.3f, KeyCode.A);
         Hold(0.3f, KeyCode.D);
-        LeaflyAINew[] dropped = System.Array.FindAll(Object.FindObjectsOfType<LeaflyAINew>(), l => l.transform.position.x > Course.LeaflyOnEntry);
+        LeaflyAINew[] dropped = System.Array.FindAll(Object.FindObjectsOfType<LeaflyAINew>(), l => l.transform.position.x > Course.LeaflyOnEntry && l.transform.position.x < Course.Seedle);
         Assert.Single(dropped);
         LeaflyAINew leafly = dropped[0];
         Assert.True(leafly.rb.position.y > 3f);
@@ -139,5 +139,30 @@ public class EnemyTests
 
         Hold(1f, KeyCode.A);
         Assert.True(p.dead);
+    }
+
+    [Fact]
+    public void TheFlatheadEasesOnItsStalkCarriesThePlayerAndSinksUnderIt()
+    {
+        Player p = Level();
+        Transform head = Find<FlatheadBopperAI>("FlatheadBopper").transform.Find("Head");
+        float top = 0f, bottom = 9f;
+        for (int i = 0; i < 240; i++) { Play.Seconds(1f / 60f); top = System.Math.Max(top, head.position.y); bottom = System.Math.Min(bottom, head.position.y); }
+        Assert.Equal(3.75f, top, 1);
+        Assert.Equal(0.75f, bottom, 1);
+
+        for (int i = 0; i < 240 && head.position.y < 3.7f; i++) Play.Seconds(1f / 60f);
+        Place(p, Course.Flathead, head.position.y + 1.5f, 0.3f);
+        Assert.True(p.controller.collisions.below);
+        Assert.Equal(head.position.y + 0.95f, p.rb.position.y, 1);
+        Play.Seconds(1f);
+        Assert.InRange(head.position.y, 2.3f, 2.6f);
+        Assert.Equal(head.position.y + 0.95f, p.rb.position.y, 1);
+        Assert.False(p.dead);
+
+        Input.SetKeys(new[] { KeyCode.A });
+        top = 0f;
+        for (int i = 0; i < 60; i++) { Play.Seconds(1f / 60f); top = System.Math.Max(top, head.position.y); }
+        Assert.Equal(3.75f, top, 1);
     }
 }

@@ -9,7 +9,7 @@ public static partial class Scenes
     {
         public const float Leafly = 405f, LeaflyWalk = 412f, LeaflyStream = 422f, LeaflyOnEntry = 430f,
             Seedle = 445f, Brachin = 455f, Goo = 462f,
-            Flathead = 490f;
+            Flathead = 490f, Spikes = 500f, Rock = 510f;
     }
 
     // The prefabs, assets: kept under an inactive holder so that only their copies are live.
@@ -93,6 +93,25 @@ public static partial class Scenes
 
         // A Flathead Bopper: a head one unit wide on its stalk, easing from y 1 up to y 4 and back.
         Flathead();
+
+        // Spikes two units long on the ground that a stab from above bounces off, and a rock that
+        // breaks on a slide, slam, air kick or dash.
+        GameObject spikes = Make("Spikes", null);
+        spikes.transform.position = new Vector3(Course.Spikes + 1f, 0.25f);
+        spikes.AddComponent<BoxCollider2D>().size = new Vector2(2f, 0.5f);
+        spikes.GetComponent<BoxCollider2D>().isTrigger = true;
+        Set(spikes.AddComponent<DamageTrigger>(), "canParasolStab", true);
+        GameObject rock = Make("BreakableRock", null);
+        rock.transform.position = new Vector3(Course.Rock + 0.75f, 0.75f);
+        rock.AddComponent<SpriteRenderer>().sprite = Placeholder("Rock");
+        rock.AddComponent<Animator>();
+        rock.AddComponent<BoxCollider2D>().size = new Vector2(3f, 1.5f);
+        rock.GetComponent<BoxCollider2D>().isTrigger = true;
+        Make("Poof", rock.transform).AddComponent<ParticleSystem>();
+        GameObject solid = Make("Collision", rock.transform);
+        solid.layer = LayerMask.NameToLayer("Destructibles");
+        solid.AddComponent<BoxCollider2D>().size = new Vector2(1.5f, 1.5f);
+        rock.AddComponent<BreakableRock>().collision = solid;
     }
 
     static void Flathead()

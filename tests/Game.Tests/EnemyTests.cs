@@ -165,4 +165,27 @@ public class EnemyTests
         for (int i = 0; i < 60; i++) { Play.Seconds(1f / 60f); top = System.Math.Max(top, head.position.y); }
         Assert.Equal(3.75f, top, 1);
     }
+
+    [Fact]
+    public void ARockBlocksAWalkAndBreaksOnASlideAndSpikesHurt()
+    {
+        Player p = Level();
+        BreakableRock rock = Find<BreakableRock>("BreakableRock");
+        Place(p, Course.Rock - 3f, 0.7f);
+        Hold(0.6f, KeyCode.D);
+        Assert.Equal(Course.Rock - 0.4f, p.rb.position.x, 1);
+        Assert.True(rock.collision.activeSelf);
+
+        Place(p, Course.Rock - 3f, 0.7f);
+        Hold(0.4f, KeyCode.D, KeyCode.LeftShift);
+        Assert.False(rock.collision.activeSelf);
+        Assert.True(rock.GetComponent<Animator>().GetBool("Break"));
+        Assert.True(p.rb.position.x > Course.Rock);
+        Play.Seconds(2f);
+        Assert.True(rock == null);
+
+        Place(p, Course.Spikes - 2f, 0.7f);
+        Hold(0.5f, KeyCode.D);
+        Assert.True(p.dead);
+    }
 }

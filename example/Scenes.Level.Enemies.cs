@@ -1,12 +1,15 @@
 // The enemies' stations of the level course (x 400 to 540): each enemy as its prefab holds it, the
 // Leafly spawners and a despawner, hazards, a breakable rock, fairy bottles and the minigame.
+using CreativeSpore.SuperTilemapEditor;
 using UnityEngine;
 
 public static partial class Scenes
 {
     public static partial class Course
     {
-        public const float Leafly = 405f, LeaflyWalk = 412f, LeaflyStream = 422f, LeaflyOnEntry = 430f;
+        public const float Leafly = 405f, LeaflyWalk = 412f, LeaflyStream = 422f, LeaflyOnEntry = 430f,
+            Seedle = 445f, Brachin = 455f, Goo = 462f,
+            Flathead = 490f, Spikes = 500f, Rock = 510f;
     }
 
     // The prefabs, assets: kept under an inactive holder so that only their copies are live.
@@ -49,6 +52,98 @@ public static partial class Scenes
         entry.isTrigger = true;
         entry.size = new Vector2(1f, 12f);
         entry.offset = new Vector2(-2f, 0f);
+
+        // A leaf pile: entering it shakes the pile and a Seedle jumps out and chases the player.
+        SeedleAI seedle = Enemy<SeedleAI>("Seedle", Vector2.zero, new Vector2(0.8f, 0.8f));
+        seedle.moveSpeed = 5f;
+        seedle.range = 12f;
+        seedle.updateGravityFromEnemyScript = false;
+        Parts(seedle, seedle.transform);
+        seedle.transform.SetParent(enemyPrefabs);
+        SeedleSpawner pile = Make("SeedleSpawner", null).AddComponent<SeedleSpawner>();
+        pile.transform.position = new Vector3(Course.Seedle, 1f);
+        BoxCollider2D pileBox = pile.gameObject.AddComponent<BoxCollider2D>();
+        pileBox.size = new Vector2(1.5f, 1f);
+        pileBox.isTrigger = true;
+        Make("Pile", pile.transform).AddComponent<Animator>();
+        Set(pile, "seedle", seedle.gameObject);
+        Parts(pile, pile.transform);
+
+        // A Brachin easing up and down between y 1 and 4, waiting half a second at each end.
+        GameObject brachin = Make("Brachin", null);
+        brachin.transform.position = new Vector3(Course.Brachin, 1f);
+        brachin.AddComponent<SpriteRenderer>().sprite = Placeholder("Brachin");
+        brachin.AddComponent<Animator>();
+        brachin.AddComponent<BoxCollider2D>().isTrigger = true;
+        Brachin moving = brachin.AddComponent<Brachin>();
+        moving.stationary = false;
+        moving.localWaypoints = new[] { Vector3.zero, new Vector3(0f, 3f) };
+        moving.waitTime = 0.5f;
+        moving.easeAmount = 1f;
+
+        // A goo tilemap three units long on the ground, and a Leafly that the environment kills
+        // walking into it from the right.
+        GameObject goo = Make("BrachinGoo", null);
+        goo.transform.position = new Vector3(Course.Goo + 1.5f, 0.25f);
+        goo.AddComponent<STETilemap>();
+        goo.AddComponent<BoxCollider2D>().size = new Vector2(3f, 0.5f);
+        goo.AddComponent<BrachinGoo>();
+        LeaflyAINew gooLeafly = Leafly("LeaflyByTheGoo", new Vector2(Course.Goo + 5f, 0.5f), 2f);
+        gooLeafly.environmentKills = true;
+
+        // A Flathead Bopper: a head one unit wide on its stalk, easing from y 1 up to y 4 and back.
+        Flathead();
+
+        // Spikes two units long on the ground that a stab from above bounces off, and a rock that
+        // breaks on a slide, slam, air kick or dash.
+        GameObject spikes = Make("Spikes", null);
+        spikes.transform.position = new Vector3(Course.Spikes + 1f, 0.25f);
+        spikes.AddComponent<BoxCollider2D>().size = new Vector2(2f, 0.5f);
+        spikes.GetComponent<BoxCollider2D>().isTrigger = true;
+        Set(spikes.AddComponent<DamageTrigger>(), "canParasolStab", true);
+        GameObject rock = Make("BreakableRock", null);
+        rock.transform.position = new Vector3(Course.Rock + 0.75f, 0.75f);
+        rock.AddComponent<SpriteRenderer>().sprite = Placeholder("Rock");
+        rock.AddComponent<Animator>();
+        rock.AddComponent<BoxCollider2D>().size = new Vector2(3f, 1.5f);
+        rock.GetComponent<BoxCollider2D>().isTrigger = true;
+        Make("Poof", rock.transform).AddComponent<ParticleSystem>();
+        GameObject solid = Make("Collision", rock.transform);
+        solid.layer = LayerMask.NameToLayer("Destructibles");
+        solid.AddComponent<BoxCollider2D>().size = new Vector2(1.5f, 1.5f);
+        rock.AddComponent<BreakableRock>().collision = solid;
+    }
+
+    static void Flathead()
+    {
+        GameObject root = Make("FlatheadBopper", null);
+        root.transform.position = new Vector3(Course.Flathead, 0.75f);
+        GameObject head = Make("Head", root.transform);
+        head.layer = GroundLayer;
+        head.tag = "Ground";
+        head.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+        head.AddComponent<BoxCollider2D>().size = new Vector2(1.5f, 0.5f);
+        head.AddComponent<SpriteRenderer>();
+        head.AddComponent<Animator>();
+        GameObject stalk = Make("Stalk", root.transform);
+        stalk.AddComponent<SpriteRenderer>();
+        GameObject damage = Make("DamageTrigger", root.transform);
+        damage.AddComponent<BoxCollider2D>().isTrigger = true;
+        Set(damage.AddComponent<DamageTrigger>(), "checkTrigger", false);
+        damage.AddComponent<FlatheadBopperDamageTrigger>();
+        GameObject above = Make("AboveTrigger", head.transform);
+        above.transform.localPosition = new Vector3(0f, 1.5f);
+        above.AddComponent<BoxCollider2D>().size = new Vector2(1.5f, 2.5f);
+        above.GetComponent<BoxCollider2D>().isTrigger = true;
+        FlatheadBopperAI flathead = root.AddComponent<FlatheadBopperAI>();
+        flathead.collisionMask = LayerMask.GetMask("Ground");
+        flathead.moveTo = 3f;
+        Set(flathead, "passengerMask", (LayerMask)LayerMask.GetMask("Player"));
+        Set(flathead, "stalkTemplate", stalk);
+        Set(flathead, "damageTrigger", damage.transform);
+        Set(flathead, "stalkSprites", new[] { Placeholder("Stalk0"), Placeholder("Stalk1") });
+        Set(above.AddComponent<FlatheadBopperTrigger>(), "main", flathead);
+        Parts(flathead, root.transform);
     }
 
     /// <summary>The parts every enemy's prefab holds: body, trigger collider, controller, sprite with its animator (its particles are given by Parts once the rest is set).</summary>

@@ -82,7 +82,7 @@ public class EnemyTests
         Hold(0.3f, KeyCode.D);
         Hold(0.3f, KeyCode.A);
         Hold(0.3f, KeyCode.D);
-        LeaflyAINew[] dropped = System.Array.FindAll(Object.FindObjectsOfType<LeaflyAINew>(), l => l.transform.position.x > Course.LeaflyOnEntry);
+        LeaflyAINew[] dropped = System.Array.FindAll(Object.FindObjectsOfType<LeaflyAINew>(), l => l.transform.position.x > Course.LeaflyOnEntry && l.transform.position.x < Course.Seedle);
         Assert.Single(dropped);
         LeaflyAINew leafly = dropped[0];
         Assert.True(leafly.rb.position.y > 3f);
@@ -102,5 +102,90 @@ public class EnemyTests
         LeaflyAINew[] stream = System.Array.FindAll(Object.FindObjectsOfType<LeaflyAINew>(), l => l.transform.position.x == Course.LeaflyStream);
         Assert.InRange(stream.Length, 1, 2);
         Assert.All(stream, l => Assert.InRange(l.rb.position.y, 6f, 12f));
+    }
+
+    [Fact]
+    public void EnteringTheLeafPileShakesItAndTheSeedleJumpsOutAndChasesThePlayer()
+    {
+        Player p = Level();
+        SeedleSpawner pile = Find<SeedleSpawner>("SeedleSpawner");
+        Assert.Equal(0.5f, pile.transform.position.y, 2);
+        Place(p, Course.Seedle - 1.1f, 0.7f, 0.05f);
+        SeedleAI seedle = pile.GetComponentInChildren<SeedleAI>();
+        Assert.True(pile.GetComponentInChildren<Animator>().GetBool("Shaking"));
+        Hold(0.2f, KeyCode.A);
+        Assert.True(seedle.rb.position.y > 1.5f);
+        Hold(0.3f, KeyCode.A);
+        Play.Seconds(1f);
+        Assert.Single(pile.GetComponentsInChildren<SeedleAI>());
+        Assert.True(seedle.velocity.x < -1f);
+        Assert.True(seedle.rb.position.x < Course.Seedle - 1f);
+        Assert.Equal(0.4f, seedle.rb.position.y, 2);
+    }
+
+    [Fact]
+    public void TheBrachinMovesAlongItsWaypointsAndHurtsAndTheGooKillsAnEnemy()
+    {
+        Player p = Level();
+        Brachin brachin = Find<Brachin>("Brachin");
+        LeaflyAINew leafly = Find<LeaflyAINew>("LeaflyByTheGoo");
+        Place(p, Course.Goo - 2f, 0.7f, 1.4f);
+        Assert.True(brachin.transform.position.y > 3f);
+        Assert.True(leafly.poofed);
+        Assert.InRange(leafly.rb.position.x, Course.Goo, Course.Goo + 3.5f);
+        Assert.Equal(LayerMask.NameToLayer("Enemies"), Find<BrachinGoo>("BrachinGoo").gameObject.layer);
+        Play.Seconds(2f);
+        Assert.Equal(1f, brachin.transform.position.y, 1);
+
+        Hold(1f, KeyCode.A);
+        Assert.True(p.dead);
+    }
+
+    [Fact]
+    public void TheFlatheadEasesOnItsStalkCarriesThePlayerAndSinksUnderIt()
+    {
+        Player p = Level();
+        Transform head = Find<FlatheadBopperAI>("FlatheadBopper").transform.Find("Head");
+        float top = 0f, bottom = 9f;
+        for (int i = 0; i < 240; i++) { Play.Seconds(1f / 60f); top = System.Math.Max(top, head.position.y); bottom = System.Math.Min(bottom, head.position.y); }
+        Assert.Equal(3.75f, top, 1);
+        Assert.Equal(0.75f, bottom, 1);
+
+        for (int i = 0; i < 240 && head.position.y < 3.7f; i++) Play.Seconds(1f / 60f);
+        Place(p, Course.Flathead, head.position.y + 1.5f, 0.3f);
+        Assert.True(p.controller.collisions.below);
+        Assert.Equal(head.position.y + 0.95f, p.rb.position.y, 1);
+        Play.Seconds(1f);
+        Assert.InRange(head.position.y, 2.3f, 2.6f);
+        Assert.Equal(head.position.y + 0.95f, p.rb.position.y, 1);
+        Assert.False(p.dead);
+
+        Input.SetKeys(new[] { KeyCode.A });
+        top = 0f;
+        for (int i = 0; i < 60; i++) { Play.Seconds(1f / 60f); top = System.Math.Max(top, head.position.y); }
+        Assert.Equal(3.75f, top, 1);
+    }
+
+    [Fact]
+    public void ARockBlocksAWalkAndBreaksOnASlideAndSpikesHurt()
+    {
+        Player p = Level();
+        BreakableRock rock = Find<BreakableRock>("BreakableRock");
+        Place(p, Course.Rock - 3f, 0.7f);
+        Hold(0.6f, KeyCode.D);
+        Assert.Equal(Course.Rock - 0.4f, p.rb.position.x, 1);
+        Assert.True(rock.collision.activeSelf);
+
+        Place(p, Course.Rock - 3f, 0.7f);
+        Hold(0.4f, KeyCode.D, KeyCode.LeftShift);
+        Assert.False(rock.collision.activeSelf);
+        Assert.True(rock.GetComponent<Animator>().GetBool("Break"));
+        Assert.True(p.rb.position.x > Course.Rock);
+        Play.Seconds(2f);
+        Assert.True(rock == null);
+
+        Place(p, Course.Spikes - 2f, 0.7f);
+        Hold(0.5f, KeyCode.D);
+        Assert.True(p.dead);
     }
 }

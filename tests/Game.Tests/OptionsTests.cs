@@ -176,4 +176,62 @@ public class OptionsTests
         Assert.Equal(0, PlayerPrefs.GetInt("AutoSprint"));
         Assert.Contains("\"AutoSprint\": {\n    \"type\": \"int\",\n    \"value\": 0", Prefs().Replace("\r", ""));
     }
+
+    const string Keys = Frame + "Keyboard/Pages/";
+
+    /// <summary>Clicks a keyboard row's button, then presses the key to bind.</summary>
+    static void Bind(string row, KeyCode key)
+    {
+        Click(Keys + row + "/Button");
+        Press(key);
+    }
+
+    [Fact]
+    public void AKeyBindIsSavedAndUsedInTheLevelAConflictSwapsARestrictedKeyIsDeniedAndResetRestores()
+    {
+        LevelOptions();
+        Click(Frame + "Tabs/ControlsTab");
+        Bind("Page1/Attack", KeyCode.J);
+        Assert.Equal("J", Text(Keys + "Page1/Attack/Button/Text"));
+        Bind("Page1/Interact", KeyCode.F1);
+        Assert.Equal("E", Text(Keys + "Page1/Interact/Button/Text"));
+        Bind("Page1/Jump", KeyCode.D);
+        Assert.Equal("Key is already used by \"Right\"!\nReplace?", Text("LevelUI/Main/Options/Prompt/Text"));
+        Click("LevelUI/Main/Options/Prompt/Yes");
+        Play.Seconds(0.1f);
+        Assert.False(ControlMapping.occupied);
+        Assert.Equal("D", PlayerPrefs.GetString("Jump Keyboard"));
+        Assert.Equal("Space", PlayerPrefs.GetString("Right Keyboard"));
+
+        Press(KeyCode.Escape);
+        Click("LevelUI/Main/PauseMenu/Buttons/Resume");
+        Play.Hold(0.5f, KeyCode.Space);
+        Assert.True(Player.instance.velocity.x > 0f);
+        Press(KeyCode.D);
+        Assert.True(Player.instance.velocity.y > 0f);
+
+        Press(KeyCode.Escape);
+        Click("LevelUI/Main/PauseMenu/Buttons/Options");
+        Click(Frame + "Tabs/ControlsTab");
+        Click(Frame + "Keyboard/Reset");
+        Click("LevelUI/Main/Options/Prompt/Yes");
+        Assert.Equal(KeyCode.Space, PlayerInput.instance.keyboardControls.jump);
+        Assert.Equal("LeftShift", Text(Keys + "Page1/Attack/Button/Text"));
+        Assert.Equal("D", PlayerPrefs.GetString("Right Keyboard"));
+    }
+
+    [Fact]
+    public void ASwapKeyMustShowAsOneCharacter()
+    {
+        LevelOptions();
+        Click(Frame + "Tabs/ControlsTab");
+        Click(Frame + "Keyboard/Next");
+        Click(Frame + "Keyboard/Next");
+        Assert.Equal("3/3", Text(Frame + "Keyboard/Page"));
+        Bind("Page3/SwapToCardinal", KeyCode.LeftAlt);
+        Assert.Equal(KeyCode.UpArrow, PlayerInput.instance.keyboardControls.swapToCardinal);
+        Bind("Page3/SwapToCardinal", KeyCode.Keypad1);
+        Assert.Equal(KeyCode.Keypad1, PlayerInput.instance.keyboardControls.swapToCardinal);
+        Assert.Equal("Keypad1", PlayerPrefs.GetString("SwapToCardinal Keyboard"));
+    }
 }

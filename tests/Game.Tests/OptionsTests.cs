@@ -234,4 +234,64 @@ public class OptionsTests
         Assert.Equal(KeyCode.Keypad1, PlayerInput.instance.keyboardControls.swapToCardinal);
         Assert.Equal("Keypad1", PlayerPrefs.GetString("SwapToCardinal Keyboard"));
     }
+
+    /// <summary>Pushes the gamepad's stick down for a frame, as the input module's navigation reads it.</summary>
+    static void StickDown(int times = 1)
+    {
+        for (int i = 0; i < times; i++)
+        {
+            Input.SetAxis("Vertical", -1f);
+            Host.Step(1f / 60f);
+            Input.SetAxis("Vertical", 0f);
+            Play.Seconds(0.1f);
+        }
+    }
+
+    static void Trigger(string axis)
+    {
+        Input.SetAxis(axis, 1f);
+        Host.Step(1f / 60f);
+        Input.SetAxis(axis, 0f);
+        Play.Seconds(0.1f);
+    }
+
+    static string Icon(string row) => GameObject.Find(Frame + "Gamepad/" + row + "/Button/Icon").GetComponent<Image>().sprite.name;
+
+    [Fact]
+    public void WithAGamepadAButtonBindSwapsTheTriggersBindAsButtons10And11AndResetRestores()
+    {
+        Play.Level();
+        InputControl.instance.gamepadEnabled = true;
+        Press(KeyCode.JoystickButton7);
+        StickDown();
+        Press(KeyCode.JoystickButton0);
+        Press(KeyCode.JoystickButton5);
+        Press(KeyCode.JoystickButton5);
+        Assert.True(Shown(Frame + "Gamepad"));
+        StickDown();
+        Press(KeyCode.JoystickButton0);
+        Assert.Equal("QuestionMark", Icon("Jump"));
+        Press(KeyCode.JoystickButton2);
+        Assert.Equal(KeyCode.JoystickButton2, PlayerInput.instance.gamepadControls.jump);
+        Assert.Equal(KeyCode.JoystickButton0, PlayerInput.instance.gamepadControls.kick);
+        Assert.Equal("JoystickButton0", Icon("Attack"));
+
+        StickDown(2);
+        Press(KeyCode.JoystickButton0);
+        Trigger("GamepadRT");
+        StickDown(2);
+        Press(KeyCode.JoystickButton0);
+        Trigger("GamepadLT");
+        Assert.Equal("JoystickButton11", PlayerPrefs.GetString("Interact Gamepad"));
+        Assert.Equal("JoystickButton10", PlayerPrefs.GetString("ActivateSwap Gamepad"));
+        Assert.Equal("JoystickButton4", PlayerPrefs.GetString("Sprint Gamepad"));
+
+        StickDown();
+        Press(KeyCode.JoystickButton0);
+        Assert.Equal("Yes", EventSystem.current.currentSelectedGameObject.name);
+        Press(KeyCode.JoystickButton0);
+        Assert.Equal("JoystickButton0", Icon("Jump"));
+        Assert.Equal("JoystickButton10", PlayerPrefs.GetString("Sprint Gamepad"));
+        Assert.False(ControlMapping.occupied);
+    }
 }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's standalone input module (Unity UI): the Submit button submits to the selected button,
-// the arrow keys move the selection by Navigation (left and right move a selected slider by a tenth, as
+// the arrow keys (and a push of the Horizontal and Vertical axes) move the selection by Navigation (left and right move a selected slider by a tenth, as
 // Slider.OnMove does), a click on a dropdown opens its list and a click on an item picks it; the pointer that the host moves over an
 // object sends enter, exit and click.
 using System.Collections.Generic;
@@ -13,6 +13,7 @@ namespace UnityEngine.EventSystems
 
         static GameObject pointed;
         static GameObject pressed;
+        Vector2 lastStick;
 
         /// <summary>Host side: moves the pointer over the target (null: over nothing).</summary>
         public static void PointAt(GameObject target)
@@ -72,11 +73,14 @@ namespace UnityEngine.EventSystems
                 button.OnPointerClick(null);
                 return;
             }
+            Vector2 stick = new Vector2(Input.GetAxisRaw("Horizontal"), Input.GetAxisRaw("Vertical"));
+            Vector2 push = lastStick.magnitude <= 0.5f ? stick : Vector2.zero;
+            lastStick = stick;
             if (!sendNavigationEvents) return;
-            if (Input.GetKeyDown(KeyCode.UpArrow)) Move(new Vector3(0f, 1f), n => n.selectOnUp);
-            else if (Input.GetKeyDown(KeyCode.DownArrow)) Move(new Vector3(0f, -1f), n => n.selectOnDown);
-            else if (Input.GetKeyDown(KeyCode.LeftArrow)) Move(new Vector3(-1f, 0f), n => n.selectOnLeft);
-            else if (Input.GetKeyDown(KeyCode.RightArrow)) Move(new Vector3(1f, 0f), n => n.selectOnRight);
+            if (Input.GetKeyDown(KeyCode.UpArrow) || push.y > 0.5f) Move(new Vector3(0f, 1f), n => n.selectOnUp);
+            else if (Input.GetKeyDown(KeyCode.DownArrow) || push.y < -0.5f) Move(new Vector3(0f, -1f), n => n.selectOnDown);
+            else if (Input.GetKeyDown(KeyCode.LeftArrow) || push.x < -0.5f) Move(new Vector3(-1f, 0f), n => n.selectOnLeft);
+            else if (Input.GetKeyDown(KeyCode.RightArrow) || push.x > 0.5f) Move(new Vector3(1f, 0f), n => n.selectOnRight);
         }
 
         void Move(Vector3 direction, System.Func<Navigation, Selectable> explicitTarget)

@@ -294,4 +294,37 @@ public class OptionsTests
         Assert.Equal("JoystickButton10", PlayerPrefs.GetString("Sprint Gamepad"));
         Assert.False(ControlMapping.occupied);
     }
+
+    const string Book = "LevelUI/Main/HelpUI/Book/";
+
+    [Fact]
+    public void HelpOpensFromPauseTheShouldersFlipPagesWithASoundAndCancelReturnsToPause()
+    {
+        Play.Level();
+        InputControl.instance.gamepadEnabled = true;
+        InputControl.instance.vineStabDown = true;
+        Press(KeyCode.JoystickButton7);
+        StickDown();
+        Input.SetAxis("Horizontal", 1f);
+        Press();
+        Input.SetAxis("Horizontal", 0f);
+        Assert.Equal("Help", EventSystem.current.currentSelectedGameObject.name);
+        Press(KeyCode.JoystickButton0);
+        Assert.True(Shown(Book + "Pages/Basics") && !Shown("LevelUI/Main/PauseMenu"));
+        Assert.StartsWith("VINE STAB:\nHold down", GameObject.Find(Book + "Pages").transform.Find("Pistachio/VineStab").GetComponent<Text>().text);
+        Assert.Equal("Basics", EventSystem.current.currentSelectedGameObject.name);
+
+        Press(KeyCode.JoystickButton5);
+        Assert.True(Shown(Book + "Pages/Cardinal") && !Shown(Book + "Pages/Basics"));
+        Assert.Contains(AudioManager.instance.soundEffects.UI, s => s.name.StartsWith("PageTurn") && s.source.isPlaying);
+        Press(KeyCode.JoystickButton4);
+        Press(KeyCode.JoystickButton4);
+        Assert.True(Shown(Book + "Pages/Basics"));
+        Assert.Equal(11f, GameObject.Find(Book + "Bookmarks/Exit").GetComponent<RectTransform>().anchoredPosition.y);
+
+        Press(KeyCode.JoystickButton1);
+        Assert.False(Shown(Book));
+        Assert.True(Shown("LevelUI/Main/PauseMenu"));
+        Assert.Equal("Help", EventSystem.current.currentSelectedGameObject.name);
+    }
 }

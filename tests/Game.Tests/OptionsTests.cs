@@ -327,4 +327,36 @@ public class OptionsTests
         Assert.True(Shown("LevelUI/Main/PauseMenu"));
         Assert.Equal("Help", EventSystem.current.currentSelectedGameObject.name);
     }
+
+    static InputControl.eInputState Device => InputControl.instance.GetInputState();
+
+    [Fact]
+    public void InputControlTakesTheGamepadOnlyWhenEnabledSelectsItsButtonAndHidesTheCursorOutsideLevelUI()
+    {
+        Play.Start("NewTitle");
+        Input.SetJoystickNames("Pad");
+        TitleOptions(true);
+        Press(KeyCode.Escape);
+        Press(KeyCode.JoystickButton3);
+        Assert.Equal(InputControl.eInputState.MouseKeyboard, Device);
+        InputControl.instance.gamepadEnabled = true;
+        Press(KeyCode.JoystickButton3);
+        Assert.Equal(InputControl.eInputState.Controller, Device);
+        Assert.Equal("Play", EventSystem.current.currentSelectedGameObject.name);
+        Assert.True(Cursor.visible);
+        Input.mousePosition = new Vector3(100f, 100f);
+        Press();
+        Assert.Equal(InputControl.eInputState.MouseKeyboard, Device);
+        Assert.Null(EventSystem.current.currentSelectedGameObject);
+
+        Play.Start("Credits");
+        Input.SetJoystickNames("Pad");
+        PlayerPrefs.SetInt("GamepadEnabled", 1);
+        Play.Until("Preload", 1f);
+        Play.Until("Credits", 1f);
+        Press(KeyCode.JoystickButton3);
+        Assert.False(Cursor.visible);
+        Press(KeyCode.Return);
+        Assert.True(Cursor.visible);
+    }
 }

@@ -14,6 +14,15 @@ public static partial class Scenes
     static readonly string[] KeyboardActions = { "Jump", "Attack", "Interact", "Sprint", "ActivateSwap", "Up", "Left", "Down", "Right", "SwapToCardinal", "SwapToAzura", "SwapToPistachio", "SwapToBanana" };
     static readonly int[] KeyboardPageSizes = { 5, 4, 4 };
 
+    /// <summary>The level UI's world canvas follows the main UI's scale; its pixel font is drawn unfiltered.</summary>
+    static void UIScalers(LevelUIMain ui, CanvasScaler mainScaler)
+    {
+        ui.worldCanvas.AddComponent<CanvasScaler>();
+        Set(ui.worldCanvas.AddComponent<LevelUIScaler>(), "mainUICanvasScaler", mainScaler);
+        Font font = new Font { name = "PixelFont", material = new Material(Shader.Find("Font")) { mainTexture = Texture("PixelFont") } };
+        Set(ui.gameObject.AddComponent<FontFix>(), "fonts", new[] { font });
+    }
+
     /// <summary>PlayerInput's gamepad button glyphs: a blank sprite for each joystick button.</summary>
     static void GamepadGlyphs(PlayerInput input)
     {
@@ -25,6 +34,9 @@ public static partial class Scenes
     static void OptionsMenu(OptionsMain main, GameObject frame)
     {
         OptionsPrompt prompt = main.gameObject.AddComponent<OptionsPrompt>();
+        RectTransform background = TitleRect("Background", frame.transform, 0f, 0f);
+        background.gameObject.AddComponent<Image>();
+        Set(main.gameObject.AddComponent<ImageSizeToScreenSize>(), "image", background);
         OptionTabs optionTabs = frame.AddComponent<OptionTabs>();
         RectTransform square = TitleRect("SelectionSquare", frame.transform, 0f, 0f);
         square.gameObject.AddComponent<Image>();
@@ -32,7 +44,9 @@ public static partial class Scenes
 
         Transform tabRow = TitleRect("Tabs", frame.transform, 0f, 200f);
         RectTransform tooltip = TitleRect("Tooltip", tabRow, 0f, -50f);
-        TitleLabel("Text", tooltip, "", 0f, 0f);
+        Text tip = TitleLabel("Text", tooltip, "", 0f, 0f);
+        tip.fontSize = 24;
+        tip.gameObject.AddComponent<VVTextOutline>();
         string[] names = { "General", "Audio", "Controls", "Video", "ExitAndSave" };
         string[] tips = { "Gameplay and interface", "Volume", "Keyboard and gamepad", "Screen and camera", "Save and go back" };
         GameObject[] sections = names.Take(4).Concat(new[] { "Keyboard", "Gamepad" }).Select(n => TitleRect(n, frame.transform, 0f, 0f).gameObject).ToArray();
@@ -66,6 +80,7 @@ public static partial class Scenes
         GameObject box = TitleRect("Prompt", main.transform, 0f, 0f).gameObject;
         prompt.promptFrame = box;
         prompt.promptText = TitleLabel("Text", box.transform, "", 0f, 50f);
+        prompt.promptText.gameObject.AddComponent<UITextScale>().ratio = 3f;
         prompt.confirmButton = TitleUIButton("Yes", box.transform, "YES", -100f, -60f, prompt.ConfirmAction).gameObject;
         TitleUIButton("No", box.transform, "NO", 100f, -60f, prompt.CancelAction);
         box.SetActive(false);
@@ -228,6 +243,7 @@ public static partial class Scenes
     {
         HelpUI help = Make("HelpUI", screen).AddComponent<HelpUI>();
         GameObject book = TitleRect("Book", help.transform, 0f, 0f).gameObject;
+        book.AddComponent<UICanvasScale>().screenRatioScale = true;
         Transform pages = TitleRect("Pages", book.transform, 0f, 0f);
         Transform bookmarks = TitleRect("Bookmarks", book.transform, 0f, 250f);
         TitleUIButton("Exit", bookmarks, "X", -300f, 0f, help.CloseHelpUI).gameObject.AddComponent<HelpUITabs>();

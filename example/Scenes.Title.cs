@@ -218,6 +218,7 @@ public static partial class Scenes
         Set(optionsMain, "optionsFrame", frame);
         Set(optionsMain, "pauseMenuOptionsButton", options.gameObject);
         HelpBook(screen.transform, pauseButtons);
+        UIScalers(ui, optionsCanvas.GetComponent<CanvasScaler>());
         return ui;
     }
 

@@ -109,7 +109,7 @@ public static partial class Scenes
         RectTransform card = TitleRect("LevelCard", page, 0f, 0f);
         card.sizeDelta = new Vector2(120f, 64f);
         card.gameObject.AddComponent<Button>();
-        TitleLabel("LevelName", card, "", 0f, 24f);
+        TitleLabel("LevelName", card, "", 0f, 24f).gameObject.AddComponent<WorldMapTextOutline>();
         TitleLabel("TimeText", TitleRect("TimeScoreCard", card, -30f, -20f), "", 0f, 0f);
         TitleLabel("ScoreText", TitleRect("GemScoreCard", card, 30f, -20f), "", 0f, 0f);
         RectTransform art = TitleRect("LevelImage", card, 0f, 0f);

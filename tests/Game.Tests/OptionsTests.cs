@@ -359,4 +359,37 @@ public class OptionsTests
         Press(KeyCode.Return);
         Assert.True(Cursor.visible);
     }
+
+    [Fact]
+    public void TheUILayoutFollowsTheScreenTheFontSizesAndTheMainScale()
+    {
+        TitleOptions();
+        Assert.False(Shown("LevelUI/WorldCanvas") || Shown("LevelUI/CharWheel"));
+        Assert.Equal(FilterMode.Point, GameObject.Find("LevelUI").GetComponent<FontFix>().Get<Font[]>("fonts")[0].material.mainTexture.filterMode);
+
+        LevelOptions();
+        Assert.True(Shown("LevelUI/WorldCanvas") && Shown("LevelUI/CharWheel"));
+        Click(Frame + "Tabs/VideoTab");
+        Pick("Resolution", "Item 2: 1280x1024");
+        Assert.Equal(new Vector2(1280f, 1024f), GameObject.Find(Frame + "Background").GetComponent<RectTransform>().sizeDelta);
+        Assert.Equal(30, GameObject.Find("LevelUI/Main/Options/Prompt/Text").GetComponent<Text>().fontSize);
+        Click("LevelUI/Main/Options/Prompt/Yes");
+        Click(Frame + "Video/UIScale/Slider");
+        Press(KeyCode.LeftArrow);
+        Assert.Equal(new Vector2(800f, 622.5f), GameObject.Find("LevelUI/WorldCanvas").GetComponent<CanvasScaler>().referenceResolution);
+        Assert.Equal(new Vector2(1.5f, -1.5f), GameObject.Find(Frame + "Tabs").GetComponentInChildren<UnityEngine.UI.Extensions.BestFitOutline>(true).effectDistance);
+
+        Press(KeyCode.Escape);
+        Click("LevelUI/Main/PauseMenu/Buttons/Help");
+        RectTransform book = GameObject.Find("LevelUI/Main/HelpUI/Book").GetComponent<RectTransform>();
+        Assert.Equal(new Vector2(0f, -0.3125f), book.anchorMin);
+        Assert.Equal(new Vector2(1f, 0.9375f), book.anchorMax);
+
+        Play.Start("WorldMap", true);
+        Play.Until("Preload", 1f);
+        Play.Until("WorldMap", 1f);
+        Play.Seconds(0.1f);
+        WorldMapTextOutline name = Object.FindObjectOfType<WorldMapTextOutline>();
+        Assert.Equal(new Vector2(1.75f, 0f), name.GetComponent<UnityEngine.UI.Extensions.BestFitOutline>().effectDistance);
+    }
 }

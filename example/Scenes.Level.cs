@@ -52,6 +52,7 @@ public static partial class Scenes
         ui.isLevel = true;
         ui.worldCanvas.AddComponent<Canvas>();
         ui.charWheel.gameObject.AddComponent<Canvas>();
+        LevelVideoSliders(ui);
         Transform screen = ui.screenCanvas.transform;
 
         LevelHUD hud = Make("HUD", screen).AddComponent<LevelHUD>();

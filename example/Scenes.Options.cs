@@ -222,6 +222,16 @@ public static partial class Scenes
         Set(video, "UIScaleSlider", uiScale);
     }
 
+    /// <summary>In a level, the video page's sliders also scale the character wheel's canvas and set the camera zoom each frame (VideoSliders).</summary>
+    static void LevelVideoSliders(LevelUIMain ui)
+    {
+        Transform video = ui.screenCanvas.transform.Find("Options/Frame/Video");
+        VideoSliders sliders = video.gameObject.AddComponent<VideoSliders>();
+        Set(sliders, "UIScale", video.Find("UIScale"));
+        Set(sliders, "cameraZoom", video.Find("CameraZoom"));
+        Set(sliders, "screenCanvasScaler", ui.charWheel.gameObject.AddComponent<CanvasScaler>());
+    }
+
     /// <summary>A dropdown with its options' texts, as the scene lists them.</summary>
     static Dropdown OptionDropdown(string name, Transform parent, float y, GameObject tab, params string[] options)
     {

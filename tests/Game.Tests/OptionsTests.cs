@@ -124,7 +124,7 @@ public class OptionsTests
     }
 
     [Fact]
-    public void VideoSettingsApplyAtOnceAndAnUnconfirmedResolutionRevertsAfterFiveSeconds()
+    public void VideoSettingsApplyAtOnceAnUnconfirmedResolutionRevertsAfterFiveSecondsAndTheSlidersScaleTheWheel()
     {
         LevelOptions();
         Click(Frame + "Tabs/VideoTab");
@@ -150,6 +150,7 @@ public class OptionsTests
         Click(Frame + "Video/UIScale/Slider");
         Press(KeyCode.RightArrow);
         Assert.Equal(new Vector2(800f, 577.5f), GameObject.Find("LevelUI/Main/Options").GetComponent<CanvasScaler>().referenceResolution);
+        Assert.Equal(new Vector2(760f, 600f), GameObject.Find("LevelUI/CharWheel").GetComponent<CanvasScaler>().referenceResolution);
         Click(Frame + "Video/CameraZoom/Slider");
         Press(KeyCode.LeftArrow);
         Assert.Equal(0.975f, CameraController.instance.defaultZoomFactor, 3);

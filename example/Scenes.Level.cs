@@ -67,28 +67,6 @@ public static partial class Scenes
         timer.gameObject.AddComponent<RectTransform>();
         Set(timer, "timer", timer.gameObject.AddComponent<Text>());
 
-        // The pause menu's help book: a close bookmark and a bookmark for each tab.
-        HelpUI help = Make("Help", screen).AddComponent<HelpUI>();
-        GameObject helpMain = TitleRect("HelpMain", help.transform, 0f, 0f).gameObject;
-        Transform tabs = TitleRect("Tabs", helpMain.transform, 0f, 0f);
-        Transform bookmarks = TitleRect("Bookmarks", helpMain.transform, 0f, 200f);
-        TitleUIButton("Close", bookmarks, "X", -200f, 0f, help.CloseHelpUI);
-        foreach (string tab in new[] { "Moves", "Characters" })
-        {
-            TitleLabel("Text", TitleRect(tab, tabs, 0f, 0f), tab.ToUpper(), 0f, 0f).transform.parent.gameObject.SetActive(false);
-            GameObject page = tabs.Find(tab).gameObject;
-            TitleUIButton(tab, bookmarks, tab.ToUpper(), 0f, 0f, () => help.SwitchTab(page));
-        }
-        helpMain.SetActive(false);
-        Button helpButton = screen.Find("PauseMenu/Buttons/Help").GetComponent<Button>();
-        helpButton.onClick.AddListener(help.OpenHelpUI);
-        Set(help, "main", helpMain);
-        Set(help, "pauseMenuOptionsButton", helpButton.gameObject);
-        Set(help, "tabContainer", tabs);
-        Set(help, "bookmarkContainer", bookmarks);
-        Set(help, "vineStabText", TitleLabel("VineStab", tabs.Find("Moves"), "", 0f, -100f));
-        Parts(help, help.transform);
-        foreach (string character in new[] { "Cardinal", "Azura", "Pistachio", "Banana" }) TitleRect(character, screen.Find("PauseMenu/Characters"), 0f, 0f).gameObject.AddComponent<Image>().sprite = Placeholder(character);
         TitleLabel("PauseText", screen.Find("PauseMenu/PauseContainer/Normal"), "PAUSED", 0f, 0f).gameObject.AddComponent<PauseText>();
 
         // The intro's bars and title, over the level when it is entered from the map or restarted.

@@ -228,14 +228,16 @@ public class AudioTests
         Transform trees = GameObject.Find("ParallaxBackgrounds/Forest/Trees").transform;
         Transform[] clouds = cam.Find("Clouds").Cast<Transform>().ToArray();
         float[] cloudX = clouds.Select(c => c.localPosition.x).ToArray();
-        float treesX = trees.localPosition.x, hillsX = hills.localPosition.x, camMoved = 25f - cam.position.x;
-        cam.position = new Vector3(25f, cam.position.y, cam.position.z);
+        float treesX = trees.localPosition.x, hillsX = hills.localPosition.x, camMoved = 100f;
+        cam.position += Vector3.right * camMoved;
         Play.Seconds(1f);
         Assert.Equal(hillsX + camMoved * 0.5f, hills.localPosition.x, 3);
-        Assert.Equal(hillsX + camMoved * 0.5f + 40f, hills.Find("Hills0").position.x, 3);
+        float[] layers = hills.Cast<Transform>().Select(h => h.position.x).OrderBy(x => x).ToArray();
+        Assert.InRange(cam.position.x, layers[0], layers[2]);
+        Assert.Equal(new[] { 20f, 20f }, new[] { layers[1] - layers[0], layers[2] - layers[1] });
         Assert.Equal(4f, BackgroundMain.instance.transform.position.y);
         Assert.Equal(treesX + camMoved * 0.5f, trees.localPosition.x, 3);
-        Assert.Equal(25f, GameObject.Find("ParallaxBackgrounds/Forest/Sky").transform.position.x);
+        Assert.Equal(cam.position.x, GameObject.Find("ParallaxBackgrounds/Forest/Sky").transform.position.x);
         Assert.True(clouds.Length > 5);
         for (int i = 0; i < clouds.Length; i++)
         {

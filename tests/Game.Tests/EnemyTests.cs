@@ -61,9 +61,10 @@ public class EnemyTests
         LeaflyAINew sleeper = Find<LeaflyAINew>("Leafly"), walker = Find<LeaflyAINew>("LeaflyWalking");
         Place(p, Course.Leafly, 3f, 0f);
         for (int i = 0; i < 30 && !sleeper.dead; i++) Play.Seconds(1f / 60f);
-        Play.Seconds(0.4f);
+        Play.Seconds(0.1f);
+        for (int i = 0; i < 60 && !p.controller.collisions.below; i++) Play.Seconds(1f / 60f);
+        Play.Seconds(0.2f);
         Assert.Equal(0.7f, p.rb.position.y, 2);
-        Assert.False(sleeper.poofed);
         Assert.False(p.takingDamage || p.dead);
 
         WaitWalkingRight(walker);

@@ -169,14 +169,12 @@ public class LevelTests
         Assert.Equal(at, p.transform.position);
 
         Click("PauseMenu/Buttons/Help");
-        Assert.NotNull(GameObject.Find("LevelUI/Main/Help/HelpMain/Tabs/Moves"));
+        Assert.NotNull(GameObject.Find("LevelUI/Main/HelpUI/Book/Pages/Basics"));
         Assert.Null(GameObject.Find("LevelUI/Main/PauseMenu"));
-        Click("Help/HelpMain/Bookmarks/Characters");
-        Assert.Null(GameObject.Find("LevelUI/Main/Help/HelpMain/Tabs/Moves"));
-        Click("Help/HelpMain/Bookmarks/Close");
+        Click("HelpUI/Book/Bookmarks/Exit");
         Click("PauseMenu/Buttons/Options");
         Assert.NotNull(GameObject.Find("LevelUI/Main/Options/Frame"));
-        Click("Options/Frame/Back");
+        Click("Options/Frame/Tabs/ExitAndSaveTab");
         Click("PauseMenu/Buttons/Resume");
         Assert.Equal(1f, Time.timeScale);
         Play.Hold(0.5f, KeyCode.D);

@@ -8,6 +8,7 @@ public static partial class Scenes
     public static partial class Course
     {
         public const float Gems = 165f, Coins = 175f, Checkpoint1 = 190f, Hazard = 200f, Checkpoint2 = 210f,
+            DoorIn = 220f, DoorOut = 240f, ChunkTrigger = 250f,
             CameraZoom = 270f, CameraBoundsTrigger = 280f, Goal = 620f;
     }
 
@@ -29,8 +30,47 @@ public static partial class Scenes
         hazard.GetComponent<BoxCollider2D>().isTrigger = true;
         hazard.AddComponent<DamageTrigger>();
 
+        DoorStations();
         CameraStations();
         GoalStation();
+    }
+
+    /// <summary>
+    /// A pair of doors (the up key at the first leads out of the second and into its chunk), the
+    /// level's tile chunks, and a section that a ChunkTrigger shows while the player is inside it.
+    /// </summary>
+    static void DoorStations()
+    {
+        Door doorIn = DoorStation("DoorIn", Course.DoorIn);
+        Door doorOut = DoorStation("DoorOut", Course.DoorOut);
+        doorIn.connectedDoor = doorOut.gameObject;
+        doorOut.connectedDoor = doorIn.gameObject;
+        doorOut.chunkName = "Chunk2";
+
+        LevelTileChunkManager chunks = Make("LevelTileChunks", null).AddComponent<LevelTileChunkManager>();
+        chunks.chunks = new[] { Make("Chunk1", chunks.transform), Make("Chunk2", chunks.transform) };
+        chunks.currentChunk = chunks.chunks[0];
+
+        GameObject trigger = Make("ChunkTrigger", null);
+        trigger.transform.position = new Vector3(Course.ChunkTrigger + 5f, 5f);
+        BoxCollider2D box = trigger.AddComponent<BoxCollider2D>();
+        box.size = new Vector2(10f, 10f);
+        box.isTrigger = true;
+        Set(trigger.AddComponent<ChunkTrigger>(), "chunk", Make("ChunkSection", trigger.transform));
+    }
+
+    static Door DoorStation(string name, float x)
+    {
+        GameObject root = Make(name, null);
+        root.transform.position = new Vector3(x, 1f);
+        root.AddComponent<CircleCollider2D>().radius = 1f;
+        root.GetComponent<CircleCollider2D>().isTrigger = true;
+        Door door = root.AddComponent<Door>();
+        Animator animator = Make("DoorSprite", root.transform).AddComponent<Animator>();
+        Set(door, "doorOnEnter", animator);
+        Set(door, "doorOnExit", animator);
+        root.AddComponent<Interact>();
+        return door;
     }
 
     /// <summary>

@@ -65,6 +65,18 @@ public static partial class Scenes
         timer.gameObject.AddComponent<RectTransform>();
         Set(timer, "timer", timer.gameObject.AddComponent<Text>());
 
+        // The interact prompts over doors and NPCs: the up arrow or the interact key, or the gamepad's.
+        Transform prompts = Make("InteractPrompt", ui.worldCanvas.transform).transform;
+        ui.keyboardInteractButton = Make("Keyboard", prompts);
+        Sprite("Up", ui.keyboardInteractButton.transform, Vector3.zero);
+        TitleLabel("Key", ui.keyboardInteractButton.transform, "", 0f, 0f);
+        ui.keyboardInteractButton.SetActive(false);
+        Transform gamepadPrompts = Make("GamepadPrompt", ui.worldCanvas.transform).transform;
+        ui.gamepadInteractButton = Sprite("Gamepad", gamepadPrompts, Vector3.zero).gameObject;
+        ui.gamepadInteractButton.SetActive(false);
+        ui.gamepadUpButton = Sprite("GamepadUp", gamepadPrompts, Vector3.zero).gameObject;
+        ui.gamepadUpButton.SetActive(false);
+
         // The pause menu's help book: a close bookmark and a bookmark for each tab.
         HelpUI help = Make("Help", screen).AddComponent<HelpUI>();
         GameObject helpMain = TitleRect("HelpMain", help.transform, 0f, 0f).gameObject;

@@ -269,6 +269,27 @@ public class LevelTests
         Assert.Equal(size * 1.75f / 1.25f, cam.cam.orthographicSize, 2);
     }
 
+    [Fact]
+    public void TheUpKeyAtADoorLeadsOutOfTheConnectedDoorIntoItsChunkAndSetsACheckpoint()
+    {
+        Player p = Play.Level(debug: true);
+        Place(p, Course.DoorIn - 0.5f);
+        Assert.NotNull(GameObject.Find("LevelUI/WorldCanvas/InteractPrompt/Keyboard/Up"));
+        Play.Hold(0.05f, KeyCode.W);
+        Assert.True(PlayerInput.instance.inputDisabled);
+        Play.Seconds(5f);
+        Assert.False(PlayerInput.instance.inputDisabled);
+        Assert.Equal(Course.DoorOut, p.rb.position.x, 0);
+        Assert.Equal(Course.DoorOut + 2.2f, CheckpointManager.instance.checkpointPosition.x, 1);
+        Assert.Equal("Chunk2", LevelTileChunkManager.instance.currentChunk.name);
+        Assert.Null(GameObject.Find("LevelTileChunks/Chunk1"));
+
+        GameObject section = GameObject.Find("ChunkTrigger").transform.Find("ChunkSection").gameObject;
+        Assert.False(section.activeSelf);
+        Place(p, Course.ChunkTrigger + 3f);
+        Assert.True(section.activeSelf);
+    }
+
     static void Click(string button)
     {
         GameObject.Find("LevelUI/Main/" + button).GetComponent<Button>().onClick.Invoke();

@@ -8,7 +8,7 @@ public static partial class Scenes
     public static partial class Course
     {
         public const float Gems = 165f, Coins = 175f, Checkpoint1 = 190f, Hazard = 200f, Checkpoint2 = 210f,
-            DoorIn = 220f, DoorOut = 240f, ChunkTrigger = 250f,
+            DoorIn = 220f, DoorOut = 240f, ChunkTrigger = 250f, Npc = 262f,
             CameraZoom = 270f, CameraBoundsTrigger = 280f, Goal = 620f;
     }
 
@@ -31,6 +31,7 @@ public static partial class Scenes
         hazard.AddComponent<DamageTrigger>();
 
         DoorStations();
+        NpcStation();
         CameraStations();
         GoalStation();
     }
@@ -57,6 +58,23 @@ public static partial class Scenes
         box.size = new Vector2(10f, 10f);
         box.isTrigger = true;
         Set(trigger.AddComponent<ChunkTrigger>(), "chunk", Make("ChunkSection", trigger.transform));
+    }
+
+    /// <summary>An NPC whose first dialogue ends with two replies: the first jumps to its second dialogue.</summary>
+    static void NpcStation()
+    {
+        GameObject npc = Sprite("NPC", null, new Vector3(Course.Npc, 1f)).gameObject;
+        npc.AddComponent<CircleCollider2D>().radius = 1.5f;
+        npc.GetComponent<CircleCollider2D>().isTrigger = true;
+        DialogueData data = npc.AddComponent<DialogueData>();
+        data.bubbleArrow = true;
+        data.dialogueTree = new[]
+        {
+            new DialogueData.dialogueData { dialogue = new[] { "Hello, traveller.", "Shall I tell you about the goal?" } },
+            new DialogueData.dialogueData { dialogue = new[] { "Pop the balloon at the end!" } },
+        };
+        data.responseTree = new[] { new DialogueData.responseData { responses = new[] { "Yes [1]", "No" } } };
+        npc.AddComponent<Interact>();
     }
 
     static Door DoorStation(string name, float x)

@@ -65,17 +65,37 @@ public static partial class Scenes
         timer.gameObject.AddComponent<RectTransform>();
         Set(timer, "timer", timer.gameObject.AddComponent<Text>());
 
-        // The interact prompts over doors and NPCs: the up arrow or the interact key, or the gamepad's.
+        // The interact prompts over doors and NPCs: the up arrow or the interact key, or the gamepad's
+        // (the keyboard's shown, as Interact finds its label when it wakes).
         Transform prompts = Make("InteractPrompt", ui.worldCanvas.transform).transform;
         ui.keyboardInteractButton = Make("Keyboard", prompts);
         Sprite("Up", ui.keyboardInteractButton.transform, Vector3.zero);
         TitleLabel("Key", ui.keyboardInteractButton.transform, "", 0f, 0f);
-        ui.keyboardInteractButton.SetActive(false);
         Transform gamepadPrompts = Make("GamepadPrompt", ui.worldCanvas.transform).transform;
         ui.gamepadInteractButton = Sprite("Gamepad", gamepadPrompts, Vector3.zero).gameObject;
         ui.gamepadInteractButton.SetActive(false);
         ui.gamepadUpButton = Sprite("GamepadUp", gamepadPrompts, Vector3.zero).gameObject;
         ui.gamepadUpButton.SetActive(false);
+
+        // The dialogue box: its frame with the text and the finished arrow, the reply frame, the bubble.
+        DialogueManager dialogue = Make("Dialogue", screen).AddComponent<DialogueManager>();
+        RectTransform dialogueFrame = TitleRect("Frame", dialogue.transform, 0f, -200f);
+        dialogueFrame.gameObject.AddComponent<Image>();
+        Set(dialogue, "textField", TitleLabel("Text", dialogueFrame, "", 0f, 0f));
+        RectTransform finished = TitleRect("FinishedArrow", dialogueFrame, 200f, -40f);
+        Set(dialogue, "dialogueFinishedArrow", finished.gameObject.AddComponent<SpriteRenderer>());
+        RectTransform replies = TitleRect("Responses", dialogue.transform, 200f, -100f);
+        Text reply = TitleLabel("Response", replies, "", 0f, 0f);
+        reply.gameObject.AddComponent<Button>();
+        Set(dialogue, "responseText", reply);
+        replies.gameObject.SetActive(false);
+        dialogueFrame.gameObject.SetActive(false);
+        RectTransform bubble = TitleRect("Background", dialogue.transform, 0f, -200f);
+        bubble.gameObject.AddComponent<SpriteRenderer>();
+        Set(dialogue, "dialogueBackground", bubble);
+        Set(dialogue, "speakerArrowInner", TitleRect("ArrowInner", bubble, 0f, 0f).gameObject.AddComponent<SpriteRenderer>());
+        Set(dialogue, "speakerArrowOuter", TitleRect("ArrowOuter", bubble, 0f, 0f).gameObject.AddComponent<SpriteRenderer>());
+        Set(dialogue, "objectsToHideOnEnabled", new[] { hud.gameObject });
 
         // The pause menu's help book: a close bookmark and a bookmark for each tab.
         HelpUI help = Make("Help", screen).AddComponent<HelpUI>();

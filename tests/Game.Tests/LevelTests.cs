@@ -290,6 +290,33 @@ public class LevelTests
         Assert.True(section.activeSelf);
     }
 
+    [Fact]
+    public void TheInteractKeyAtAnNpcTypesItsDialogueOffersRepliesAndAReplyJumpsToAnotherDialogue()
+    {
+        Player p = Play.Level(debug: true);
+        Place(p, Course.Npc - 1f);
+        Play.Hold(0.05f, KeyCode.E);
+        Assert.True(PlayerInput.instance.inputDisabled);
+        Assert.True(EnemyManager.instance.pauseEnemies);
+        Text text = DialogueManager.instance.Get<Text>("textField");
+        Play.Seconds(0.35f);
+        Assert.InRange(text.text.Length, 1, "Hello, traveller.".Length - 1);
+        Play.Hold(0.05f, KeyCode.Space);
+        Assert.Equal("Hello, traveller.", text.text);
+        Play.Hold(0.05f, KeyCode.Space);
+        Play.Seconds(2f);
+        Assert.Equal("Shall I tell you about the goal?", text.text);
+        Assert.Equal(" Yes", GameObject.Find("LevelUI/Main/Dialogue/Responses/Response").GetComponent<Text>().text);
+        Click("Dialogue/Responses/Response");
+        Play.Seconds(2f);
+        Assert.Equal("Pop the balloon at the end!", text.text);
+        Play.Hold(0.05f, KeyCode.Space);
+        Play.Seconds(0.5f);
+        Assert.False(PlayerInput.instance.inputDisabled);
+        Assert.False(EnemyManager.instance.pauseEnemies);
+        Assert.Null(GameObject.Find("LevelUI/Main/Dialogue/Frame"));
+    }
+
     static void Click(string button)
     {
         GameObject.Find("LevelUI/Main/" + button).GetComponent<Button>().onClick.Invoke();

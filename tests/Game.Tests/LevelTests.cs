@@ -317,6 +317,25 @@ public class LevelTests
         Assert.Null(GameObject.Find("LevelUI/Main/Dialogue/Frame"));
     }
 
+    [Fact]
+    public void ATransitionCoversTheScreenCleansUpTheLevelShowsTheLoadScreenLoadsTheSceneAndUncovers()
+    {
+        Player p = Play.Level(debug: true);
+        CollectibleManager collectibles = CollectibleManager.instance;
+        Transitions.DoTransition().SetStyle(TransitionStyle.Fade, TransitionStyle.Circle).SetDuration(0.5f).SetScene("2-1").ShowLoadScreen();
+        Play.Seconds(0.6f);
+        Assert.True(Transitions.ScreenCovered);
+        Assert.False(collectibles);
+        Assert.False(p.gameObject.activeSelf);
+        Assert.NotNull(GameObject.Find("GameManager/Transitions/LoadScreen"));
+        Play.Until("2-1", 2f);
+        Play.Seconds(2f);
+        Assert.False(Transitions.TransitionPlaying);
+        Assert.Null(GameObject.Find("GameManager/Transitions/LoadScreen"));
+        Assert.Equal("2-1", Transitions.lastLoadedScene);
+        Assert.True(Player.instance.gameObject.activeSelf);
+    }
+
     static void Click(string button)
     {
         GameObject.Find("LevelUI/Main/" + button).GetComponent<Button>().onClick.Invoke();

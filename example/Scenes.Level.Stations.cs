@@ -9,7 +9,7 @@ public static partial class Scenes
     {
         public const float Gems = 165f, Coins = 175f, Checkpoint1 = 190f, Hazard = 200f, Checkpoint2 = 210f,
             DoorIn = 220f, DoorOut = 240f, ChunkTrigger = 250f, Npc = 262f,
-            CameraZoom = 270f, CameraBoundsTrigger = 280f, Goal = 620f;
+            CameraZoom = 270f, CameraBoundsTrigger = 280f, AreaTransition = 286f, Goal = 620f;
     }
 
     static partial void LevelStations()
@@ -51,6 +51,18 @@ public static partial class Scenes
         LevelTileChunkManager chunks = Make("LevelTileChunks", null).AddComponent<LevelTileChunkManager>();
         chunks.chunks = new[] { Make("Chunk1", chunks.transform), Make("Chunk2", chunks.transform) };
         chunks.currentChunk = chunks.chunks[0];
+
+        // A passage to another area: the player jumps up from below onto a ledge at x 296, into chunk 1, in section 2.
+        GameObject passage = Make("AreaTransition", null);
+        passage.transform.position = new Vector3(Course.AreaTransition, 1f);
+        passage.AddComponent<BoxCollider2D>().isTrigger = true;
+        Level2Transitions area = passage.AddComponent<Level2Transitions>();
+        Set(area, "sectionNum", 2);
+        Set(area, "moveTo", new Vector2(Course.AreaTransition + 10f, 15.7f));
+        BoxCollider2D ledge = Solid("AreaLedge", new Vector2(Course.AreaTransition + 6f, 13.2f), new Vector2(Course.AreaTransition + 14f, 13.5f));
+        ledge.tag = "One-sided";
+        ledge.gameObject.layer = LayerMask.NameToLayer("Platforms");
+        Set(area, "loadSection", "Chunk1");
 
         GameObject trigger = Make("ChunkTrigger", null);
         trigger.transform.position = new Vector3(Course.ChunkTrigger + 5f, 5f);

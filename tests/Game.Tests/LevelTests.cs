@@ -288,6 +288,18 @@ public class LevelTests
         Assert.False(section.activeSelf);
         Place(p, Course.ChunkTrigger + 3f);
         Assert.True(section.activeSelf);
+
+        // A passage to another area moves the player into its chunk and section, jumping up from below.
+        Place(p, Course.AreaTransition - 2f);
+        Play.Hold(0.4f, KeyCode.D);
+        Assert.True(PlayerInput.instance.inputDisabled);
+        Play.Seconds(4f);
+        Assert.False(PlayerInput.instance.inputDisabled);
+        Assert.Equal(Course.AreaTransition + 10f, p.rb.position.x, 1);
+        Assert.Equal(14.2f, p.rb.position.y, 1);
+        Assert.True(p.controller.collisions.below);
+        Assert.Equal("Chunk1", LevelTileChunkManager.instance.currentChunk.name);
+        Assert.Equal(2, SectionUnload.section);
     }
 
     [Fact]

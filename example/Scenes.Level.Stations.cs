@@ -8,7 +8,8 @@ public static partial class Scenes
     public static partial class Course
     {
         public const float Gems = 165f, Coins = 175f, Checkpoint1 = 190f, Hazard = 200f, Checkpoint2 = 210f,
-            CameraZoom = 270f, CameraBoundsTrigger = 280f, Goal = 620f;
+            DoorIn = 220f, DoorOut = 240f, ChunkTrigger = 250f, Npc = 262f,
+            CameraZoom = 270f, CameraBoundsTrigger = 280f, AreaTransition = 286f, Goal = 620f;
     }
 
     static partial void LevelStations()
@@ -29,8 +30,77 @@ public static partial class Scenes
         hazard.GetComponent<BoxCollider2D>().isTrigger = true;
         hazard.AddComponent<DamageTrigger>();
 
+        DoorStations();
+        NpcStation();
         CameraStations();
         GoalStation();
+    }
+
+    /// <summary>
+    /// A pair of doors (the up key at the first leads out of the second and into its chunk), the
+    /// level's tile chunks, and a section that a ChunkTrigger shows while the player is inside it.
+    /// </summary>
+    static void DoorStations()
+    {
+        Door doorIn = DoorStation("DoorIn", Course.DoorIn);
+        Door doorOut = DoorStation("DoorOut", Course.DoorOut);
+        doorIn.connectedDoor = doorOut.gameObject;
+        doorOut.connectedDoor = doorIn.gameObject;
+        doorOut.chunkName = "Chunk2";
+
+        LevelTileChunkManager chunks = Make("LevelTileChunks", null).AddComponent<LevelTileChunkManager>();
+        chunks.chunks = new[] { Make("Chunk1", chunks.transform), Make("Chunk2", chunks.transform) };
+        chunks.currentChunk = chunks.chunks[0];
+
+        // A passage to another area: the player jumps up from below onto a ledge at x 296, into chunk 1, in section 2.
+        GameObject passage = Make("AreaTransition", null);
+        passage.transform.position = new Vector3(Course.AreaTransition, 1f);
+        passage.AddComponent<BoxCollider2D>().isTrigger = true;
+        Level2Transitions area = passage.AddComponent<Level2Transitions>();
+        Set(area, "sectionNum", 2);
+        Set(area, "moveTo", new Vector2(Course.AreaTransition + 10f, 15.7f));
+        BoxCollider2D ledge = Solid("AreaLedge", new Vector2(Course.AreaTransition + 6f, 13.2f), new Vector2(Course.AreaTransition + 14f, 13.5f));
+        ledge.tag = "One-sided";
+        ledge.gameObject.layer = LayerMask.NameToLayer("Platforms");
+        Set(area, "loadSection", "Chunk1");
+
+        GameObject trigger = Make("ChunkTrigger", null);
+        trigger.transform.position = new Vector3(Course.ChunkTrigger + 5f, 5f);
+        BoxCollider2D box = trigger.AddComponent<BoxCollider2D>();
+        box.size = new Vector2(10f, 10f);
+        box.isTrigger = true;
+        Set(trigger.AddComponent<ChunkTrigger>(), "chunk", Make("ChunkSection", trigger.transform));
+    }
+
+    /// <summary>An NPC whose first dialogue ends with two replies: the first jumps to its second dialogue.</summary>
+    static void NpcStation()
+    {
+        GameObject npc = Sprite("NPC", null, new Vector3(Course.Npc, 1f)).gameObject;
+        npc.AddComponent<CircleCollider2D>().radius = 1.5f;
+        npc.GetComponent<CircleCollider2D>().isTrigger = true;
+        DialogueData data = npc.AddComponent<DialogueData>();
+        data.bubbleArrow = true;
+        data.dialogueTree = new[]
+        {
+            new DialogueData.dialogueData { dialogue = new[] { "Hello, traveller.", "Shall I tell you about the goal?" } },
+            new DialogueData.dialogueData { dialogue = new[] { "Pop the balloon at the end!" } },
+        };
+        data.responseTree = new[] { new DialogueData.responseData { responses = new[] { "Yes [1]", "No" } } };
+        npc.AddComponent<Interact>();
+    }
+
+    static Door DoorStation(string name, float x)
+    {
+        GameObject root = Make(name, null);
+        root.transform.position = new Vector3(x, 1f);
+        root.AddComponent<CircleCollider2D>().radius = 1f;
+        root.GetComponent<CircleCollider2D>().isTrigger = true;
+        Door door = root.AddComponent<Door>();
+        Animator animator = Make("DoorSprite", root.transform).AddComponent<Animator>();
+        Set(door, "doorOnEnter", animator);
+        Set(door, "doorOnExit", animator);
+        root.AddComponent<Interact>();
+        return door;
     }
 
     /// <summary>

@@ -267,6 +267,85 @@ public class LevelTests
         Assert.Equal(size * 1.75f / 1.25f, cam.cam.orthographicSize, 2);
     }
 
+    [Fact]
+    public void TheUpKeyAtADoorLeadsOutOfTheConnectedDoorIntoItsChunkAndSetsACheckpoint()
+    {
+        Player p = Play.Level(debug: true);
+        Place(p, Course.DoorIn - 0.5f);
+        Assert.NotNull(GameObject.Find("LevelUI/WorldCanvas/InteractPrompt/Keyboard/Up"));
+        Play.Hold(0.05f, KeyCode.W);
+        Assert.True(PlayerInput.instance.inputDisabled);
+        Play.Seconds(5f);
+        Assert.False(PlayerInput.instance.inputDisabled);
+        Assert.Equal(Course.DoorOut, p.rb.position.x, 0);
+        Assert.Equal(Course.DoorOut + 2.2f, CheckpointManager.instance.checkpointPosition.x, 1);
+        Assert.Equal("Chunk2", LevelTileChunkManager.instance.currentChunk.name);
+        Assert.Null(GameObject.Find("LevelTileChunks/Chunk1"));
+
+        GameObject section = GameObject.Find("ChunkTrigger").transform.Find("ChunkSection").gameObject;
+        Assert.False(section.activeSelf);
+        Place(p, Course.ChunkTrigger + 3f);
+        Assert.True(section.activeSelf);
+
+        // A passage to another area moves the player into its chunk and section, jumping up from below.
+        Place(p, Course.AreaTransition - 2f);
+        Play.Hold(0.4f, KeyCode.D);
+        Assert.True(PlayerInput.instance.inputDisabled);
+        Play.Seconds(4f);
+        Assert.False(PlayerInput.instance.inputDisabled);
+        Assert.Equal(Course.AreaTransition + 10f, p.rb.position.x, 1);
+        Assert.Equal(14.2f, p.rb.position.y, 1);
+        Assert.True(p.controller.collisions.below);
+        Assert.Equal("Chunk1", LevelTileChunkManager.instance.currentChunk.name);
+        Assert.Equal(2, SectionUnload.section);
+    }
+
+    [Fact]
+    public void TheInteractKeyAtAnNpcTypesItsDialogueOffersRepliesAndAReplyJumpsToAnotherDialogue()
+    {
+        Player p = Play.Level(debug: true);
+        Place(p, Course.Npc - 1f);
+        Play.Hold(0.05f, KeyCode.E);
+        Assert.True(PlayerInput.instance.inputDisabled);
+        Assert.True(EnemyManager.instance.pauseEnemies);
+        Text text = DialogueManager.instance.Get<Text>("textField");
+        Play.Seconds(0.35f);
+        Assert.InRange(text.text.Length, 1, "Hello, traveller.".Length - 1);
+        Play.Hold(0.05f, KeyCode.Space);
+        Assert.Equal("Hello, traveller.", text.text);
+        Play.Hold(0.05f, KeyCode.Space);
+        Play.Seconds(2f);
+        Assert.Equal("Shall I tell you about the goal?", text.text);
+        Assert.Equal(" Yes", GameObject.Find("LevelUI/Main/Dialogue/Responses/Response").GetComponent<Text>().text);
+        Click("Dialogue/Responses/Response");
+        Play.Seconds(2f);
+        Assert.Equal("Pop the balloon at the end!", text.text);
+        Play.Hold(0.05f, KeyCode.Space);
+        Play.Seconds(0.5f);
+        Assert.False(PlayerInput.instance.inputDisabled);
+        Assert.False(EnemyManager.instance.pauseEnemies);
+        Assert.Null(GameObject.Find("LevelUI/Main/Dialogue/Frame"));
+    }
+
+    [Fact]
+    public void ATransitionCoversTheScreenCleansUpTheLevelShowsTheLoadScreenLoadsTheSceneAndUncovers()
+    {
+        Player p = Play.Level(debug: true);
+        CollectibleManager collectibles = CollectibleManager.instance;
+        Transitions.DoTransition().SetStyle(TransitionStyle.Fade, TransitionStyle.Circle).SetDuration(0.5f).SetScene("2-1").ShowLoadScreen();
+        Play.Seconds(0.6f);
+        Assert.True(Transitions.ScreenCovered);
+        Assert.False(collectibles);
+        Assert.False(p.gameObject.activeSelf);
+        Assert.NotNull(GameObject.Find("GameManager/Transitions/LoadScreen"));
+        Play.Until("2-1", 2f);
+        Play.Seconds(2f);
+        Assert.False(Transitions.TransitionPlaying);
+        Assert.Null(GameObject.Find("GameManager/Transitions/LoadScreen"));
+        Assert.Equal("2-1", Transitions.lastLoadedScene);
+        Assert.True(Player.instance.gameObject.activeSelf);
+    }
+
     static void Click(string button)
     {
         GameObject.Find("LevelUI/Main/" + button).GetComponent<Button>().onClick.Invoke();

@@ -9,7 +9,7 @@ public static partial class Scenes
     {
         public const float Leafly = 405f, LeaflyWalk = 412f, LeaflyStream = 422f, LeaflyOnEntry = 430f,
             Seedle = 445f, Brachin = 455f, Goo = 462f,
-            Flathead = 490f, Spikes = 500f, Rock = 510f;
+            Flathead = 490f, Spikes = 500f, Rock = 510f, Bottles = 520f;
     }
 
     // The prefabs, assets: kept under an inactive holder so that only their copies are live.
@@ -112,6 +112,40 @@ public static partial class Scenes
         solid.layer = LayerMask.NameToLayer("Destructibles");
         solid.AddComponent<BoxCollider2D>().size = new Vector2(1.5f, 1.5f);
         rock.AddComponent<BreakableRock>().collision = solid;
+
+        FairyBottles();
+    }
+
+    /// <summary>Two fairy bottles on the ground, two units apart, under their manager, and the fairy prefab.</summary>
+    static void FairyBottles()
+    {
+        GameObject fairy = Make("Fairy", enemyPrefabs);
+        fairy.AddComponent<SpriteRenderer>();
+        fairy.AddComponent<Animator>();
+        Parts(fairy.AddComponent<Fairy>(), fairy.transform);
+        GameObject gem = Make("BottleGem", enemyPrefabs);
+        gem.AddComponent<SpriteRenderer>();
+        Transform manager = Make("FairyBottleManager", null).transform;
+        for (int i = 0; i < 2; i++)
+        {
+            GameObject bottle = Make("FairyBottle", manager);
+            bottle.transform.position = new Vector3(Course.Bottles + 2f * i, 1f);
+            bottle.AddComponent<SpriteRenderer>();
+            BoxCollider2D trigger = bottle.AddComponent<BoxCollider2D>();
+            trigger.isTrigger = true;
+            trigger.size = new Vector2(2f, 1.2f);
+            Make("Shatter", bottle.transform).AddComponent<ParticleSystem>();
+            GameObject solid = Make("Collision", bottle.transform);
+            solid.layer = LayerMask.NameToLayer("Destructibles");
+            BoxCollider2D box = solid.AddComponent<BoxCollider2D>();
+            box.size = new Vector2(0.8f, 1.2f);
+            FairyBottle fairyBottle = bottle.AddComponent<FairyBottle>();
+            Set(fairyBottle, "collision", box);
+            Set(fairyBottle, "fairy", fairy);
+            Set(fairyBottle, "gem", gem);
+            Parts(fairyBottle, bottle.transform);
+        }
+        manager.gameObject.AddComponent<FairyBottleManager>();
     }
 
     static void Flathead()

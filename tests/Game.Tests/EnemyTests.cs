@@ -188,4 +188,22 @@ public class EnemyTests
         Hold(0.5f, KeyCode.D);
         Assert.True(p.dead);
     }
+
+    [Fact]
+    public void ASlideBreaksABottleIntoAFairyThatFollowsAndTakesOneHit()
+    {
+        Player p = Level(); 
+        Place(p, Course.Bottles - 3f, 0.7f);
+        Hold(0.3f, KeyCode.D, KeyCode.LeftShift);
+        Assert.NotNull(p.fairy);
+        Hold(0.5f, KeyCode.A);
+        Play.Seconds(1f);
+        Assert.Equal(p.rb.position.x + 1.5f, p.fairy.transform.position.x, 0);
+
+        Place(p, Course.Spikes - 2f, 0.7f);
+        Hold(0.4f, KeyCode.D);
+        Assert.True(p.takingDamage);
+        Assert.Null(p.fairy);
+        Assert.False(p.dead);
+    }
 }

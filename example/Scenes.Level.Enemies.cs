@@ -124,7 +124,7 @@ public static partial class Scenes
         fairy.AddComponent<Animator>();
         Parts(fairy.AddComponent<Fairy>(), fairy.transform);
         GameObject gem = Make("BottleGem", enemyPrefabs);
-        gem.AddComponent<SpriteRenderer>();
+        Make("Sprite", gem.transform).AddComponent<SpriteRenderer>();
         Transform manager = Make("FairyBottleManager", null).transform;
         for (int i = 0; i < 2; i++)
         {

@@ -53,6 +53,7 @@ public class CharacterTests : System.IDisposable
         Assert.True(CharacterSwapUI.slowmo);
         Assert.Equal(0.1f, Time.timeScale);
         Play.Seconds(0.5f);
+        Assert.InRange(CharacterSwapUI.instance.Get<Image>("circleEdge").fillAmount, 0.7f, 0.75f);
         Hold(Frame, KeyCode.LeftArrow);
         Assert.Equal(2, Player.currentCharacter);
         Assert.Equal(1f, Time.timeScale);

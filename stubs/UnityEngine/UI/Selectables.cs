@@ -195,7 +195,6 @@ namespace UnityEngine.UI
             get { return m_OnValueChanged; }
             set { m_OnValueChanged = value; }
         }
-
     }
 
     public partial class InputField : Selectable

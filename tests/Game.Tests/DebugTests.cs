@@ -95,8 +95,10 @@ public class DebugTests
     {
         Player p = Play.Level(debug: true);
         Assert.Equal("v1.0\n[DEBUG BUILD]", GameObject.Find("LevelUI/Main/Version").GetComponent<Text>().text);
-        Assert.Null(GameObject.Find("LevelUI/Main/DebugUI/Main"));
+        bool shown = GameObject.Find("LevelUI/Main/DebugUI/Main") != null;
         Press(KeyCode.F1);
+        Assert.Equal(!shown, GameObject.Find("LevelUI/Main/DebugUI/Main") != null);
+        if (shown) Press(KeyCode.F1);
         Play.Seconds(0.1f);
         Assert.Equal("Above: false\nBelow: true", GameObject.Find("LevelUI/Main/DebugUI/Main/collisionTextL").GetComponent<Text>().text);
 

@@ -114,6 +114,7 @@ public static partial class Scenes
         rock.AddComponent<BreakableRock>().collision = solid;
 
         FairyBottles();
+        Minigame();
     }
 
     /// <summary>Two fairy bottles on the ground, two units apart, under their manager, and the fairy prefab.</summary>

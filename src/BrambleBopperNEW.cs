@@ -230,8 +230,8 @@ public class BrambleBopperNEW : MonoBehaviour
         if (!invincible)
         {
             AudioManager.instance.PlaySoundAtPoint(SoundEffects.Enemies, "BrambleBopperRootPop", transform.position);
-            root.transform.DOScale(1f, 0.5f);
-            root.transform.DOLocalMove(Vector2.zero, 0.5f);
+            rootScale = root.transform.DOScale(1f, 0.5f);
+            rootMove = root.transform.DOLocalMove(Vector2.zero, 0.5f);
             root.SetActive(true);
 
             Timing.RunCoroutine(_RootAppear().CancelWith(gameObject));

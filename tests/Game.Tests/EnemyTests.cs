@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Course = Scenes.Course;
 
@@ -206,5 +207,27 @@ public class EnemyTests
         Assert.True(p.takingDamage);
         Assert.Null(p.fairy);
         Assert.False(p.dead);
+    }
+    [Fact]
+    public void TheButtonStartsTheTimedMinigameOnceRunningOutOfTimeResetsItAndKillingEveryLeaflyWins()
+    {
+        Player p = Level();
+        MinigameMain main = Find<MinigameMain>("MinigameMain");
+        Transform timer = main.transform.Find("Canvas/TimerFrame"), pressed = GameObject.Find("MinigameButton").transform.Find("PressedCollision");
+        Place(p, Course.MinigameButton, 2f, 0.6f);
+        Assert.True(main.minigameActivated && pressed.gameObject.activeSelf && timer.gameObject.activeSelf);
+        Play.Seconds(2f);
+        Place(p, Course.MinigameButton, 2f, 0.6f);
+        Assert.True(int.Parse(timer.Find("TimerText").GetComponent<Text>().text) < 11);
+        Place(p, Course.MinigameButton - 1.5f, 0.7f, 10f);
+        Assert.False(main.minigameActivated || pressed.gameObject.activeSelf);
+
+        Place(p, Course.MinigameButton, 2f, 0.6f);
+        Place(p, Course.MinigameLeafly1, 3f, 1f);
+        Assert.Equal("1/2", timer.Find("IconFrame/Counter").GetComponent<Text>().text);
+        Place(p, Course.MinigameLeafly2, 3f, 1.5f);
+        Assert.True(MinigameMain.wonMinigame);
+        Assert.True(GameObject.Find("MinigameDoor/OpenDoor").activeSelf);
+        Assert.True(CollectibleManager.instance.coin.GetComponent<SpriteRenderer>().color.a > 0f);
     }
 }

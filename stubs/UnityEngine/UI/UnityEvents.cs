@@ -33,9 +33,21 @@ namespace UnityEngine.Events
             Listeners.Clear();
         }
 
+        // The calls a scene sets on the event in the inspector: serialized, so a copy keeps them; called before the runtime listeners.
+        private List<UnityAction> persistentCalls = new List<UnityAction>();
+
+        public void AddPersistentListener(UnityAction call)
+        {
+            persistentCalls.Add(call);
+        }
+
         /// <summary>Calls the listeners present when the call starts.</summary>
         public void Invoke()
         {
+            foreach (UnityAction call in persistentCalls.ToArray())
+            {
+                call();
+            }
             foreach (UnityAction call in Listeners.ToArray())
             {
                 call();

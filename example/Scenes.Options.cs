@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static partial class Scenes
@@ -244,8 +245,20 @@ public static partial class Scenes
             list.Add(option);
         }
         Set(dropdown.gameObject.AddComponent<OptionsOnHighlight>(), "selectOnBack", tab);
-        dropdown.gameObject.AddComponent<OptionsDropdownGeneric>();
+        OptionsDropdownGeneric generic = dropdown.gameObject.AddComponent<OptionsDropdownGeneric>();
+        EventTrigger trigger = dropdown.gameObject.AddComponent<EventTrigger>();
+        Trigger(trigger, EventTriggerType.PointerClick, generic.OnDropdownOpen);
+        Trigger(trigger, EventTriggerType.Select, generic.OnDropdownCloseCursor);
+        Trigger(trigger, EventTriggerType.Deselect, generic.OnDropdownClose);
         return dropdown;
+    }
+
+    /// <summary>An EventTrigger entry calling the handler on the event, as the scene wires the dropdown's open and close.</summary>
+    static void Trigger(EventTrigger trigger, EventTriggerType id, UnityAction handler)
+    {
+        var entry = new EventTrigger.Entry { eventID = id };
+        entry.callback.AddListener(e => handler());
+        trigger.triggers.Add(entry);
     }
 
     /// <summary>The help book: a page for each bookmark after the first (the exit), opened by the pause menu's Help button.</summary>

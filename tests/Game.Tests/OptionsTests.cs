@@ -59,6 +59,12 @@ public class OptionsTests
         Assert.Equal("Screen and camera", Text(Frame + "Tabs/VideoTab/Tooltip/Text"));
         Click(Frame + "Tabs/AudioTab");
         Assert.True(Shown(Frame + "Audio") && !Shown(Frame + "General"));
+        Click(Frame + "Tabs/VideoTab");
+        Click(Frame + "Video/WindowMode");
+        Assert.Same(GameObject.Find(Frame + "Video/WindowMode").GetComponent<Dropdown>(), OptionsMain.openDropdown);
+        Click(Frame + "Video/WindowMode/Dropdown List/Item 2: Windowed");
+        Assert.Null(OptionsMain.openDropdown);
+        Assert.Null(EventSystem.current.currentSelectedGameObject);
         Press(KeyCode.Escape);
         Assert.False(Shown(Frame));
         Assert.True(Shown("Canvas/Menu"));

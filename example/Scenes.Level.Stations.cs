@@ -9,7 +9,8 @@ public static partial class Scenes
     {
         public const float Gems = 165f, Coins = 175f, Checkpoint1 = 190f, Hazard = 200f, Checkpoint2 = 210f,
             DoorIn = 220f, DoorOut = 240f, ChunkTrigger = 250f, Npc = 262f,
-            CameraZoom = 270f, CameraBoundsTrigger = 280f, AreaTransition = 286f, Goal = 620f;
+            CameraZoom = 270f, CameraBoundsTrigger = 280f, AreaTransition = 286f, TouchDoorA = 290f, Sections = 294f, TouchDoorB = 298f,
+            Goal = 620f;
     }
 
     static partial void LevelStations()
@@ -63,6 +64,22 @@ public static partial class Scenes
         ledge.tag = "One-sided";
         ledge.gameObject.layer = LayerMask.NameToLayer("Platforms");
         Set(area, "loadSection", "Chunk1");
+
+        // Two doors that open on touch, leading to each other; each lets the player out on its own side.
+        Door touchA = DoorStation("TouchDoorA", Course.TouchDoorA);
+        Door touchB = DoorStation("TouchDoorB", Course.TouchDoorB);
+        touchA.connectedDoor = touchB.gameObject;
+        touchB.connectedDoor = touchA.gameObject;
+        touchA.exitDirection = -1;
+        touchA.GetComponent<Interact>().activateOnTriggerEnter = true;
+        touchB.GetComponent<Interact>().activateOnTriggerEnter = true;
+
+        // The level's enemies in three sections: a load keeps only the section the player last reached.
+        GameObject sections = Make("Sections", null);
+        sections.transform.position = new Vector3(Course.Sections, 1f);
+        GameObject enemies = Make("Enemies", sections.transform);
+        for (int s = 1; s < 4; s++) Make("Section" + s, enemies.transform);
+        Set(sections.AddComponent<SectionUnload>(), "enemies", enemies);
 
         GameObject trigger = Make("ChunkTrigger", null);
         trigger.transform.position = new Vector3(Course.ChunkTrigger + 5f, 5f);

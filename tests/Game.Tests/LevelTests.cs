@@ -298,6 +298,20 @@ public class LevelTests
         Assert.True(p.controller.collisions.below);
         Assert.Equal("Chunk1", LevelTileChunkManager.instance.currentChunk.name);
         Assert.Equal(2, SectionUnload.section);
+        Play.Hold(0.05f, KeyCode.R);
+        Play.Seconds(3f);
+        Assert.True(GameObject.Find("Sections/Enemies").transform.Find("Section2").gameObject.activeSelf);
+        Assert.Null(GameObject.Find("Sections/Enemies/Section1"));
+        Assert.Null(GameObject.Find("Sections/Enemies/Section3"));
+
+        // A door that opens on touch: the player walks in with no key and comes out beside the other.
+        p = Player.instance;
+        Place(p, Course.TouchDoorB + 0.5f);
+        Assert.True(PlayerInput.instance.inputDisabled);
+        Play.Seconds(4f);
+        Assert.False(PlayerInput.instance.inputDisabled);
+        Assert.Equal(Course.TouchDoorA - 3f, p.rb.position.x, 0);
+        Assert.Equal(Course.TouchDoorA + 2.2f, CheckpointManager.instance.checkpointPosition.x, 1);
     }
 
     [Fact]

@@ -7,19 +7,9 @@ using Xunit;
 
 public class CreditsTests
 {
-    static void Press(KeyCode key)
-    {
-        Input.SetKeys(new[] { key });
-        Host.Step(1f / 60f);
-        Input.SetKeys(new KeyCode[0]);
-        Host.Step(1f / 60f);
-    }
+    static void Press(KeyCode key) => Play.Press(key);
 
-    static void Click(string path)
-    {
-        EventSystem.PointAt(GameObject.Find(path));
-        Press(KeyCode.Mouse0);
-    }
+    static void Click(string path) => Play.Click(path);
 
     static TitleScreen StartLegacyTitle()
     {

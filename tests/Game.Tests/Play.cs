@@ -55,6 +55,22 @@ public static class Play
         Input.SetKeys(new KeyCode[0]);
     }
 
+    /// <summary>Presses a key for one frame and runs one more.</summary>
+    public static void Press(KeyCode key)
+    {
+        Input.SetKeys(new[] { key });
+        Host.Step(1f / 60f);
+        Input.SetKeys(new KeyCode[0]);
+        Host.Step(1f / 60f);
+    }
+
+    /// <summary>Moves the pointer over the object at the path and clicks it.</summary>
+    public static void Click(string path)
+    {
+        UnityEngine.EventSystems.EventSystem.PointAt(GameObject.Find(path));
+        Press(KeyCode.Mouse0);
+    }
+
     public static void Seconds(float seconds)
     {
         for (float t = 0f; t < seconds; t += 1f / 60f) Host.Step(1f / 60f);

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems.EventTrigger (Unity UI): its triggers list calls each entry's callback for the events the input stand-in sends.
+// Stand-in for UnityEngine.EventSystems.EventTrigger (Unity UI): its triggers list calls each entry's callback for the click, select and deselect the input stand-in sends.
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -6,14 +6,12 @@ namespace UnityEngine.EventSystems
 {
     public enum EventTriggerType
     {
-        PointerEnter,
-        PointerExit,
         PointerClick,
         Select,
         Deselect
     }
 
-    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerClickHandler, ISelectHandler, IDeselectHandler
+    public class EventTrigger : MonoBehaviour, IPointerClickHandler, ISelectHandler, IDeselectHandler
     {
         public class TriggerEvent : UnityEvent<BaseEventData>
         {
@@ -34,10 +32,6 @@ namespace UnityEngine.EventSystems
                 if (entry.eventID == id) entry.callback.Invoke(eventData);
             }
         }
-
-        public void OnPointerEnter(PointerEventData eventData) { Execute(EventTriggerType.PointerEnter, eventData); }
-
-        public void OnPointerExit(PointerEventData eventData) { Execute(EventTriggerType.PointerExit, eventData); }
 
         public void OnPointerClick(PointerEventData eventData) { Execute(EventTriggerType.PointerClick, eventData); }
 

@@ -153,7 +153,9 @@ public static partial class Scenes
         root.tag = "Player";
         root.layer = LayerMask.NameToLayer("Player");
         root.transform.position = new Vector3(Course.Start, 1f, 0f);
-        root.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+        Rigidbody2D rb = root.AddComponent<Rigidbody2D>();
+        rb.bodyType = RigidbodyType2D.Kinematic;
+        rb.useFullKinematicContacts = true;
         BoxCollider2D body = root.AddComponent<BoxCollider2D>();
         body.size = new Vector2(0.8f, 1.4f);
         Controller2D controller = root.AddComponent<Controller2D>();
@@ -232,7 +234,7 @@ public static partial class Scenes
         PistachioAbilities pistachio = root.AddComponent<PistachioAbilities>();
         Set(pistachio, "parasol", parasol);
         Set(pistachio, "pistachioSprite", characters[2]);
-        Set(pistachio, "gooLayer", (LayerMask)LayerMask.GetMask("Enemies"));
+        Set(pistachio, "gooLayer", (LayerMask)LayerMask.GetMask("ParasolHitOnly"));
         PistachioParasolIdle idleParasol = root.AddComponent<PistachioParasolIdle>();
         Set(idleParasol, "pistachioSprites", new[] { characters[2].GetComponent<SpriteRenderer>().sprite });
         Set(idleParasol, "parasolSprites", new[] { Placeholder("PistachioParasol_0") });

@@ -143,6 +143,37 @@ public class EnemyTests
         Assert.True(p.dead);
     }
 
+    /// <summary>Stabs Pistachio's parasol down from above the point until the player bounces up or lands.</summary>
+    static void StabDown(Player p, float x, float y)
+    {
+        Place(p, x, y, 1f / 60f);
+        Hold(1f / 60f, KeyCode.LeftShift);
+        Assert.True(p.parasolStabbing);
+        Input.SetKeys(new[] { KeyCode.LeftShift });
+        for (int i = 0; i < 120 && p.velocity.y <= 0f && !p.controller.collisions.below; i++) Play.Seconds(1f / 60f);
+        Input.SetKeys(new KeyCode[0]);
+    }
+
+    [Fact]
+    public void AParasolStabBouncesOffTheBrachinAndPassesTheGooThatHurtsAWalk()
+    {
+        Player p = Level();
+        Hold(2f / 60f, KeyCode.LeftArrow);
+        Brachin brachin = Find<Brachin>("Brachin");
+        StabDown(p, Course.Brachin, brachin.transform.position.y + 4f);
+        Assert.True(p.velocity.y > 5f);
+        Assert.False(p.takingDamage || p.dead);
+
+        StabDown(p, Course.Goo + 1.5f, 5f);
+        Assert.True(p.velocity.y > 5f);
+        Assert.InRange(p.rb.position.y, 0.5f, 1.5f);
+        Assert.False(p.takingDamage || p.dead);
+
+        Place(p, Course.Goo - 1.5f, 0.7f);
+        Hold(0.5f, KeyCode.D);
+        Assert.True(p.dead);
+    }
+
     [Fact]
     public void TheFlatheadEasesOnItsStalkCarriesThePlayerAndSinksUnderIt()
     {

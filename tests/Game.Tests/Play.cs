@@ -27,6 +27,7 @@ public static class Play
         CleanUpLevel.ResetLevel();
         DeveloperConsole.isOpen = false;
         CharacterSwapUI.slowmo = false;
+        Player.currentCharacter = 0;
         Host.Reset();
         DataFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataFolder);

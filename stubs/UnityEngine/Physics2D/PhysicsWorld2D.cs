@@ -83,8 +83,8 @@ namespace UnityEngine
                     if (ra != null && ra == rb) continue;
                     Collider2D a = colliders[i].collider, b = colliders[j].collider;
                     bool trigger = a.isTrigger || b.isTrigger;
-                    // Collisions need a dynamic body on one side; triggers any body.
-                    if (!trigger && !IsDynamic(ra) && !IsDynamic(rb)) continue;
+                    // Collisions need a dynamic body, or a kinematic one with full contacts, on one side; triggers any body.
+                    if (!trigger && !Contacts(ra) && !Contacts(rb)) continue;
                     if (!colliders[i].shape.Overlaps(colliders[j].shape, ContactOffset)) continue;
                     now[Key(a, b)] = trigger;
                 }
@@ -106,9 +106,9 @@ namespace UnityEngine
             }
         }
 
-        static bool IsDynamic(Rigidbody2D rb)
+        static bool Contacts(Rigidbody2D rb)
         {
-            return rb != null && rb.bodyType == RigidbodyType2D.Dynamic;
+            return rb != null && (rb.bodyType == RigidbodyType2D.Dynamic || rb.useFullKinematicContacts);
         }
 
         static (Collider2D, Collider2D) Key(Collider2D a, Collider2D b)

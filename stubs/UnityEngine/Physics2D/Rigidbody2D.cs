@@ -21,6 +21,9 @@ namespace UnityEngine
 
         public float gravityScale = 1f;
 
+        // A kinematic body that also gets collision messages against static and kinematic bodies.
+        public bool useFullKinematicContacts;
+
         public Vector2 position
         {
             get

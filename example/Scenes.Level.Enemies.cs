@@ -113,6 +113,7 @@ public static partial class Scenes
         solid.AddComponent<BoxCollider2D>().size = new Vector2(1.5f, 1.5f);
         rock.AddComponent<BreakableRock>().collision = solid;
 
+        BrambleBoppers();
         FairyBottles();
         Minigame();
     }

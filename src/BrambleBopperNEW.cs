@@ -300,7 +300,7 @@ public class BrambleBopperNEW : MonoBehaviour
                 stalk.transform.position = currentPos;
                 stalk.gameObject.SetActive(instantSpawn);
 
-                var particle = stalk.GetComponentInChildren<ParticleSystem>();
+                var particle = stalk.GetComponentInChildren<ParticleSystem>(true);
                 particle.transform.rotation = Quaternion.Euler(-90f, 90f, 0);
 
                 stalkParticles.Add(particle);

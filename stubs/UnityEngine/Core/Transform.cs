@@ -48,6 +48,8 @@ namespace UnityEngine
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == parentTransform) return;
+            // Unity refuses a parent within the transform's own subtree, itself included.
+            for (Transform t = p; t != null; t = t.parentTransform) if (t == this) return;
             Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;
             bool was = gameObject.activeInHierarchy;

@@ -200,6 +200,27 @@ public class EnemyTests
     }
 
     [Fact]
+    public void ASlamDrivesTheFlatheadDownAndItsStalkHurtsAnAirbornePlayer()
+    {
+        Player p = Level();
+        Hold(2f / 60f, KeyCode.DownArrow);
+        Transform head = Find<FlatheadBopperAI>("FlatheadBopper").transform.Find("Head");
+        for (int i = 0; i < 240 && head.position.y < 3.7f; i++) Play.Seconds(1f / 60f);
+        Place(p, Course.Flathead, 8f, 0.3f);
+        Hold(1f / 60f, KeyCode.LeftShift);
+        Assert.True(p.slamming);
+        for (int i = 0; i < 60 && !p.controller.collisions.below; i++) Play.Seconds(1f / 60f);
+        Play.Seconds(0.2f);
+        Assert.Equal(0.75f, head.position.y, 1);
+        Assert.False(p.dead);
+
+        Place(p, Course.Flathead - 3f, 0.7f);
+        for (int i = 0; i < 240 && head.position.y < 3.7f; i++) Play.Seconds(1f / 60f);
+        Place(p, Course.Flathead - 0.5f, 2f, 0.1f);
+        Assert.True(p.takingDamage || p.dead);
+    }
+
+    [Fact]
     public void ARockBlocksAWalkAndBreaksOnASlideAndSpikesHurt()
     {
         Player p = Level();
@@ -220,6 +241,25 @@ public class EnemyTests
         Place(p, Course.Spikes - 2f, 0.7f);
         Hold(0.5f, KeyCode.D);
         Assert.True(p.dead);
+    }
+
+    [Fact]
+    public void AStabBouncesOffTheSpikesAndASlamBreaksTheRockFromAbove()
+    {
+        Player p = Level();
+        Hold(2f / 60f, KeyCode.LeftArrow);
+        StabDown(p, Course.Spikes + 1f, 5f);
+        Assert.True(p.velocity.y > 5f);
+        Assert.False(p.takingDamage || p.dead);
+
+        Hold(2f / 60f, KeyCode.DownArrow);
+        BreakableRock rock = Find<BreakableRock>("BreakableRock");
+        Place(p, Course.Rock + 0.75f, 6f, 0.3f);
+        Hold(1f / 60f, KeyCode.LeftShift);
+        Assert.True(p.slamming);
+        Play.Seconds(0.5f);
+        Assert.True(rock.GetComponent<Animator>().GetBool("Break"));
+        Assert.Equal(0.7f, p.rb.position.y, 1);
     }
 
     [Fact]

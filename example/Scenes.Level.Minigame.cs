@@ -74,9 +74,15 @@ public static partial class Scenes
         reset.GetComponent<BoxCollider2D>().isTrigger = true;
         Set(reset.AddComponent<Minigame_KillEnemies_ResetTrigger>(), "minigame", kill);
 
-        // The button: landing on it starts the minigame; pressed, its collision is the lower one.
-        GameObject button = Make("MinigameButton", null);
-        button.transform.position = new Vector3(Course.MinigameButton, 0.25f);
+        // The button: landing on it starts the minigame.
+        Set(MinigameButtonStation("MinigameButton", Course.MinigameButton), "minigame", main);
+    }
+
+    /// <summary>A minigame button on the ground, that a landing presses; pressed, its collision is the lower one.</summary>
+    static MinigameButton MinigameButtonStation(string name, float x)
+    {
+        GameObject button = Make(name, null);
+        button.transform.position = new Vector3(x, 0.25f);
         BoxCollider2D box = button.AddComponent<BoxCollider2D>();
         box.size = new Vector2(1.5f, 0.5f);
         box.isTrigger = true;
@@ -85,7 +91,7 @@ public static partial class Scenes
         GameObject pressed = Make("PressedCollision", button.transform);
         pressed.SetActive(false);
         MinigameButton pad = button.AddComponent<MinigameButton>();
-        Set(pad, "minigame", main);
         Set(pad, "disabledCollision", pressed);
+        return pad;
     }
 }

@@ -23,10 +23,11 @@ public static partial class Scenes
     static partial void CharacterStations();
     static partial void EnemyStations();
     static partial void SceneryStations();
+    static partial void SceneStations(string scene);
 
     static readonly int GroundLayer = LayerMask.NameToLayer("Ground");
 
-    static void LevelScene()
+    static void LevelScene(string scene)
     {
         Level();
         GameObject managers = Make("LevelManagers", null);
@@ -40,6 +41,7 @@ public static partial class Scenes
         Camera();
         Ground();
         LevelStations();
+        SceneStations(scene);
         CharacterStations();
         EnemyStations();
         SceneryStations();

@@ -125,8 +125,15 @@ public static partial class Scenes
         fairy.AddComponent<SpriteRenderer>();
         fairy.AddComponent<Animator>();
         Parts(fairy.AddComponent<Fairy>(), fairy.transform);
+        // The gem a bottle drops: a gem as its prefab holds it (FairyBottleGem gives its first child a
+        // new Gem on landing), and the mover the landed gems bob with.
         GameObject gem = Make("BottleGem", enemyPrefabs);
-        Make("Sprite", gem.transform).AddComponent<SpriteRenderer>();
+        GameObject shine = Make("Gem", gem.transform);
+        shine.AddComponent<SpriteRenderer>().sprite = Placeholder("Gem");
+        shine.AddComponent<BoxCollider2D>().isTrigger = true;
+        shine.AddComponent<Gem>();
+        Make("Collect", gem.transform).AddComponent<Animator>().gameObject.SetActive(false);
+        Make("GemMover", null).AddComponent<GemMover>();
         Transform manager = Make("FairyBottleManager", null).transform;
         for (int i = 0; i < 2; i++)
         {

@@ -237,7 +237,11 @@ namespace UnityEngine
                 if (go.activeInHierarchy) DisableTree(go);
                 DestroyTree(go);
                 Transform t = go.transform;
-                if (t.parent != null) t.parent.children.Remove(t);
+                if (t.parent != null)
+                {
+                    t.parent.children.Remove(t);
+                    t.parent.ChildrenChanged();
+                }
                 else go.sceneData?.roots.Remove(go);
             }
             else if (obj is Component c)

@@ -53,6 +53,7 @@ namespace UnityEngine
             Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;
             bool was = gameObject.activeInHierarchy;
+            Transform old = parentTransform;
             if (parentTransform != null) parentTransform.children.Remove(this);
             else gameObject.sceneData?.roots.Remove(gameObject);
             parentTransform = p;
@@ -73,6 +74,14 @@ namespace UnityEngine
                 localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
             }
             Host.ActivationChanged(gameObject, was);
+            old?.ChildrenChanged();
+            p?.ChildrenChanged();
+        }
+
+        // Unity tells a transform's object when a child is added to it or leaves it.
+        internal void ChildrenChanged()
+        {
+            gameObject.SendMessage("OnTransformChildrenChanged", SendMessageOptions.DontRequireReceiver);
         }
 
         static float Div(float a, float b) { return b == 0f ? 0f : a / b; }

@@ -28,11 +28,7 @@ public static partial class Scenes
         head.AddComponent<SpriteRenderer>().sprite = Placeholder("BrambleHead");
         head.AddComponent<CircleCollider2D>().radius = 0.4f;
         Make("HeadPoof", head.transform).AddComponent<ParticleSystem>();
-        GameObject root = Make("Root", bopper.transform);
-        root.AddComponent<SpriteRenderer>().sprite = Placeholder("BrambleRoot");
-        CircleCollider2D rootCircle = root.AddComponent<CircleCollider2D>();
-        rootCircle.radius = 0.4f;
-        rootCircle.isTrigger = true;
+        GameObject root = BrambleRoot(bopper.transform);
         root.AddComponent<BramleBopperRootNEW>();
         GameObject body = Make("Body", bopper.transform);
         body.AddComponent<SpriteRenderer>().sprite = Placeholder("BrambleDirt");
@@ -64,11 +60,7 @@ public static partial class Scenes
         GameObject dirt = Make("DirtPile", old.transform);
         dirt.AddComponent<SpriteRenderer>().sprite = Placeholder("BrambleDirt");
         Make("Dirt", dirt.transform).AddComponent<ParticleSystem>();
-        GameObject oldRoot = Make("Root", old.transform);
-        oldRoot.AddComponent<SpriteRenderer>().sprite = Placeholder("BrambleRoot");
-        CircleCollider2D oldCircle = oldRoot.AddComponent<CircleCollider2D>();
-        oldCircle.radius = 0.4f;
-        oldCircle.isTrigger = true;
+        GameObject oldRoot = BrambleRoot(old.transform);
         oldRoot.AddComponent<BrambleBopperRoot>();
         GameObject mask = Make("SpriteMask", old.transform);
         mask.AddComponent<SpriteMask>();
@@ -100,5 +92,16 @@ public static partial class Scenes
     static GameObject BrambleTrigger(Transform bopper)
     {
         return Box("SpawnTrigger", bopper, new Vector2(1f, 3f), new Vector2(-1.5f, 1f), true).gameObject;
+    }
+
+    /// <summary>A bopper's root: its sprite and the round trigger a slide or a landing touches.</summary>
+    static GameObject BrambleRoot(Transform bopper)
+    {
+        GameObject root = Make("Root", bopper);
+        root.AddComponent<SpriteRenderer>().sprite = Placeholder("BrambleRoot");
+        CircleCollider2D circle = root.AddComponent<CircleCollider2D>();
+        circle.radius = 0.4f;
+        circle.isTrigger = true;
+        return root;
     }
 }

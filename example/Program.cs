@@ -36,7 +36,7 @@ public static class Program
             if (line.StartsWith("@"))
             {
                 GameObject target = GameObject.Find(line.Substring(1).Trim());
-                EventSystem.PointAt(target);
+                EventSystem.MovePointer(target);
                 if (target != null && Camera.main != null) Input.mousePosition = Camera.main.WorldToScreenPoint(target.transform.position);
                 continue;
             }

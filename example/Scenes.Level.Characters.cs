@@ -66,11 +66,19 @@ public static partial class Scenes
             (typeof(TutorialGhost_Combine1), "ActivateSwap"), (typeof(TutorialGhost_Combine2), "ActivateSwap"),
             (typeof(TutorialGhost_Combine3), "ActivateSwap"), (typeof(TutorialGhost_Combine4), "ActivateSwap"),
         };
+        // A demo that ends at a fixed point of its level starts where that end brings it back, in the air.
+        var places = new System.Collections.Generic.Dictionary<System.Type, Vector3>
+        {
+            { typeof(TutorialGhost_PistachioStab), new Vector3(-24f, 175f) },
+            { typeof(TutorialGhost_Combine1), new Vector3(452.5f, 27.3f) },
+            { typeof(TutorialGhost_Combine3), new Vector3(524f, 48f) },
+            { typeof(TutorialGhost_Combine4), new Vector3(203f, 248f) },
+        };
         for (int i = 0; i < ghosts.Length; i++)
         {
-            float x = Course.TutorialGhosts + i * 3f;
-            Ghost(ghosts[i].type, new Vector3(x, 5f));
-            TutorialBoardText board = Board(ghosts[i].type.Name + "Board", new Vector3(x, 3f), ghosts[i].control);
+            if (!places.TryGetValue(ghosts[i].type, out Vector3 at)) at = new Vector3(Course.TutorialGhosts + i * 3f, 5f);
+            Ghost(ghosts[i].type, at);
+            TutorialBoardText board = Board(ghosts[i].type.Name + "Board", at + Vector3.down * 2f, ghosts[i].control);
             if (ghosts[i].type == typeof(TutorialGhost_PistachioStab))
                 Set(board.gameObject.AddComponent<TutorialBoardPistachioVineStab>(), "down", Make("Down", board.transform));
         }

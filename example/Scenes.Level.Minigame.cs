@@ -37,14 +37,17 @@ public static partial class Scenes
         Set(main, "timerSprites", clock);
         Set(main, "spriteIcon", Placeholder("LeaflyIcon"));
 
-        // Two Leaflies asleep, the kill arrow shown over each, and their deaths counted by the minigame.
+        // Two Leaflies asleep under the minigame (their copies go beside them, into the level's scene
+        // whichever scene is active), the kill arrow shown over each, and their deaths counted by the minigame.
         GameObject arrow = Make("Arrow", root.transform);
         arrow.AddComponent<SpriteRenderer>();
         Set(kill, "arrow", arrow);
         var enemies = new System.Collections.Generic.List<GameObject>();
+        Transform leaflies = Make("Enemies", root.transform).transform;
         foreach (float x in new[] { Course.MinigameLeafly1, Course.MinigameLeafly2 })
         {
             LeaflyAINew leafly = Leafly("MinigameLeafly", new Vector2(x, 0.5f), 0f);
+            leafly.transform.SetParent(leaflies);
             leafly.transform.GetChild(0).gameObject.AddComponent<ParticleSystem>();
             UnityEvent death = new UnityEvent();
             death.AddPersistentListener(() => main.AddToCounter());

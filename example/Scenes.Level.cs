@@ -277,11 +277,12 @@ public static partial class Scenes
         Solid("Ground", new Vector2(Course.Wall, -10f), new Vector2(Course.End, 0f));
         Solid("Wall", new Vector2(Course.Wall - 2f, 0f), new Vector2(Course.Wall, 10f));
 
-        // A hill: up a 30 degree slope, a top, and down again.
+        // A hill: up a 30 degree slope, a top, and down again; the slopes' blocks sit under a tilemap's object, as a level's ground does.
         float rise = 3f, run = rise / Mathf.Tan(30f * Mathf.Deg2Rad);
-        Ramp("SlopeUp", new Vector2(Course.Slope, 0f), new Vector2(Course.Slope + run, rise));
+        Transform hill = Make("Hill", null).transform;
+        Ramp("SlopeUp", new Vector2(Course.Slope, 0f), new Vector2(Course.Slope + run, rise), hill);
         Solid("SlopeTop", new Vector2(Course.Slope + run, 0f), new Vector2(Course.Slope + run + 4f, rise));
-        Ramp("SlopeDown", new Vector2(Course.Slope + run + 4f, rise), new Vector2(Course.Slope + 2f * run + 4f, 0f));
+        Ramp("SlopeDown", new Vector2(Course.Slope + run + 4f, rise), new Vector2(Course.Slope + 2f * run + 4f, 0f), hill);
 
         // A one-way platform that the player can walk under, jump up through and drop down through.
         BoxCollider2D oneWay = Solid("OneWayPlatform", new Vector2(Course.OneWay, 1.7f), new Vector2(Course.OneWay + 4f, 2f));
@@ -332,7 +333,7 @@ public static partial class Scenes
     }
 
     /// <summary>A block of ground whose top edge runs from one point to another.</summary>
-    static void Ramp(string name, Vector2 from, Vector2 to)
+    static void Ramp(string name, Vector2 from, Vector2 to, Transform parent)
     {
         BoxCollider2D box = Solid(name, from, from);
         Vector2 along = to - from;
@@ -341,6 +342,7 @@ public static partial class Scenes
         box.size = new Vector2(along.magnitude, 1f);
         box.transform.position = (from + to) * 0.5f + down * 0.5f;
         box.transform.rotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(along.y, along.x) * Mathf.Rad2Deg);
+        box.transform.SetParent(parent);
     }
 
     /// <summary>A block of ground between two corners.</summary>

@@ -61,8 +61,8 @@ public class GamepadControlMapping : MonoBehaviour
                     {
                         if (isTriggerPress)
                         {
-                            if (Input.GetAxis("GamepadLT") != 0f) key = KeyCode.JoystickButton10;
-                            else if (Input.GetAxis("GamepadRT") != 0f) key = KeyCode.JoystickButton11;
+                            if (Input.GetAxis("GamepadLT") != 0f) key = KeyCode.JoystickButton9;
+                            else if (Input.GetAxis("GamepadRT") != 0f) key = KeyCode.JoystickButton10;
                         }
                         UpdateGamepadBind(key);
                     }

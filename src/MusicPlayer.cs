@@ -28,7 +28,7 @@ public class MusicPlayer : MonoBehaviour
 
     void Start()
     {
-        if (used)
+        if (used && CheckpointManager.instance.musicToSet.Length <= 1)
             return;
 
         used = true;

@@ -24,7 +24,7 @@ public class AudioTests
     }
 
     /// <summary>Enters level 1-1 from the map, as the game does (started at a level, the editor's way, its MusicPlayer has already run before the boot).</summary>
-    static Player LevelFromMap()
+    internal static Player LevelFromMap()
     {
         ClickLevelOnTheMap();
         Play.Until("1-1", 3f);

@@ -234,6 +234,22 @@ public class CharacterTests : System.IDisposable
         Assert.InRange(p.velocity.y, 7f, p.minJumpVelocity);
         Assert.True(Playing(AudioManager.instance.soundEffects.player, "DoubleJump"));
 
+        // Over the hill, whose slopes the wall-slide check hits and looks past to their tilemap's object.
+        Place(p, Course.Slope - 1f, 1f);
+        System.IO.TextWriter console = System.Console.Out;
+        var log = new System.IO.StringWriter();
+        System.Console.SetOut(log);
+        try
+        {
+            Hold(1.5f, KeyCode.D);
+        }
+        finally
+        {
+            System.Console.SetOut(console);
+        }
+        Assert.DoesNotContain("Exception", log.ToString());
+        Assert.True(p.rb.position.x > Course.Slope + 10f);
+
         Place(p, Course.WallJumpWall - 3f, 1f);
         Input.SetKeys(new[] { KeyCode.D, KeyCode.Space });
         for (int i = 0; i < 90 && !p.wallSliding; i++) Play.Seconds(Frame);
@@ -310,9 +326,18 @@ public class CharacterTests : System.IDisposable
         Assert.Equal("S", stab.text);
 
         Transform sign = Find("TutorialSignPost/Sign").transform;
-        float low = 1f, high = -1f;
-        for (int i = 0; i < 180; i++) { Play.Seconds(Frame); low = System.Math.Min(low, sign.localPosition.y); high = System.Math.Max(high, sign.localPosition.y); }
+        // The demos that end at a fixed point of their level loop where they stand, over their boards.
+        Transform[] placed = new[] { "PistachioStab", "Combine1", "Combine3", "Combine4" }.Select(n => Find("TutorialGhost_" + n).transform).ToArray();
+        float low = 1f, high = -1f, away = 0f;
+        for (int i = 0; i < 180; i++)
+        {
+            Play.Seconds(Frame);
+            low = System.Math.Min(low, sign.localPosition.y);
+            high = System.Math.Max(high, sign.localPosition.y);
+            away = System.Math.Max(away, placed.Max(g => Vector3.Distance(g.position, Find(g.name + "Board").transform.position)));
+        }
         Assert.True(high - low > 0.4f);
+        Assert.InRange(away, 0f, 30f);
         Place(p, Course.TutorialSign, 1f);
         Play.Seconds(3f);
         Assert.Equal(0f, sign.localPosition.y, 2);

@@ -39,9 +39,13 @@ public class DebugTests
         Play.Seconds(0.1f);
         Transform suggestions = GameObject.Find("LevelUI/DeveloperUI/Window/Suggestions").transform;
         Assert.Equal(new[] { "pauseEnemies", "setEnemiesActive" }, suggestions.Cast<Transform>().Select(t => t.GetComponent<Text>().text));
+        Press(KeyCode.DownArrow);
+        Assert.Equal("pauseEnemies", UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.GetComponent<Text>().text);
         Press(KeyCode.Return);
         Play.Seconds(0.1f);
-        Assert.EndsWith("\nen", Log());
+        Press(KeyCode.Return);
+        Play.Seconds(0.1f);
+        Assert.EndsWith("\npauseEnemies", Log());
 
         Command("timeScale 0.5");
         Assert.Equal(0.5f, Time.timeScale);
@@ -50,7 +54,7 @@ public class DebugTests
         Assert.Equal("timeScale 0.5", GameObject.Find("LevelUI/DeveloperUI/Window/InputField").GetComponent<InputField>().text);
         Press(KeyCode.UpArrow);
         Play.Seconds(0.1f);
-        Assert.Equal("en", GameObject.Find("LevelUI/DeveloperUI/Window/InputField").GetComponent<InputField>().text);
+        Assert.Equal("pauseEnemies", GameObject.Find("LevelUI/DeveloperUI/Window/InputField").GetComponent<InputField>().text);
 
         Press(KeyCode.Escape);
         Assert.False(DeveloperConsole.isOpen);

@@ -282,7 +282,10 @@ public class EnemyTests
     [Fact]
     public void TheButtonStartsTheTimedMinigameOnceRunningOutOfTimeResetsItAndKillingEveryLeaflyWins()
     {
-        Player p = Level();
+        // Entered from the map: the level's first frames run while the map's scene is still the active one.
+        AudioTests.LevelFromMap();
+        Play.Seconds(3f);
+        Player p = Player.instance;
         MinigameMain main = Find<MinigameMain>("MinigameMain");
         Transform timer = main.transform.Find("Canvas/TimerFrame"), pressed = GameObject.Find("MinigameButton").transform.Find("PressedCollision");
         Place(p, Course.MinigameButton, 2f, 0.6f);

@@ -100,6 +100,7 @@ public class LevelTests
         Assert.Equal(Course.Checkpoint2 - 1.6f, p.rb.position.x, 1);
         Assert.Equal(-1, p.faceDirection);
         Assert.Equal("1-Cave", CheckpointManager.instance.musicToSet);
+        Assert.Contains(AudioManager.instance.music, m => m.name == "1-Cave" && (m.loopMusicSource.isPlaying || m.startMusicSource != null && m.startMusicSource.isPlaying));
         Assert.Equal(1, PlayerData.playerValues.deaths);
     }
 
@@ -159,7 +160,11 @@ public class LevelTests
     public void ThePauseKeyStopsTheGameAndItsButtonsDoWhatTheySay()
     {
         Player p = Play.Level(debug: true);
-        Play.Hold(0.05f, KeyCode.Escape);
+        // The pointer as the example sends it, in the frame after the one that opened the menu: the button hears it after its Start.
+        Play.Hold(1f / 60f, KeyCode.Escape);
+        UnityEngine.EventSystems.EventSystem.MovePointer(GameObject.Find("LevelUI/Main/PauseMenu/Buttons/Help"));
+        Play.Seconds(1f / 60f);
+        Assert.Contains(AudioManager.instance.soundEffects.UI, s => s.name == "MouseOver" && s.source.isPlaying);
         Assert.Equal(0f, Time.timeScale);
         Assert.True(PauseMenu.instance.isOpen);
         Assert.Contains(AudioManager.instance.soundEffects.UI, s => s.name == "Pause" && s.source.isPlaying);

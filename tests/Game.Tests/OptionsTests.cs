@@ -265,7 +265,7 @@ public class OptionsTests
     static string Icon(string row) => GameObject.Find(Frame + "Gamepad/" + row + "/Button/Icon").GetComponent<Image>().sprite.name;
 
     [Fact]
-    public void WithAGamepadAButtonBindSwapsTheTriggersBindAsButtons10And11AndResetRestores()
+    public void WithAGamepadAButtonBindSwapsTheTriggersBindAsButtons9And10AndResetRestores()
     {
         Play.Level();
         InputControl.instance.gamepadEnabled = true;
@@ -285,13 +285,20 @@ public class OptionsTests
 
         StickDown(2);
         Press(KeyCode.JoystickButton0);
-        Trigger("GamepadRT");
+        Trigger("GamepadLT");
         StickDown(2);
         Press(KeyCode.JoystickButton0);
-        Trigger("GamepadLT");
-        Assert.Equal("JoystickButton11", PlayerPrefs.GetString("Interact Gamepad"));
+        Trigger("GamepadRT");
+        Assert.Equal("JoystickButton9", PlayerPrefs.GetString("Interact Gamepad"));
         Assert.Equal("JoystickButton10", PlayerPrefs.GetString("ActivateSwap Gamepad"));
         Assert.Equal("JoystickButton4", PlayerPrefs.GetString("Sprint Gamepad"));
+        // The level reads the left trigger as button 9: bound to it, Interact fires on it and not on the right one.
+        Input.SetAxis("GamepadRT", 1f);
+        Assert.False(PlayerInput.instance.CheckInteractInput());
+        Input.SetAxis("GamepadRT", 0f);
+        Input.SetAxis("GamepadLT", 1f);
+        Assert.True(PlayerInput.instance.CheckInteractInput());
+        Input.SetAxis("GamepadLT", 0f);
 
         StickDown();
         Press(KeyCode.JoystickButton0);

@@ -1,5 +1,5 @@
 // Stand-in for Unity's standalone input module (Unity UI): the Submit button submits to the selected button,
-// the arrow keys (and a push of the Horizontal and Vertical axes) move the selection by Navigation (left and right move a selected slider by a tenth, as
+// the arrow keys (and a push of the Horizontal and Vertical axes) move the selection by Navigation, unless an input field has it (left and right move a selected slider by a tenth, as
 // Slider.OnMove does), a click on a dropdown opens its list and a click on an item picks it; the pointer that the host moves over an
 // object sends enter, exit and click.
 using System.Collections.Generic;
@@ -13,7 +13,16 @@ namespace UnityEngine.EventSystems
 
         static GameObject pointed;
         static GameObject pressed;
+        static GameObject pointerTarget;
+        static bool pointerMoved;
         Vector2 lastStick;
+
+        /// <summary>Host side: moves the pointer over the target in the module's next update, after that frame's Starts, as Unity's does.</summary>
+        public static void MovePointer(GameObject target)
+        {
+            pointerTarget = target;
+            pointerMoved = true;
+        }
 
         /// <summary>Host side: moves the pointer over the target (null: over nothing).</summary>
         public static void PointAt(GameObject target)
@@ -48,6 +57,8 @@ namespace UnityEngine.EventSystems
         private void Update()
         {
             if (current != this) return;
+            if (pointerMoved) PointAt(pointerTarget);
+            pointerMoved = false;
             if (currentSelected == null && firstSelectedGameObject != null) SetSelectedGameObject(firstSelectedGameObject);
             if (Input.GetKeyDown(KeyCode.Mouse0))
             {
@@ -76,7 +87,7 @@ namespace UnityEngine.EventSystems
             Vector2 stick = new Vector2(Input.GetAxisRaw("Horizontal"), Input.GetAxisRaw("Vertical"));
             Vector2 push = lastStick.magnitude <= 0.5f ? stick : Vector2.zero;
             lastStick = stick;
-            if (!sendNavigationEvents) return;
+            if (!sendNavigationEvents || currentSelected != null && currentSelected.GetComponent<InputField>() != null) return;
             if (Input.GetKeyDown(KeyCode.UpArrow) || push.y > 0.5f) Move(new Vector3(0f, 1f), n => n.selectOnUp);
             else if (Input.GetKeyDown(KeyCode.DownArrow) || push.y < -0.5f) Move(new Vector3(0f, -1f), n => n.selectOnDown);
             else if (Input.GetKeyDown(KeyCode.LeftArrow) || push.x < -0.5f) Move(new Vector3(-1f, 0f), n => n.selectOnLeft);

@@ -277,7 +277,7 @@ public static partial class Scenes
         Solid("Ground", new Vector2(Course.Wall, -10f), new Vector2(Course.End, 0f));
         Solid("Wall", new Vector2(Course.Wall - 2f, 0f), new Vector2(Course.Wall, 10f));
 
-        // A hill: up a 30 degree slope, a top, and down again; the slopes' blocks sit under a tilemap's object, as a level's ground does.
+        // A hill: up a 30 degree slope, a top, and down again; the slopes sit under a parent, as a level's ground sits under its tilemap.
         float rise = 3f, run = rise / Mathf.Tan(30f * Mathf.Deg2Rad);
         Transform hill = Make("Hill", null).transform;
         Ramp("SlopeUp", new Vector2(Course.Slope, 0f), new Vector2(Course.Slope + run, rise), hill);

@@ -47,9 +47,7 @@ public class FairyBottleTests
             Play.Hold(0.3f, KeyCode.D);
         }
         Assert.True(p.dead);
-        for (int i = 0; i < 600 && (Player.instance == p || !Player.instance || PlayerInput.instance.inputDisabled || Transitions.TransitionPlaying); i++) Play.Seconds(1f / 60f);
-        Play.Seconds(0.3f);
-        p = Player.instance;
+        p = LevelTests.Respawned();
         BreakBothBottles(p);
         Assert.NotNull(p.fairy);
         Assert.Empty(Object.FindObjectsOfType<FairyBottleGem>());

@@ -376,7 +376,7 @@ public class LevelTests
     static GameObject Slot(string name) => LevelHUD.instance.transform.Find(name.Substring(0, name.Length - 1) + "/" + name).gameObject;
 
     /// <summary>Waits for the level to reload after a death and gives the new player.</summary>
-    static Player Respawned()
+    internal static Player Respawned()
     {
         Player dead = Player.instance;
         for (int i = 0; i < 600 && (Player.instance == dead || !Player.instance || PlayerInput.instance.inputDisabled || Transitions.TransitionPlaying); i++) Play.Seconds(1f / 60f);

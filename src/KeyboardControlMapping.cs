@@ -174,6 +174,8 @@ public class KeyboardControlMapping : MonoBehaviour
 
     private void RequestUpdateKeyboardBind(KeyCode key)
     {
+        // Stops listening at once, so a key pressed while the prompt asks is no new bind.
+        isMapping = false;
         if (IsRestricted(key))
         {
             AudioManager.instance.PlaySound(SoundEffects.UI, "Denied");

@@ -204,6 +204,8 @@ public class OptionsTests
         Assert.Equal("E", Text(Keys + "Page1/Interact/Button/Text"));
         Bind("Page1/Jump", KeyCode.D);
         Assert.Equal("Key is already used by \"Right\"!\nReplace?", Text("LevelUI/Main/Options/Prompt/Text"));
+        // A key pressed while the prompt asks is no new bind.
+        Press(KeyCode.Return);
         Click("LevelUI/Main/Options/Prompt/Yes");
         Play.Seconds(0.1f);
         Assert.False(ControlMapping.occupied);

@@ -38,23 +38,27 @@ public class TitlePrompt : MonoBehaviour
         prompt.SetActive(true);
     }
 
+    // Each click clears its handlers before it runs its own, so that one may open the next prompt.
     public void ClickYes()
     {
+        Action yes = onClickYes;
         CleanUp();
-        onClickYes();
         ResetYesNoEvents();
+        yes();
     }
     public void ClickNo()
     {
+        Action no = onClickNo;
         CleanUp();
-        onClickNo?.Invoke();
         ResetYesNoEvents();
+        no?.Invoke();
     }
     public void ClickOK()
     {
+        Action ok = onClickOK;
         CleanUp();
-        onClickOK?.Invoke();
         onClickOK = null;
+        ok?.Invoke();
     }
 
     void ResetYesNoEvents()

@@ -196,6 +196,19 @@ public class TitleTests
         Assert.Equal("FILE 2", Labels(2)[0]);
     }
 
+    [Fact]
+    public void AYesThatAsksAgainLeavesTheNextPromptItsAnswer()
+    {
+        ToSlots();
+        TitlePrompt prompt = UnityEngine.Object.FindObjectOfType<TitlePrompt>();
+        bool confirmed = false;
+        prompt.OpenPromptYesNo("Sure?", () => prompt.OpenPromptYesNo("Really sure?", () => confirmed = true));
+        Click("Canvas/Prompt/YesNo/Yes");
+        Assert.Equal("Really sure?", GameObject.Find("Canvas/Prompt/Text").GetComponent<Text>().text);
+        Click("Canvas/Prompt/YesNo/Yes");
+        Assert.True(confirmed);
+    }
+
     /// <summary>Boots from "NewTitle" through scene 0 and back, waits out the intro, presses a key and waits until the spin can be steered.</summary>
     static void ToMenu(bool started = false)
     {

@@ -98,7 +98,7 @@ public class TitleScreen : MonoBehaviour
         while (true)
         {
             yield return new WaitForSeconds(Random.Range(0.15f, 0.35f));
-            Instantiate(wind[Random.Range(0, 1)]);
+            Instantiate(wind[Random.Range(0, wind.Length)]);
         }
     }
 
@@ -113,12 +113,16 @@ public class TitleScreen : MonoBehaviour
 
     public void SetControlsToArrowKeys()
     {
+        if (buttonsUsed) { return; }
+        buttonsUsed = true;
         AudioManager.instance.StopMusic("Title");
         Transitions.DoTransition().SetScene(2).UnloadLevelObjects().SetDuration(0.5f);
     }
 
     public void SetControlsToWASD()
     {
+        if (buttonsUsed) { return; }
+        buttonsUsed = true;
         AudioManager.instance.StopMusic("Title");
         Transitions.DoTransition().SetScene(5).SetDuration(0.5f).UnloadLevelObjects();
     }

@@ -60,8 +60,13 @@ public class CreditsTests
     {
         TitleScreen title = StartLegacyTitle();
         Play.Seconds(0.1f);
-        title.Get<GameObject>("controlSchemeFrame").transform.Find("WASD").GetComponent<Button>().onClick.Invoke();
+        Button wasd = title.Get<GameObject>("controlSchemeFrame").transform.Find("WASD").GetComponent<Button>();
+        wasd.onClick.Invoke();
+        // A second click, as a quick double click gives, starts no second transition.
+        wasd.onClick.Invoke();
         Play.Until("Credits", 3f);
+        Play.Seconds(1f);
+        Assert.Equal(new[] { "Title", "Preload", "Title", "Credits" }, Play.Loads);
     }
 
     [Fact]

@@ -428,6 +428,10 @@ public class AudioManager : MonoBehaviour
         {
             SoundFunctions.FadeSoundIn(s, fadeInTime, fadeInFrom0Volume);
         }
+        else
+        {
+            SoundFunctions.PlaySound(s);
+        }
 
         if (fadeOutTime > 0)
         {
@@ -452,6 +456,8 @@ public class AudioManager : MonoBehaviour
     public AudioSource PlaySoundInstantiate(SoundEffects sound, string soundName, float pitch = 1f)
     {
         AudioSource source = SoundFunctions.InstantiateSound(FindSound(soundDictionary[sound], soundName));
+        if (pitch != 1)
+            source.pitch = pitch;
         source.Play();
 
         return source;

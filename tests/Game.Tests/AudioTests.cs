@@ -160,6 +160,15 @@ public class AudioTests
         Assert.True(over.isPlaying);
     }
 
+    [Fact]
+    public void ASoundWithOnlyAFadeOutPlaysAndAnInstantiatedSoundTakesThePitchAskedFor()
+    {
+        Level();
+        AudioManager.instance.PlaySoundFade(SoundEffects.UI, "WorldMapDrawCard", 0f, 0.2f);
+        Assert.True(Sound(AudioManager.instance.soundEffects.UI, "WorldMapDrawCard").source.isPlaying);
+        Assert.Equal(1.5f, AudioManager.instance.PlaySoundInstantiate(SoundEffects.UI, "MouseOver", 1.5f).pitch);
+    }
+
     // J55
     [Fact]
     public void ASoundAtAPointIsQuieterFartherFromTheCameraSilentPast30UnitsAndGoesAfterItsClip()

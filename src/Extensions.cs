@@ -180,14 +180,13 @@ public static class Extensions
     public static float GetCurrentClipTime(this Animator anim)
     {
         AnimatorStateInfo info = anim.GetCurrentAnimatorStateInfo(0);
-        return info.length + info.normalizedTime;
+        return info.length * info.normalizedTime;
     }
 
     public static bool Contains<T, U>(this Dictionary<T, U> dic, T key)
     {
         U garbage;
-        dic.TryGetValue(key, out garbage);
-        return garbage != null;
+        return dic.TryGetValue(key, out garbage);
     }
 
     public static Vector2Int RoundToInt(this Vector2 vector2)

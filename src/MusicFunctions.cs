@@ -57,15 +57,17 @@ public class MusicFunctions : MonoBehaviour
 
     /// <summary>
     /// Kill(true) jumps each tween to its end value before killing it, then both sources are
-    /// stopped and rewound.
+    /// stopped and rewound. The loop tween's OnComplete runs then and removes the track's entry,
+    /// so the loop walks a copy of the keys.
     /// </summary>
     public static void StopFadingMusic()
     {
-        foreach (Music m in fadingMusic.Keys)
+        foreach (Music m in new List<Music>(fadingMusic.Keys))
         {
-            fadingMusic[m][0].Kill(true);
-            if (fadingMusic[m].Length > 1)
-                fadingMusic[m][1].Kill(true);
+            Tweener[] tweens = fadingMusic[m];
+            tweens[0].Kill(true);
+            if (tweens.Length > 1)
+                tweens[1].Kill(true);
 
             m.loopMusicSource.Stop();
             m.loopMusicSource.time = 0f;

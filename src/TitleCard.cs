@@ -78,10 +78,10 @@ public class TitleCard : MonoBehaviour
             startText.SetActive(false);
         }
 
-        Timing.RunCoroutine(ShowTitle().CancelWith(gameObject), Segment.Update);
-
         cameraStart = TitleCamera.instance.transform.position;
         TitleCamera.instance.transform.position += TitleCamera.instance.transform.forward * 2 - Vector3.up * 0.5f;
+
+        Timing.RunCoroutine(ShowTitle().CancelWith(gameObject), Segment.Update);
 
         if (!initialFadeCompleted)
         {

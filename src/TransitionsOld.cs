@@ -58,8 +58,8 @@ public class TransitionsOld : MonoBehaviour
 	private static bool unloadLevelObjects;
 
 	/// <summary>
-	/// Set from the time scale at the start of each transition; only Circle reads it, through
-	/// GetDeltaTime.
+	/// Set from the time scale at the start of each transition; Circle and Pixelate read it, through
+	/// GetDeltaTime, and the wait between the two runs follows it.
 	/// </summary>
 	private static bool useUnscaledTime;
 	
@@ -85,7 +85,7 @@ public class TransitionsOld : MonoBehaviour
 		fadeImage.enabled = true;
 		while ((matFloat > 10 && speed > 0) || (matFloat < 400 && speed < 0))
 		{
-			matFloat -= Time.deltaTime * speed * 750f;
+			matFloat -= GetDeltaTime() * speed * 750f;
 			pixelateMaterial.SetFloat("_Columns", matFloat);
 			pixelateMaterial.SetFloat("_Rows", matFloat);
 			// Covering reaches alpha 0.95 at 10 cells; uncovering starts at (400-10)/400 = 0.975
@@ -161,7 +161,8 @@ public class TransitionsOld : MonoBehaviour
 		if (changeScene)
 			PlayerInput.instance.enabled = false;
 
-		// Also true when paused at time scale 0, so Circle keeps moving while the game is paused.
+		// Also true when paused at time scale 0, so Circle, Pixelate and the wait between the two runs
+		// keep moving while the game is paused.
 		useUnscaledTime = Time.timeScale < 1;
 		
 		yield return StartCoroutine(transitionIn);
@@ -173,7 +174,10 @@ public class TransitionsOld : MonoBehaviour
 		if (changeScene)
 			yield return StartCoroutine(ChangeScene(unloadLevelObjects));
 
-		yield return new WaitForSeconds(waitBetweenTransitions);
+		if (useUnscaledTime)
+			yield return new WaitForSecondsRealtime(waitBetweenTransitions);
+		else
+			yield return new WaitForSeconds(waitBetweenTransitions);
 
 		BlackScreen = false;
 		yield return StartCoroutine(transitionOut);

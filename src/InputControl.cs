@@ -145,6 +145,7 @@ public class InputControl : MonoBehaviour {
   private void Update() {
     if (!UsingGamepad && gamepadSelection) {
       eventSystem.SetSelectedGameObject(null);
+      gamepadSelection = false;
       return;
     }
 

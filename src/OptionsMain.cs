@@ -98,7 +98,7 @@ public class OptionsMain : MonoBehaviour
         currentZoomAmount = 1 + (camZoomAmount * camZoomScale) - (camZoomScale * 0.5f);
         
         // Missing resolution keys fall back to the monitor's current resolution. Window mode 0 is
-        // exclusive fullscreen, 1 is a maximized window and 2 is windowed; any other stored number
+        // exclusive fullscreen, 1 is a borderless window and 2 is windowed; any other stored number
         // leaves the display untouched.
         var width = PlayerPrefs.HasKey("ScreenWidth") ? PlayerPrefs.GetInt("ScreenWidth") : Screen.currentResolution.width;
         var height = PlayerPrefs.HasKey("ScreenHeight") ? PlayerPrefs.GetInt("ScreenHeight") : Screen.currentResolution.height;
@@ -106,7 +106,7 @@ public class OptionsMain : MonoBehaviour
         if (windowMode == 0)
             Screen.SetResolution(width, height, FullScreenMode.ExclusiveFullScreen);
         else if (windowMode == 1)
-            Screen.SetResolution(width, height, FullScreenMode.MaximizedWindow);
+            Screen.SetResolution(width, height, FullScreenMode.FullScreenWindow);
         else if (windowMode == 2)
             Screen.SetResolution(width, height, FullScreenMode.Windowed);
     }

@@ -225,7 +225,7 @@ public class Transitions : MonoBehaviour
             }
             else if (_sceneToLoad >= 0)
             {
-                lastLoadedScene = GetSceneByBuildIndex(_sceneToLoad).name;
+                lastLoadedScene = System.IO.Path.GetFileNameWithoutExtension(SceneUtility.GetScenePathByBuildIndex(_sceneToLoad));
             }
 
             if (_sceneToLoad >= 0 || _sSceneToLoad.Length > 0)

@@ -117,7 +117,7 @@ public class VideoSettings : MonoBehaviour
                 break;
             case 1:
                 print("Window borderless");
-                Screen.SetResolution(width, height, FullScreenMode.MaximizedWindow);
+                Screen.SetResolution(width, height, FullScreenMode.FullScreenWindow);
                 break;
             case 2:
                 print("Windowed");

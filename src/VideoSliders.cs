@@ -41,7 +41,10 @@ public class VideoSliders : MonoBehaviour
         currentZoomAmount = 1 + (camZoomSlider.value * camZoomScale) - (camZoomScale * 0.5f);
 
         if (currentZoomAmount != lastZoomAmount && !Player.instance.debugEnabled)
+        {
             CameraController.instance.SetDefaultZoom(currentZoomAmount, true);
+            lastZoomAmount = currentZoomAmount;
+        }
     }
 
 

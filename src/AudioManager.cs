@@ -371,6 +371,8 @@ public class AudioManager : MonoBehaviour
     public void PlaySound(SoundEffects sound, string soundName, bool playOnlyIfNotPlaying = false, float delay = 0, float pitch = 1)
     {
         Sound s = FindSound(soundDictionary[sound], soundName);
+        if (s == null)
+            return;
         if (s.source && s.source.isPlaying && playOnlyIfNotPlaying)
         {
             return;

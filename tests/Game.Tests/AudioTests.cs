@@ -100,7 +100,7 @@ public class AudioTests
     }
 
     [Fact]
-    public void AMissingTrackNameOnlyWarnsButAMissingSoundNameThrowsAfterItsWarning()
+    public void AMissingTrackOrSoundNameOnlyWarns()
     {
         Level();
         var log = new StringWriter();
@@ -110,7 +110,7 @@ public class AudioTests
         {
             AudioManager.instance.StopMusic();
             AudioManager.instance.PlayMusic("Nope");
-            Assert.Throws<NullReferenceException>(() => AudioManager.instance.PlaySound(SoundEffects.UI, "Nope"));
+            AudioManager.instance.PlaySound(SoundEffects.UI, "Nope");
         }
         finally
         {

@@ -151,7 +151,6 @@ public class Enemy : MonoBehaviour, IKillable {
             velocity.y = 0;
 
             AudioManager.instance.PlaySound(SoundEffects.Enemies, "Stomp", false, 0, 1);
-            player.Bounce(0, false);
 
             if (resetSpriteRotationOnStomp) {
                 mainSprite.transform.rotation = Quaternion.Euler(0, 0, 0);
@@ -194,7 +193,7 @@ public class Enemy : MonoBehaviour, IKillable {
         if (stompCollider == null) {
             stompCollider = mainCollision;
         }
-        float ourTop = rb.position.y + stompCollider.bounds.extents.y - stompCollider.offset.y;
+        float ourTop = rb.position.y + stompCollider.bounds.extents.y + stompCollider.offset.y;
 
         if (isViolastroBall)
             return collision.GetComponent<Rigidbody2D>().position.y - collision.GetComponent<CircleCollider2D>().radius > rb.position.y;

@@ -38,7 +38,7 @@ public class FairyBottle : MonoBehaviour, IKillable
 		BoxCollider2D gemCollision = g.AddComponent<BoxCollider2D>();
 		gemCollision.isTrigger = true;
 		gemCollision.size = new Vector2(0.65f, 1f);
-		Destroy(g.GetComponentInChildren<Gem>());
+		DestroyImmediate(g.GetComponentInChildren<Gem>());
 		FairyBottleGem bottleGem = g.AddComponent<FairyBottleGem>();
 		if(behindWater) {
 			bottleGem.SetBehindWater();
@@ -53,7 +53,7 @@ public class FairyBottle : MonoBehaviour, IKillable
 		BoxCollider2D gemCollision = g.AddComponent<BoxCollider2D>();
 		gemCollision.isTrigger = true;
 		gemCollision.size = new Vector2(2f, 2f);
-		Destroy(g.GetComponentInChildren<Gem>());
+		DestroyImmediate(g.GetComponentInChildren<Gem>());
 		FairyBottleGem bottleGem = g.AddComponent<FairyBottleGem>();
 		bottleGem.direction = -3f;
 		bottleGem.gemType = typeOfGem.Large15;

@@ -56,6 +56,33 @@ public class EnemyTests
     }
 
     [Fact]
+    public void ALandingStompsAnEnemyWhoseStompColliderSitsBelowItsCentre()
+    {
+        Player p = Level();
+        LeaflyAINew sleeper = Find<LeaflyAINew>("Leafly");
+        sleeper.Get<BoxCollider2D>("leafCollision").offset = new Vector2(0f, -0.4f);
+        Place(p, Course.Leafly, 3f, 0.1f);
+        Play.Seconds(0.2f);
+        Assert.True(sleeper.dead);
+        Assert.False(p.takingDamage || p.dead);
+    }
+
+    [Fact]
+    public void AGlidingStompBouncesThePlayerOnceAndGivesBackOneBouncesGlideTime()
+    {
+        Player p = Level();
+        Hold(2f / 60f, KeyCode.LeftArrow);
+        LeaflyAINew sleeper = Find<LeaflyAINew>("Leafly");
+        Place(p, Course.Leafly, 4f, 0.1f);
+        Input.SetKeys(new[] { KeyCode.Space });
+        float glide = 0f;
+        for (int i = 0; i < 120 && !sleeper.dead; i++) { glide = p.glideTimer; Play.Seconds(1f / 60f); }
+        Input.SetKeys(new KeyCode[0]);
+        Assert.True(sleeper.dead);
+        Assert.Equal(glide + p.timeGlide * 0.2f, p.glideTimer, 1);
+    }
+
+    [Fact]
     public void ADeadEnemyIgnoresTheLandingPlayerAndASideTouchHurts()
     {
         Player p = Level();

@@ -23,6 +23,21 @@ public class FairyBottleTests
     }
 
     [Fact]
+    public void TheGemsOfABottleBrokenWithTheFairyAreNotCollectedInTheAir()
+    {
+        Player p = Play.Level(debug: true);
+        Place(p, Course.Bottles - 3f);
+        Play.Hold(0.2f, KeyCode.D, KeyCode.LeftShift);
+        for (int i = 0; i < 60 && Object.FindObjectsOfType<FairyBottleGem>().Length == 0; i++) Play.Seconds(1f / 60f);
+        Play.Seconds(0.3f);
+        Assert.NotNull(p.fairy);
+        FairyBottleGem[] gems = Object.FindObjectsOfType<FairyBottleGem>();
+        Assert.Equal(5, gems.Length);
+        Assert.All(gems, g => Assert.False(g.Get<bool>("grounded")));
+        Assert.Empty(CollectibleManager.instance.gemsCollected);
+    }
+
+    [Fact]
     public void WithTheFairyTheSecondBottleDropsFiveGemsThatLandAndAreCollectedAndACheckpointKeepsItFromDroppingThemAgain()
     {
         Player p = Play.Level(debug: true);

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Object (Unity engine): names, Unity's null for destroyed objects,
-// Destroy (at the end of the frame, or after a delay), DontDestroyOnLoad, Instantiate, Find.
+// Destroy (at the end of the frame, or after a delay), DestroyImmediate, DontDestroyOnLoad, Instantiate, Find.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -52,6 +52,11 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t)
         {
             if (obj) Host.ScheduleDestroy(obj, t);
+        }
+
+        public static void DestroyImmediate(Object obj)
+        {
+            if (obj) Host.DestroyNow(obj);
         }
 
         public static void DontDestroyOnLoad(Object target)

@@ -43,7 +43,7 @@ public class Brachin : MonoBehaviour {
     void Update() {
         if (!stationary) {
             Vector3 velocity = CalculatePlatformMovement();
-            transform.Translate(velocity);
+            transform.Translate(velocity, Space.World);
         }
     }
 

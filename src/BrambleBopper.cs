@@ -249,7 +249,7 @@ public class BrambleBopper : MonoBehaviour
       stalk.transform.GetChild(Random.Range(0, 3)).GetComponent<ParticleSystem>().Emit(2);
 
       stalkRig.bodyType = RigidbodyType2D.Dynamic;
-      stalkRig.velocity = new Vector2(Random.Range(-200, 200) / 100, Random.Range(0, 400) / 100);
+      stalkRig.velocity = new Vector2(Random.Range(-200, 200) / 100f, Random.Range(0, 400) / 100f);
       stalkRig.angularVelocity = Random.Range(-150, 150);
     }
 

@@ -182,7 +182,7 @@ public class BrambleBopperNEW : MonoBehaviour
         {
             stalkParticles[i].transform.SetParent(null);
             stalkParticles[i].Emit(2);
-            Destroy(stalkParticles[i], 1f);
+            Destroy(stalkParticles[i].gameObject, 1f);
         }
         Destroy(body, 3);
     }
@@ -378,7 +378,7 @@ public class BrambleBopperNEW : MonoBehaviour
 
         growSound = AudioManager.instance.PlaySoundAtPoint(SoundEffects.Enemies, "BrambleBopperGrow", transform.position);
 
-        for (int i = 0; i < stalkAnimators.Count; ++i)
+        for (int i = 0; i < stalkAnimators.Count && !dead; ++i)
         {
             var stalkAnim = stalkAnimators[i];
             stalkAnim.gameObject.SetActive(true);
@@ -408,7 +408,7 @@ public class BrambleBopperNEW : MonoBehaviour
                 RootAppear();
             }
 
-            while (stalkAnim.GetCurrentAnimatorStateInfo(0).normalizedTime < 1 && growSpeed >= easeThreshold)
+            while (stalkAnim.GetCurrentAnimatorStateInfo(0).normalizedTime < 1 && growSpeed >= easeThreshold && !dead)
             {
                 float normalizedTime = stalkAnim.GetCurrentAnimatorStateInfo(0).normalizedTime;
                 head.transform.position = headPos + directions[i] * normalizedTime;

@@ -14,6 +14,7 @@ public class Fairy : MonoBehaviour
 	private Animator anim;
 	private Player player;
 	private Vector2 velocitySmoothing;
+	private float poofLargeX;
 	private LayerMask collisionLayer;
 	
 	void Start()
@@ -23,12 +24,13 @@ public class Fairy : MonoBehaviour
 		sprite = GetComponent<SpriteRenderer>();
 		anim = GetComponent<Animator>();
 		player.fairy = this;
+		poofLargeX = poofParticleLarge.transform.localPosition.x;
 	}
 	
 	void ResetToNormalFairy() {
 		sparklesParticle.Emit(5);
 		poofParticleLarge.Emit(1);
-		poofParticleLarge.transform.localPosition = new Vector3(poofParticleLarge.transform.localPosition.x * player.faceDirection, poofParticleLarge.transform.localPosition.y, 0f);
+		poofParticleLarge.transform.localPosition = new Vector3(poofLargeX * player.faceDirection, poofParticleLarge.transform.localPosition.y, 0f);
 		anim.Play("Fairy_Fly");
 	}
 

@@ -94,6 +94,8 @@ public class FlatheadBopperAI : RaycastController
             velocity = CalculateVelocity();
             rb.position += Vector2.up * velocity;
         }
+        else
+            velocity = 0;
         Vector2 moveDistance = new Vector2(0, velocity);
         for (int i = 0; i < passengers.Count; i++)
         {

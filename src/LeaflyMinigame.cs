@@ -255,6 +255,7 @@ public class LeaflyMinigame : MonoBehaviour
         if (!wonMinigame)
         {
             wonMinigame = true;
+            minigameActivated = false;
             door.SetActive(true);
             returnDoor.enabled = false;
             Destroy(returnDoor.gameObject.GetComponent<CircleCollider2D>());

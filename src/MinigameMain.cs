@@ -245,6 +245,13 @@ public class MinigameMain : MonoBehaviour
                 door.SetActive(true);
                 returnDoor.enabled = false;
                 Destroy(returnDoor.gameObject.GetComponent<CircleCollider2D>());
+
+                Door door2 = returnDoor.connectedDoor.GetComponent<Door>();
+                if(door2 != null)
+                {
+                    door2.enabled = false;
+                    Destroy(door2.gameObject.GetComponent<CircleCollider2D>());
+                }
             }
 
             TimerOff();

@@ -1,4 +1,4 @@
-// The characters' stations on the level course (x 300 to 400): a tutorial sign with its board, a
+// The characters' stations on the level course (x 300 to 400): a tutorial sign with its boards, a
 // wall for Banana's wall jumps, an enemy for Azura's homing attack, two character-lock barriers
 // under their BarrierManager and a ceiling, and a tutorial ghost of each kind with its board.
 using System.Linq;
@@ -27,6 +27,15 @@ public static partial class Scenes
         post.AddComponent<Interact>();
         Make("Sign", post.transform).AddComponent<SpriteRenderer>().gameObject.AddComponent<TutorialSign>();
         Board("JumpBoard", new Vector3(Course.TutorialSign + 3f, 2f), "Jump");
+        // A board of the move keys (WASD; its arrows stay hidden) that shows the jump button on a
+        // gamepad, its label under it, so that hiding the label leaves the board.
+        TutorialBoardText move = Board("MoveBoard", new Vector3(Course.TutorialSign + 6f, 2f), "Jump");
+        Set(move, "textfield", Make("Label", move.transform).AddComponent<Text>());
+        GameObject keys = Make("Keys", move.transform), wasd = Make("WASD", keys.transform);
+        wasd.SetActive(false);
+        Set(move, "keycodeContainer", keys);
+        Set(move, "WASDObj", wasd);
+        Set(move, "arrowKeysObj", Make("Arrows", keys.transform));
 
         // A wall hanging from y 2 to 10: the player runs under it, Banana slides down it and jumps off.
         Solid("WallJumpWall", new Vector2(Course.WallJumpWall, 2f), new Vector2(Course.WallJumpWall + 1f, 10f));

@@ -309,7 +309,7 @@ public class Player : MonoBehaviour
 
     public void PositionPlayerOnGround(bool checkPlatforms = false)
     {
-        int dir = CheckpointManager.instance.dir < 0 ? -1 : 1;
+        int dir = CheckpointManager.instance != null && CheckpointManager.instance.dir < 0 ? -1 : 1;
         rb.PositionOnGround(regularCollision, dir: dir, checkPlatforms: checkPlatforms);
     }
 
@@ -358,7 +358,7 @@ public class Player : MonoBehaviour
         SetVariables();
         SetMainDictionary();
 
-        int dir = CheckpointManager.instance.dir < 0 ? -1 : 1;
+        int dir = CheckpointManager.instance != null && CheckpointManager.instance.dir < 0 ? -1 : 1;
         rb.PositionOnGround(regularCollision, dir: dir, checkPlatforms: true);
 
         print("Gravity: " + gravity + " Jump Velocity: " + maxJumpVelocity);

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 using Course = Scenes.Course;
 
@@ -17,6 +18,25 @@ public class PlayerTests
     }
 
     static string State(Player p) => p.anim.Get<string>("stateName");
+
+    [Fact]
+    public void InALevelWithNoCheckpointManagerThePlayerStillStartsOnTheGround()
+    {
+        Player old = Level();
+        // The level loaded again as a scene that has no checkpoint manager.
+        System.Action build = SceneManager.builders["1-1"];
+        SceneManager.builders["1-1"] = () =>
+        {
+            build();
+            foreach (CheckpointManager manager in Object.FindObjectsOfType<CheckpointManager>()) manager.gameObject.SetActive(false);
+        };
+        CheckpointManager.instance = null;
+        SceneManager.LoadScene("1-1");
+        while (Player.instance == old) Host.Step(1f / 60f);
+        Player p = Player.instance;
+        Assert.Equal(0.7f, p.rb.position.y, 2);
+        Assert.True(p.controller.collisions.below);
+    }
 
     [Fact]
     public void HoldingRightAcceleratesToTheSprintSpeedAndWalksUpAndDownTheSlope()

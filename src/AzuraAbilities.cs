@@ -30,6 +30,7 @@ public class AzuraAbilities : PlayerAbilities
     float dashVelocity;
     Transform closest;
     Transform effectsContainer;
+    GameObject spareHomingAttackTarget;
     ParticleSystemRenderer bubbleRenderer;
     ParticleSystem[] homingRangeParticles;
     #endregion
@@ -41,6 +42,8 @@ public class AzuraAbilities : PlayerAbilities
         waterJetSprite = waterJet.GetComponent<SpriteRenderer>();
         bubbleRenderer = bubbles.GetComponent<ParticleSystemRenderer>();
         effectsContainer = homingAttackTarget.transform.parent;
+        spareHomingAttackTarget = Instantiate(homingAttackTarget, effectsContainer);
+        spareHomingAttackTarget.SetActive(false);
         GenerateHomingAttackVisualHitbox();
     }
 
@@ -437,6 +440,10 @@ public class AzuraAbilities : PlayerAbilities
     {
         if (homingCooldownTimer > 0)
             homingCooldownTimer -= Time.deltaTime;
+
+        // The marker goes with a locked-on enemy that is destroyed by other means: a copy of the spare takes its place
+        if (!homingAttackTarget)
+            homingAttackTarget = Instantiate(spareHomingAttackTarget, effectsContainer);
 
         if (Player.currentCharacter == 1)
         {

@@ -158,6 +158,26 @@ public class CharacterTests : System.IDisposable
     }
 
     [Fact]
+    public void AzurasLockOnMarkerComesBackAfterItsEnemyIsRemovedByOtherMeans()
+    {
+        Player p = Play.Level();
+        Hold(Frame, KeyCode.RightArrow);
+        Place(p, Course.LeaflyStream - 7f, 3f);
+        Transform marker = p.transform.Find("Effects/homingAttackTarget");
+        // A jump as the stream's lowest Leafly nears its despawner, which removes it with the marker on it.
+        LeaflyAINew leafly = Object.FindObjectsOfType<LeaflyAINew>().Where(l => l.transform.position.x == Course.LeaflyStream).OrderBy(l => l.transform.position.y).First();
+        while (leafly.transform.position.y > 7.5f) Play.Seconds(Frame);
+        Input.SetKeys(new[] { KeyCode.Space });
+        Play.Seconds(0.3f);
+        Assert.Same(leafly.transform, marker.parent);
+        while (leafly) Play.Seconds(Frame);
+        Assert.True(marker == null);
+        Play.Seconds(2 * Frame);
+        Input.SetKeys(new KeyCode[0]);
+        Assert.True(p.canHomingAttack);
+    }
+
+    [Fact]
     public void PistachioGlidesOnHerStaminaAndStabsHerParasolDownToBounce()
     {
         Player p = Play.Level();

@@ -904,23 +904,23 @@ public class Player : MonoBehaviour
             }
             else if (airKicking && !ironOyster)
             {
-                velocity.y += gravity * ((gravityMultiplier * 0.6f)) * Time.deltaTime * 2;
+                velocity.y += gravity * ((gravityMultiplier * 0.6f)) * Time.deltaTime * 2 * gravityDirection;
             }
             else if (airKicking && ironOyster && !swimming)
             {
-                velocity.y += gravity * 1.25f * Time.deltaTime;
+                velocity.y += gravity * 1.25f * Time.deltaTime * gravityDirection;
             }
             else if (airKicking && ironOyster && swimming)
             {
-                velocity.y += gravity * Time.deltaTime * 0.8f;
+                velocity.y += gravity * Time.deltaTime * 0.8f * gravityDirection;
             }
             else if (ironOyster && swimming)
             {
-                velocity.y += gravity * (gravityMultiplier * 0.8f) * Time.deltaTime;
+                velocity.y += gravity * (gravityMultiplier * 0.8f) * Time.deltaTime * gravityDirection;
             }
             else if (ironOyster && !swimming)
             {
-                velocity.y += gravity * 1.5f * Time.deltaTime;
+                velocity.y += gravity * 1.5f * Time.deltaTime * gravityDirection;
             }
         }
 

@@ -317,5 +317,11 @@ public class PlayerTests
         Play.Seconds(3f);
         Assert.Equal(10f, p.rb.position.x, 2);
         Assert.Equal("Idle", State(p));
+
+        // Heavy and reversed, the player falls upwards up to the terminal velocity.
+        p.IronOysterTest(2f);
+        p.EnableAntiGravity();
+        Play.Seconds(0.5f);
+        Assert.Equal(-p.terminalVelocity, p.velocity.y, 1);
     }
 }

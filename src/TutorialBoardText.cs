@@ -59,6 +59,8 @@ public class TutorialBoardText : MonoBehaviour
                     gamepadSpriteDPAD.gameObject.SetActive(false);
                 }
             }
+
+            gamepadControl = "";
         }
         else
         {

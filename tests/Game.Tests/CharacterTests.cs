@@ -364,4 +364,23 @@ public class CharacterTests : System.IDisposable
         Play.Seconds(1f);
         Assert.Equal(0f, sign.localPosition.y, 2);
     }
+
+    [Fact]
+    public void AKeysBoardShowsItsKeysOnTheKeyboardAndItsButtonEachTimeTheGamepadComesBack()
+    {
+        Play.Level();
+        Input.SetJoystickNames("Pad");
+        InputControl.instance.gamepadEnabled = true;
+        Transform board = Find("MoveBoard").transform;
+        GameObject keys = board.Find("Keys/WASD").gameObject, button = board.Find("GamepadButton").gameObject;
+        for (int i = 0; i < 2; i++)
+        {
+            Play.Press(KeyCode.JoystickButton1);
+            Assert.True(button.activeSelf);
+            Assert.False(keys.activeInHierarchy);
+            Play.Press(KeyCode.F9);
+            Assert.True(keys.activeInHierarchy);
+            Assert.False(button.activeSelf);
+        }
+    }
 }

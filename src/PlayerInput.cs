@@ -577,10 +577,10 @@ public class PlayerInput : MonoBehaviour
 
     public int JoystickKeycodeToInt(KeyCode keyCode)
     {
-        // convert our joystick keycode to an int
+        // convert our joystick keycode to an int: the digits after the last 'n', that of "Button"
         string input = keyCode.ToString();
         int num = 0;
-        int.TryParse(input.Substring(input.Length - 1, 1), out num);
+        int.TryParse(input.Substring(input.LastIndexOf('n') + 1), out num);
         return num;
     }
 }

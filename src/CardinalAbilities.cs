@@ -133,8 +133,8 @@ public class CardinalAbilities : PlayerAbilities {
         var currentKickParticleObjectPosition = kickParticle.transform.localPosition;
         kickParticle.transform.localPosition = new Vector3(Mathf.Abs(currentKickParticleObjectPosition.x) * kickDir * player.gravityDirection, currentKickParticleObjectPosition.y, currentKickParticleObjectPosition.z);
 
-        var currentKickParticleRotation = kickParticle.transform.localRotation;
-        kickParticle.transform.localRotation = Quaternion.Euler(currentKickParticleRotation.x, Mathf.Abs(currentKickParticleRotation.y) * kickDir, currentKickParticleRotation.z);
+        var currentKickParticleRotation = kickParticle.transform.localRotation.eulerAngles;
+        kickParticle.transform.localRotation = Quaternion.Euler(currentKickParticleRotation.x, Mathf.Min(currentKickParticleRotation.y, 360 - currentKickParticleRotation.y) * kickDir, currentKickParticleRotation.z);
         kickParticle.Play();
 
         var currentKickSpritePosition = kickSprite.transform.localPosition;
@@ -233,7 +233,7 @@ public class CardinalAbilities : PlayerAbilities {
                 SetKickParticles(true);
                 SetKickEffectPositions(1);
             }
-        } else if (!player.airKickHitbox) {
+        } else if (player.airKickHitbox) {
             if (player.airKickHitbox.enabled)
                 player.airKickHitbox.enabled = false;
         }

@@ -305,9 +305,9 @@ public class CharacterSwapUI : MonoBehaviour {
             HighlightCharacterIcon(1);
         } else if (rot <= 45 && rot >= -45) {
             HighlightCharacterIcon(0);
-        } else if (rot >= 45 || rot <= -235) {
+        } else if (rot >= 45 || rot <= -225) {
             HighlightCharacterIcon(2);
-        } else if (rot <= -135 && rot >= -235) {
+        } else if (rot <= -135 && rot >= -225) {
             HighlightCharacterIcon(3);
         }
     }

@@ -31,6 +31,7 @@ public class CharacterSwapping : MonoBehaviour
 
 	[SerializeField] ParticleSystem swapAir;
 	ParticleSystemRenderer swapAirRenderer;
+	int swapAirSortOrder;
 
 	ParticleSystemRenderer[] swapParticleRenderers;
 
@@ -64,6 +65,7 @@ public class CharacterSwapping : MonoBehaviour
 		player = GetComponent<Player>();
 
 		swapAirRenderer = swapAir.GetComponent<ParticleSystemRenderer>();
+		swapAirSortOrder = swapAirRenderer.sortingOrder;
 		swapParticleRenderers = new ParticleSystemRenderer[swapParticles.Length];
 		for (int i = 0; i < swapParticleRenderers.Length; i++)
 		{
@@ -107,6 +109,7 @@ public class CharacterSwapping : MonoBehaviour
 					else
 					{
 						swapAirRenderer.sortingLayerName = "ParticlesMain";
+						swapAirRenderer.sortingOrder = swapAirSortOrder;
 					}
 				}
 			}
@@ -193,6 +196,7 @@ public class CharacterSwapping : MonoBehaviour
 	{
 		SetMaterialColor();
 
+		playerMaterial.DOKill();
 		playerMaterial.SetFloat("_defaultColorAmount", 1f);
 		// Fades _defaultColorAmount from 1 to 0 in 0.1 s and back in 0.1 s, so the tint flashes
 		// for 0.2 s.
@@ -204,7 +208,7 @@ public class CharacterSwapping : MonoBehaviour
 		// Running tweens are completed first, so the sequence starts from their end values. It
 		// runs fade-out, four colour steps and fade-in at 0.08 s each, 0.48 s in all.
 		playerMaterial.DOKill(true);
-		var seq = DOTween.Sequence();
+		var seq = DOTween.Sequence().SetTarget(playerMaterial);
 
 		var off = playerMaterial.DOFloat(0f, "_defaultColorAmount", .08f).SetEase(Ease.Linear);
 		seq.Append(off);

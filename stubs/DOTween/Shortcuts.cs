@@ -1,4 +1,4 @@
-// Stand-in for DOTween's shortcut and settings extensions (DG.Tweening): the DO* methods on Transform, Material, Camera, UI, SpriteRenderer, AudioSource and Rigidbody2D, SetEase, SetDelay, SetUpdate, OnComplete, Kill, Play and WaitForCompletion.
+// Stand-in for DOTween's shortcut and settings extensions (DG.Tweening): the DO* methods on Transform, Material, Camera, UI, SpriteRenderer, AudioSource and Rigidbody2D, SetEase, SetDelay, SetUpdate, SetTarget, OnComplete, Kill, Play and WaitForCompletion.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -33,6 +33,14 @@ namespace DG.Tweening
         {
             if (t == null) return t;
             t.unscaled = isIndependentUpdate;
+            return t;
+        }
+
+        /// <summary>The object whose DOKill kills the tween.</summary>
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            if (t == null) return t;
+            t.target = target;
             return t;
         }
 

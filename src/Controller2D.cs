@@ -449,7 +449,7 @@ public class Controller2D : RaycastController
 					{
 						// Descends only if the ground is within the drop the slope makes over this
 						// run, tan(angle) times |x|.
-						if (hit.distance - skinWidth - velocity.magnitude <= Mathf.Tan(slopeAngle * Mathf.Deg2Rad) * Mathf.Abs(velocity.x))
+						if (hit.distance - skinWidth <= Mathf.Tan(slopeAngle * Mathf.Deg2Rad) * Mathf.Abs(velocity.x))
 						{
 							float moveDistance = Mathf.Abs(velocity.x);
 							float descendVelocityY = Mathf.Sin(slopeAngle * Mathf.Deg2Rad) * moveDistance;

@@ -894,7 +894,7 @@ public class Player : MonoBehaviour
             !dashing
             )
         {
-            if (!slamming && !ironOyster)
+            if (!slamming && !ironOyster && !airKicking)
             {
                 velocity.y += gravity * Time.deltaTime * gravityDirection;
             }

@@ -292,9 +292,9 @@ public class PlayerJump : MonoBehaviour
 
                     // Apply a water logic jump height
                     if (player.ironOyster && !player.swimming)
-                        player.velocity.y = player.maxJumpVelocity * 1.1f * player.gravityDirection + player.extraJumpHeight;
+                        player.velocity.y = (player.maxJumpVelocity * 1.1f + player.extraJumpHeight) * player.gravityDirection;
                     else
-                        player.velocity.y = player.maxJumpVelocity * player.gravityDirection + player.extraJumpHeight;
+                        player.velocity.y = (player.maxJumpVelocity + player.extraJumpHeight) * player.gravityDirection;
                 }
                 
                 // Run squash n stretch on the player

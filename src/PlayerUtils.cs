@@ -40,7 +40,7 @@ public class PlayerUtils : MonoBehaviour {
 		Vector2 playerOriginRight = player.rb.position + new Vector2(player.regularCollision.bounds.extents.x, 0);
 		RaycastHit2D hitRight = Physics2D.Raycast(playerOriginRight, playerOriginUp,
 			player.regularCollision.bounds.extents.y, (int) player.collisionLayer);
-		if (hitRight && hitRight.distance > closestDistance && !Controller2D.IsPlatformTag(hitRight)) {
+		if (hitRight && (closestDistance == 0 || hitRight.distance < closestDistance) && !Controller2D.IsPlatformTag(hitRight)) {
 			closestDistance = hitRight.distance;
 		}
 

@@ -56,6 +56,7 @@ public class RaycastController : MonoBehaviour
                 return;
             }
         }
+        if (boxCollider == null) return;
         bounds = boxCollider.bounds;
         bounds.Expand(skinWidth * -2);
 

@@ -301,7 +301,7 @@ public class PlayerInput : MonoBehaviour
     public bool CheckSprintInput(bool checkAutosprint = true)
     {
         // check the sprint input, we most likely want to use them holding the sprint button
-        return sprinting || Input.GetAxis("GamepadRT") < 0 || Input.GetKey(keyboardControls.sprint) || (checkAutosprint && autoSprint);
+        return sprinting || CheckGamepadButton(gamepadControls.sprint, false) || Input.GetKey(keyboardControls.sprint) || (checkAutosprint && autoSprint);
     }
 
     public bool CheckSlideInput(bool keyDown = false)

@@ -32,7 +32,7 @@ public class Spring : MonoBehaviour
 	{
 		bool isPlayer = collision.CompareTag("Player");
 		Enemy enemy = collision.GetComponent<Enemy>();
-		if ((isPlayer && !used && !Player.instance.justLandedFromSlam) || enemy)
+		if ((isPlayer && !used && !Player.instance.justLandedFromSlam) || (enemy && !used))
 		{
 			used = true;
 			

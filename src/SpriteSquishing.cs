@@ -73,7 +73,7 @@ public static class SpriteSquishing {
     StoreTransformOnInitialCallback(ref transform);
 
     transform.localScale = new Vector3(0.95f * amount, 1.55f * amount, 1);
-    transform.DOScale(Vector3.one, 0.2f * amount);
+    transform.DOScale(Vector3.one, resetSpeed);
 
     return transform;
   }

@@ -6,6 +6,7 @@ using MEC;
 
 public class SpriteTrail {
   public bool playing;
+  CoroutineHandle trail;
 
   IEnumerator<float> _DoSpriteTrail(Transform transform, SpriteRenderer spriteRenderer, float timeBetween, float lifetime) {
     while (playing) {
@@ -36,7 +37,8 @@ public class SpriteTrail {
 
   public void Play(Transform transform, SpriteRenderer spriteRenderer, float timeBetween, float lifetime) {
     playing = true;
-    Timing.RunCoroutine(_DoSpriteTrail(transform, spriteRenderer, timeBetween, lifetime));
+    Timing.KillCoroutines(trail);
+    trail = Timing.RunCoroutine(_DoSpriteTrail(transform, spriteRenderer, timeBetween, lifetime));
   }
 
   public void Stop() {

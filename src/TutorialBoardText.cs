@@ -72,6 +72,7 @@ public class TutorialBoardText : MonoBehaviour
 
                 textfield.text = writeBefore + abbreviation + writeAfter;
                 textfield.gameObject.SetActive(true);
+                textfield.enabled = true;
 
                 if (gamepadSprite)
                 {
@@ -118,7 +119,9 @@ public class TutorialBoardText : MonoBehaviour
                 }
             }
 
-            textfield.gameObject.SetActive(false);
+            // A label on the board itself is hidden alone, so the board still shows its button and follows the input
+            textfield.enabled = false;
+            textfield.gameObject.SetActive(textfield.gameObject == gameObject);
 
             if (updateGamepadInRealtime || (isVineStab && isVinestab))
             {

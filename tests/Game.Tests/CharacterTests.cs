@@ -366,21 +366,25 @@ public class CharacterTests : System.IDisposable
     }
 
     [Fact]
-    public void AKeysBoardShowsItsKeysOnTheKeyboardAndItsButtonEachTimeTheGamepadComesBack()
+    public void TutorialBoardsShowTheirKeysOnTheKeyboardAndTheirButtonEachTimeTheGamepadComesBack()
     {
         Play.Level();
         Input.SetJoystickNames("Pad");
         InputControl.instance.gamepadEnabled = true;
         Transform board = Find("MoveBoard").transform;
         GameObject keys = board.Find("Keys/WASD").gameObject, button = board.Find("GamepadButton").gameObject;
+        Text jump = Find("JumpBoard").GetComponent<Text>();
         for (int i = 0; i < 2; i++)
         {
             Play.Press(KeyCode.JoystickButton1);
             Assert.True(button.activeSelf);
             Assert.False(keys.activeInHierarchy);
+            Assert.True(jump.transform.Find("GamepadButton").gameObject.activeInHierarchy);
+            Assert.False(jump.enabled);
             Play.Press(KeyCode.F9);
             Assert.True(keys.activeInHierarchy);
             Assert.False(button.activeSelf);
+            Assert.True(jump.isActiveAndEnabled);
         }
     }
 }

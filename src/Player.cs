@@ -309,7 +309,7 @@ public class Player : MonoBehaviour
 
     public void PositionPlayerOnGround(bool checkPlatforms = false)
     {
-        int dir = CheckpointManager.instance.dir < 0 ? -1 : 1;
+        int dir = CheckpointManager.instance != null && CheckpointManager.instance.dir < 0 ? -1 : 1;
         rb.PositionOnGround(regularCollision, dir: dir, checkPlatforms: checkPlatforms);
     }
 
@@ -358,7 +358,7 @@ public class Player : MonoBehaviour
         SetVariables();
         SetMainDictionary();
 
-        int dir = CheckpointManager.instance.dir < 0 ? -1 : 1;
+        int dir = CheckpointManager.instance != null && CheckpointManager.instance.dir < 0 ? -1 : 1;
         rb.PositionOnGround(regularCollision, dir: dir, checkPlatforms: true);
 
         print("Gravity: " + gravity + " Jump Velocity: " + maxJumpVelocity);
@@ -894,7 +894,7 @@ public class Player : MonoBehaviour
             !dashing
             )
         {
-            if (!slamming && !ironOyster)
+            if (!slamming && !ironOyster && !airKicking)
             {
                 velocity.y += gravity * Time.deltaTime * gravityDirection;
             }
@@ -904,23 +904,23 @@ public class Player : MonoBehaviour
             }
             else if (airKicking && !ironOyster)
             {
-                velocity.y += gravity * ((gravityMultiplier * 0.6f)) * Time.deltaTime * 2;
+                velocity.y += gravity * ((gravityMultiplier * 0.6f)) * Time.deltaTime * 2 * gravityDirection;
             }
             else if (airKicking && ironOyster && !swimming)
             {
-                velocity.y += gravity * 1.25f * Time.deltaTime;
+                velocity.y += gravity * 1.25f * Time.deltaTime * gravityDirection;
             }
             else if (airKicking && ironOyster && swimming)
             {
-                velocity.y += gravity * Time.deltaTime * 0.8f;
+                velocity.y += gravity * Time.deltaTime * 0.8f * gravityDirection;
             }
             else if (ironOyster && swimming)
             {
-                velocity.y += gravity * (gravityMultiplier * 0.8f) * Time.deltaTime;
+                velocity.y += gravity * (gravityMultiplier * 0.8f) * Time.deltaTime * gravityDirection;
             }
             else if (ironOyster && !swimming)
             {
-                velocity.y += gravity * 1.5f * Time.deltaTime;
+                velocity.y += gravity * 1.5f * Time.deltaTime * gravityDirection;
             }
         }
 

@@ -158,6 +158,26 @@ public class CharacterTests : System.IDisposable
     }
 
     [Fact]
+    public void AzurasLockOnMarkerComesBackAfterItsEnemyIsRemovedByOtherMeans()
+    {
+        Player p = Play.Level();
+        Hold(Frame, KeyCode.RightArrow);
+        Place(p, Course.LeaflyStream - 7f, 3f);
+        Transform marker = p.transform.Find("Effects/homingAttackTarget");
+        // A jump as the stream's lowest Leafly nears its despawner, which removes it with the marker on it.
+        LeaflyAINew leafly = Object.FindObjectsOfType<LeaflyAINew>().Where(l => l.transform.position.x == Course.LeaflyStream).OrderBy(l => l.transform.position.y).First();
+        while (leafly.transform.position.y > 7.5f) Play.Seconds(Frame);
+        Input.SetKeys(new[] { KeyCode.Space });
+        Play.Seconds(0.3f);
+        Assert.Same(leafly.transform, marker.parent);
+        while (leafly) Play.Seconds(Frame);
+        Assert.True(marker == null);
+        Play.Seconds(2 * Frame);
+        Input.SetKeys(new KeyCode[0]);
+        Assert.True(p.canHomingAttack);
+    }
+
+    [Fact]
     public void PistachioGlidesOnHerStaminaAndStabsHerParasolDownToBounce()
     {
         Player p = Play.Level();
@@ -343,5 +363,28 @@ public class CharacterTests : System.IDisposable
         Assert.Equal(0f, sign.localPosition.y, 2);
         Play.Seconds(1f);
         Assert.Equal(0f, sign.localPosition.y, 2);
+    }
+
+    [Fact]
+    public void TutorialBoardsShowTheirKeysOnTheKeyboardAndTheirButtonEachTimeTheGamepadComesBack()
+    {
+        Play.Level();
+        Input.SetJoystickNames("Pad");
+        InputControl.instance.gamepadEnabled = true;
+        Transform board = Find("MoveBoard").transform;
+        GameObject keys = board.Find("Keys/WASD").gameObject, button = board.Find("GamepadButton").gameObject;
+        Text jump = Find("JumpBoard").GetComponent<Text>();
+        for (int i = 0; i < 2; i++)
+        {
+            Play.Press(KeyCode.JoystickButton1);
+            Assert.True(button.activeSelf);
+            Assert.False(keys.activeInHierarchy);
+            Assert.True(jump.transform.Find("GamepadButton").gameObject.activeInHierarchy);
+            Assert.False(jump.enabled);
+            Play.Press(KeyCode.F9);
+            Assert.True(keys.activeInHierarchy);
+            Assert.False(button.activeSelf);
+            Assert.True(jump.isActiveAndEnabled);
+        }
     }
 }

@@ -54,7 +54,7 @@ namespace DG.Tweening
 
     public static class TweenExtensions
     {
-        /// <summary>Stops the tween; with complete it first jumps to its end values (no OnComplete is fired).</summary>
+        /// <summary>Stops the tween; with complete it first jumps to its end values and fires its OnComplete.</summary>
         public static void Kill(this Tween t, bool complete = false)
         {
             if (t == null) return;

@@ -136,7 +136,7 @@ namespace DG.Tweening
         internal void KillInternal(bool completeFirst)
         {
             if (!active || parent != null) return;
-            if (completeFirst) Finish(false);
+            if (completeFirst) Finish(true);
             Deactivate();
         }
     }

@@ -221,7 +221,8 @@ namespace EndCard
 
         private int CalculateGemScore(LevelScoreData lvlDataStruct)
         {
-            float score = ((float)gemsCollected / (float)gemsInLevel) * gemScoreMultiplier * gemWeightRate;
+            // A level without gems counts as all of them collected, as the bonus below does.
+            float score = (gemsInLevel > 0 ? (float)gemsCollected / (float)gemsInLevel : 1f) * gemScoreMultiplier * gemWeightRate;
             if (gemsCollected >= gemsInLevel) score += 200;
             score *= lvlDataStruct.gemWeight;
 

@@ -220,6 +220,18 @@ public class LevelTests
     }
 
     [Fact]
+    public void AnEndCardForALevelWithoutGemsCountsThemAllCollected()
+    {
+        Play.Level(debug: true);
+        EndCard.EndCardMain.LevelCompleted(0, 0, 0, 110f, "1-1", 0, new string[0]);
+        UnityEngine.SceneManagement.SceneManager.LoadScene("EndCard");
+        Play.Until("EndCard", 2f);
+        Play.Seconds(0.1f);
+        // All of no gems with their bonus (1500 + 200) and 1-1's average time of 110 s (1000).
+        Assert.Equal(2700, PlayerData.GetLevelStats("1-1").highScore);
+    }
+
+    [Fact]
     public void AnEndCardForALevelWithoutScoreDataLogsAnErrorAndSavesNothing()
     {
         EndCard.EndCardMain.LevelCompleted(1, 3, 0, 50f, "2-5", 0, new string[0]);

@@ -138,7 +138,7 @@ public class DialogueManager : MonoBehaviour
         {
             textTypingPlaying = true;
             int offset = Mathf.FloorToInt(cText);
-            string letter = offset-1>0 ? text.Substring(offset-1, 1) : "";
+            string letter = offset-1>=0 ? text.Substring(offset-1, 1) : "";
 
             textField.text = text.Substring(0, offset);
 
@@ -208,6 +208,15 @@ public class DialogueManager : MonoBehaviour
         AudioManager.instance.PlaySound(SoundEffects.UI, "DialogueClose", false, 0f, 1f);
 
         dialogueInUse = false;
+
+        foreach (GameObject obj in responsesToDelete)
+        {
+            Destroy(obj);
+        }
+        responsesToDelete.Clear();
+        responseFrameRectTransform.sizeDelta = new Vector2(responseFrameRectTransform.sizeDelta.x, responseFrameSize);
+        showedResponses = false;
+        responseFrame.SetActive(false);
 
         Timing.RunCoroutine(CloseDialogueAnimation().CancelWith(this.gameObject));
     }

@@ -356,6 +356,18 @@ public class LevelTests
         Assert.False(PlayerInput.instance.inputDisabled);
         Assert.False(EnemyManager.instance.pauseEnemies);
         Assert.Null(GameObject.Find("LevelUI/Main/Dialogue/Frame"));
+
+        // The reply that closes the dialogue takes its replies away, and the next dialogue types again.
+        Play.Hold(0.05f, KeyCode.E);
+        Play.Seconds(2f);
+        Play.Hold(0.05f, KeyCode.Space);
+        Play.Seconds(2f);
+        Click("Dialogue/Responses/Response(Clone)");
+        Play.Seconds(0.5f);
+        Assert.Null(GameObject.Find("LevelUI/Main/Dialogue/Responses"));
+        Play.Hold(0.05f, KeyCode.E);
+        Play.Seconds(2f);
+        Assert.Equal("Hello, traveller.", text.text);
     }
 
     [Fact]

@@ -111,8 +111,8 @@ public class CameraController : MonoBehaviour {
 		raycastInfo.Reset();
 		boundMask = LayerMask.GetMask("CameraBounds");
 		player = Player.instance;
-		if(!camEnabled)return;
 		camShake = GetComponent<CameraShake>();
+		if(!camEnabled)return;
 
 		//Set the UI canvases to display on the camera
 		LevelUIMain.instance.transform.GetChild(0).GetComponent<Canvas>().worldCamera = cam;

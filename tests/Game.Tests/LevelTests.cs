@@ -282,6 +282,17 @@ public class LevelTests
         Play.Seconds(1.2f);
         Assert.Equal(1.75f, cam.extraZoom);
         Assert.Equal(size * 1.75f / 1.25f, cam.cam.orthographicSize, 2);
+
+        // A camera that starts disabled and is enabled by a zoom, as a door's is, shakes as well.
+        GameObject second = Scenes.Make("SecondCamera", null);
+        second.AddComponent<Camera>();
+        second.AddComponent<CameraShake>();
+        CameraController off = second.AddComponent<CameraController>();
+        off.camEnabled = false;
+        Play.Seconds(1f / 60f);
+        off.SetZoom(1.25f);
+        off.ShakeCamera(0.3f, 0.2f);
+        Assert.True(second.GetComponent<CameraShake>().Get<bool>("shakeEnabled"));
     }
 
     [Fact]

@@ -27,6 +27,7 @@ public class GemManager : MonoBehaviour
             if (savedGems.Contains(collectedGems[i]) == false) 
             collectedGems[i].SetActive(true);
         }
+        collectedGems.RemoveAll(gem => savedGems.Contains(gem) == false);
     }
 
     public static void ResetGems()

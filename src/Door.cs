@@ -37,10 +37,10 @@ public class Door : MonoBehaviour
 	private void UpdateCheckpointOnExit() {
 		if(setCheckpointOnExit) {
 			CollectibleManager.instance.UpdateCollectibles();
-			CheckpointManager.instance.checkpointPosition = connectedDoorScript.gameObject.transform.position + Vector3.right * exitDirection * 2.2f;
+			CheckpointManager.instance.checkpointPosition = connectedDoorScript.gameObject.transform.position + Vector3.right * connectedDoorScript.exitDirection * 2.2f;
 			CheckpointManager.instance.NewCheckpoint(gameObject);
 			CheckpointManager.instance.characterToRespawnAs = Player.currentCharacter;
-			CheckpointManager.instance.dir = exitDirection;
+			CheckpointManager.instance.dir = connectedDoorScript.exitDirection;
 			if(BarrierManager.instance) {
 				BarrierManager.instance.SaveBarrierStates();
 			}

@@ -339,7 +339,8 @@ public class LevelTests
         Play.Seconds(4f);
         Assert.False(PlayerInput.instance.inputDisabled);
         Assert.Equal(Course.TouchDoorA - 3f, p.rb.position.x, 0);
-        Assert.Equal(Course.TouchDoorA + 2.2f, CheckpointManager.instance.checkpointPosition.x, 1);
+        Assert.Equal(Course.TouchDoorA - 2.2f, CheckpointManager.instance.checkpointPosition.x, 1);
+        Assert.Equal(-1, CheckpointManager.instance.dir);
     }
 
     [Fact]

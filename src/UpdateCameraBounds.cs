@@ -46,6 +46,8 @@ public class UpdateCameraBounds : MonoBehaviour
 			bottomRight = thisBottomRight;
 			camTopLeft = cam.topLeft;
 			camBottomRight = cam.bottomRight;
+			cam.topLeft = topLeft;
+			cam.bottomRight = bottomRight;
 			topLeft = camTopLeft;
 			bottomRight = camBottomRight;
 		}
@@ -53,6 +55,8 @@ public class UpdateCameraBounds : MonoBehaviour
 		{
 			topLeft = camTopLeft;
 			bottomRight = camBottomRight;
+			cam.topLeft = topLeft;
+			cam.bottomRight = bottomRight;
 			topLeft = thisTopLeft;
 			bottomRight = thisBottomRight;
 		}

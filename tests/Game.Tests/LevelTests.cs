@@ -283,6 +283,13 @@ public class LevelTests
         Assert.Equal(1.75f, cam.extraZoom);
         Assert.Equal(size * 1.75f / 1.25f, cam.cam.orthographicSize, 2);
 
+        // Passing the bounds trigger rightwards gives the camera its bounds.
+        Place(p, Course.CameraBoundsTrigger - 2f);
+        Play.Hold(0.6f, KeyCode.D);
+        Play.Seconds(0.2f);
+        Assert.Equal(new Vector2(Course.CameraBoundsTrigger, 20f), cam.topLeft);
+        Assert.Equal(new Vector2(Course.End, -3f), cam.bottomRight);
+
         // A camera that starts disabled and is enabled by a zoom, as a door's is, shakes as well.
         GameObject second = Scenes.Make("SecondCamera", null);
         second.AddComponent<Camera>();

@@ -87,6 +87,7 @@ public class PlatformController : RaycastController
 
     private Rigidbody2D rb;
     private List<PassengerMovement> passengerMovement;
+    private GameObject pointsContainer;
 
     /// <summary>
     /// Also called again when a BackToOriginalPosition leg ends, and then rebuilds globalWaypoints
@@ -138,7 +139,9 @@ public class PlatformController : RaycastController
     /// </summary>
     private void GeneratePoints()
     {
-        GameObject globalContainer = new GameObject("PlatformWaypoints");
+        // A rerun of Start replaces the dots it placed before.
+        if (pointsContainer) Destroy(pointsContainer);
+        GameObject globalContainer = pointsContainer = new GameObject("PlatformWaypoints");
 
         for (int i = 1; i < globalWaypoints.Length; i++)
         {
@@ -336,8 +339,8 @@ public class PlatformController : RaycastController
             }
         }
 
-        // Returned as a displacement because Update adds it to the rigidbody position.
-        return newPos - transform.position;
+        // Returned as a displacement from the rigidbody position, which Update adds it to.
+        return newPos - new Vector3(rb.position.x, rb.position.y, transform.position.z);
     }
 
     /// <summary>
@@ -452,11 +455,11 @@ public class PlatformController : RaycastController
                 {
                     if (!movedPassengers.Contains(hit.transform) && (hit.transform.position.y >= transform.position.y + hit.transform.lossyScale.y - skinWidth || hit.transform.CompareTag("Enemy")))
                     {
-                        // An airborne player above a sideways-moving platform ends the scan
+                        // An airborne player above a sideways-moving platform is skipped
                         // without being carried.
                         if (hit.transform.CompareTag("Player") && !Player.instance.controller.collisions.below && velocity.y == 0)
                         {
-                            return;
+                            continue;
                         }
                         movedPassengers.Add(hit.transform);
                         float pushX = velocity.x;

@@ -49,7 +49,7 @@ public static partial class Scenes
     {
         GameObject main = Make("Background", null);
         main.transform.position = new Vector3(0f, 4f, 10f);
-        main.AddComponent<BackgroundMain>().height = 4f;
+        main.AddComponent<BackgroundMain>();
         BackgroundScroller hills = Make("Hills", main.transform).AddComponent<BackgroundScroller>();
         hills.scrolling = hills.paralax = true;
         hills.paralaxSpeed = 0.5f;

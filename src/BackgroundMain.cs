@@ -9,7 +9,7 @@ public class BackgroundMain : MonoBehaviour
 
     void Start()
     {
-        if (Mathf.Abs(height) > 0f)
+        if (Mathf.Abs(height) <= 0f)
                 height = transform.position.y;
 
         if (instance == null)

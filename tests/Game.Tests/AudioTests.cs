@@ -235,6 +235,7 @@ public class AudioTests
         float[] layers = hills.Cast<Transform>().Select(h => h.position.x).OrderBy(x => x).ToArray();
         Assert.InRange(cam.position.x, layers[0], layers[2]);
         Assert.Equal(new[] { 20f, 20f }, new[] { layers[1] - layers[0], layers[2] - layers[1] });
+        // With no height set, the background keeps the height it stands at.
         Assert.Equal(4f, BackgroundMain.instance.transform.position.y);
         Assert.Equal(treesX + camMoved * 0.5f, trees.localPosition.x, 3);
         Assert.Equal(cam.position.x, GameObject.Find("ParallaxBackgrounds/Forest/Sky").transform.position.x);

@@ -24,11 +24,12 @@ public static partial class Scenes
         Set(ui.gameObject.AddComponent<FontFix>(), "fonts", new[] { font });
     }
 
-    /// <summary>PlayerInput's gamepad button glyphs: a blank sprite for each joystick button.</summary>
+    /// <summary>PlayerInput's gamepad button glyphs, large and 16 pixels: a blank sprite for each joystick button.</summary>
     static void GamepadGlyphs(PlayerInput input)
     {
         input.keyCodeSprites = Enumerable.Range(0, 20).Select(i => KeyCode.JoystickButton0 + i)
             .Select(k => new PlayerInput.KeycodeSprite { name = k.ToString(), key = k, sprite = Placeholder(k.ToString()) }).ToArray();
+        input.keyCodeSprites16x = input.keyCodeSprites;
     }
 
     /// <summary>Fills the options frame: the five tabs, the sections they show, the selection square and the prompt.</summary>

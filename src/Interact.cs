@@ -183,7 +183,7 @@ public class Interact : MonoBehaviour
             Vector3 pos = keyboardInteractButton.transform.parent.transform.position;
             keyboardInteractButton.transform.parent.transform.position = new Vector3(transform.position.x, pos.y, pos.z);
 
-            Vector3 pos2 = keyboardInteractButton.transform.parent.transform.position;
+            Vector3 pos2 = gamepadInteractButton.transform.parent.transform.position;
             gamepadInteractButton.transform.parent.transform.position = new Vector3(transform.position.x, pos2.y, pos2.z);
         }
     }

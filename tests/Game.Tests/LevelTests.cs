@@ -390,6 +390,18 @@ public class LevelTests
     }
 
     [Fact]
+    public void WithAGamepadTheNpcShowsTheGamepadPromptAtItsOwnHeight()
+    {
+        Player p = Play.Level(debug: true);
+        InputControl.instance.gamepadEnabled = true;
+        Input.SetJoystickNames("Gamepad");
+        Play.Press(KeyCode.JoystickButton1);
+        Place(p, Course.Npc - 1f);
+        Assert.NotNull(GameObject.Find("LevelUI/WorldCanvas/GamepadPrompt/Gamepad"));
+        Assert.Equal(new Vector3(Course.Npc, 2f), GameObject.Find("LevelUI/WorldCanvas/GamepadPrompt").transform.position);
+    }
+
+    [Fact]
     public void ATransitionCoversTheScreenCleansUpTheLevelShowsTheLoadScreenLoadsTheSceneAndUncovers()
     {
         Player p = Play.Level(debug: true);

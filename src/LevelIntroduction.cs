@@ -54,7 +54,7 @@ public class LevelIntroduction : MonoBehaviour
         Player.instance.anim.SetBool("Falling", true);
         Player.instance.anim.SetBool("Jumping", true);
 
-        lastY = origin.y;
+        lastY = Player.instance.rb.position.y;
         //Make sure the animation can be seen immediately
         transform.position = CameraController.instance.transform.position.ToVector2();
 

@@ -38,6 +38,6 @@ public class TreeSway : MonoBehaviour
     {
         float sinTimer = Mathf.Sin((Time.time + randomConstant) * swaySpeed * extraSpeed);
         transform.localRotation = Quaternion.Euler(0, 0, sinTimer * swayAmount);
-        transform.localPosition = new Vector2(startPos.x - (sinTimer / divideBy) * swayAmount, transform.localPosition.y);
+        transform.localPosition = new Vector3(startPos.x - (sinTimer / divideBy) * swayAmount, transform.localPosition.y, transform.localPosition.z);
     }
 }

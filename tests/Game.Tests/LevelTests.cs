@@ -220,6 +220,18 @@ public class LevelTests
     }
 
     [Fact]
+    public void AnEndCardForALevelWithoutGemsCountsThemAllCollected()
+    {
+        Play.Level(debug: true);
+        EndCard.EndCardMain.LevelCompleted(0, 0, 0, 110f, "1-1", 0, new string[0]);
+        UnityEngine.SceneManagement.SceneManager.LoadScene("EndCard");
+        Play.Until("EndCard", 2f);
+        Play.Seconds(0.1f);
+        // All of no gems with their bonus (1500 + 200) and 1-1's average time of 110 s (1000).
+        Assert.Equal(2700, PlayerData.GetLevelStats("1-1").highScore);
+    }
+
+    [Fact]
     public void AnEndCardForALevelWithoutScoreDataLogsAnErrorAndSavesNothing()
     {
         EndCard.EndCardMain.LevelCompleted(1, 3, 0, 50f, "2-5", 0, new string[0]);
@@ -270,6 +282,24 @@ public class LevelTests
         Play.Seconds(1.2f);
         Assert.Equal(1.75f, cam.extraZoom);
         Assert.Equal(size * 1.75f / 1.25f, cam.cam.orthographicSize, 2);
+
+        // Passing the bounds trigger rightwards gives the camera its bounds.
+        Place(p, Course.CameraBoundsTrigger - 2f);
+        Play.Hold(0.6f, KeyCode.D);
+        Play.Seconds(0.2f);
+        Assert.Equal(new Vector2(Course.CameraBoundsTrigger, 20f), cam.topLeft);
+        Assert.Equal(new Vector2(Course.End, -3f), cam.bottomRight);
+
+        // A camera that starts disabled and is enabled by a zoom, as a door's is, shakes as well.
+        GameObject second = Scenes.Make("SecondCamera", null);
+        second.AddComponent<Camera>();
+        second.AddComponent<CameraShake>();
+        CameraController off = second.AddComponent<CameraController>();
+        off.camEnabled = false;
+        Play.Seconds(1f / 60f);
+        off.SetZoom(1.25f);
+        off.ShakeCamera(0.3f, 0.2f);
+        Assert.True(second.GetComponent<CameraShake>().Get<bool>("shakeEnabled"));
     }
 
     [Fact]
@@ -316,7 +346,8 @@ public class LevelTests
         Play.Seconds(4f);
         Assert.False(PlayerInput.instance.inputDisabled);
         Assert.Equal(Course.TouchDoorA - 3f, p.rb.position.x, 0);
-        Assert.Equal(Course.TouchDoorA + 2.2f, CheckpointManager.instance.checkpointPosition.x, 1);
+        Assert.Equal(Course.TouchDoorA - 2.2f, CheckpointManager.instance.checkpointPosition.x, 1);
+        Assert.Equal(-1, CheckpointManager.instance.dir);
     }
 
     [Fact]
@@ -344,6 +375,30 @@ public class LevelTests
         Assert.False(PlayerInput.instance.inputDisabled);
         Assert.False(EnemyManager.instance.pauseEnemies);
         Assert.Null(GameObject.Find("LevelUI/Main/Dialogue/Frame"));
+
+        // The reply that closes the dialogue takes its replies away, and the next dialogue types again.
+        Play.Hold(0.05f, KeyCode.E);
+        Play.Seconds(2f);
+        Play.Hold(0.05f, KeyCode.Space);
+        Play.Seconds(2f);
+        Click("Dialogue/Responses/Response(Clone)");
+        Play.Seconds(0.5f);
+        Assert.Null(GameObject.Find("LevelUI/Main/Dialogue/Responses"));
+        Play.Hold(0.05f, KeyCode.E);
+        Play.Seconds(2f);
+        Assert.Equal("Hello, traveller.", text.text);
+    }
+
+    [Fact]
+    public void WithAGamepadTheNpcShowsTheGamepadPromptAtItsOwnHeight()
+    {
+        Player p = Play.Level(debug: true);
+        InputControl.instance.gamepadEnabled = true;
+        Input.SetJoystickNames("Gamepad");
+        Play.Press(KeyCode.JoystickButton1);
+        Place(p, Course.Npc - 1f);
+        Assert.NotNull(GameObject.Find("LevelUI/WorldCanvas/GamepadPrompt/Gamepad"));
+        Assert.Equal(new Vector3(Course.Npc, 2f), GameObject.Find("LevelUI/WorldCanvas/GamepadPrompt").transform.position);
     }
 
     [Fact]

@@ -144,10 +144,10 @@ public class FileSelect : MonoBehaviour
 	    {
 		    files[i].OnDeleteMode(deleteModeEnabled);
 		    backButton.interactable = !deleteModeEnabled;
-		    Color color = (deleteModeEnabled ? new Color(1f, 1f, 1f, 0.5f) : Color.white);
-		    Color color2 = (deleteModeEnabled ? new Color(defaultTextColor.r, defaultTextColor.g, defaultTextColor.b, 0.5f) : defaultTextColor);
-		    backButtonText.color = color2;
-		    backButtonImg.color = color;
+		    Color imageColor = (deleteModeEnabled ? new Color(1f, 1f, 1f, 0.5f) : Color.white);
+		    Color textColor = (deleteModeEnabled ? new Color(defaultTextColor.r, defaultTextColor.g, defaultTextColor.b, 0.5f) : defaultTextColor);
+		    backButtonText.color = textColor;
+		    backButtonImg.color = imageColor;
 		    eraseText.text = (deleteModeEnabled ? "CANCEL" : "ERASE FILE");
 	    }
     }

@@ -82,24 +82,24 @@ public class SaveFile : MonoBehaviour
 		    fileExists = true;
 		    fileTitle.text = "FILE " + fileNum;
 		    gemText.text = saveFileData.gems.ToString();
-		    int num = 0;
+		    int levelsWithThreeCoins = 0;
 		    foreach (PlayerLevelStats playerLevelStat in saveFileData.playerLevelStats)
 		    {
 			    // Counts levels with at least three challenge coins, not the total number of
 			    // coins.
 			    if (playerLevelStat.challengeCoins.Count >= 3)
 			    {
-				    num++;
+				    levelsWithThreeCoins++;
 			    }
 		    }
-		    challengeCoinText.text = num.ToString();
+		    challengeCoinText.text = levelsWithThreeCoins.ToString();
 		    // Play time is in seconds and is shown as hours:minutes. For example, 3725 gives 62
 		    // minutes, 62 % 60 = 2, and 1 hour, so 1:02.
-		    int num2 = Mathf.RoundToInt(saveFileData.playTime);
-		    int num3 = (num2 / 60) % 60;
-		    int num4 = num2 / 3600;
-		    string text = ((num3 < 10) ? ("0" + num3) : num3.ToString());
-		    playTimeText.text = num4 + ":" + text;
+		    int seconds = Mathf.RoundToInt(saveFileData.playTime);
+		    int minutes = (seconds / 60) % 60;
+		    int hours = seconds / 3600;
+		    string minutesText = ((minutes < 10) ? ("0" + minutes) : minutes.ToString());
+		    playTimeText.text = hours + ":" + minutesText;
 	    }
     }
 
@@ -173,7 +173,7 @@ public class SaveFile : MonoBehaviour
 
     public void PromptDelete()
     {
-	    titlePrompt.OpenPromptYesNo("Are you sure you want to delete this save file?\nIt will be gone forever!", 
+	    titlePrompt.OpenPromptYesNo(deletePrompt, 
 		    DeleteFile);
     }
 

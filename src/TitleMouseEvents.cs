@@ -17,7 +17,7 @@ public class TitleMouseEvents : MonoBehaviour, IPointerEnterHandler, IPointerExi
 
     Image image;
     Button button;
-    SaveFile main;
+    SaveFile saveFile;
 
     private void OnEnable()
     {
@@ -30,7 +30,7 @@ public class TitleMouseEvents : MonoBehaviour, IPointerEnterHandler, IPointerExi
         image = GetComponent<Image>();
         button = GetComponent<Button>();
         rotation = transform.rotation.eulerAngles.z;
-        main = GetComponent<SaveFile>();
+        saveFile = GetComponent<SaveFile>();
     }
 
     void KillTween()
@@ -47,22 +47,22 @@ public class TitleMouseEvents : MonoBehaviour, IPointerEnterHandler, IPointerExi
         {
             KillTween();
             Color newColor;
-            if (main)
+            if (saveFile)
             {
                 newColor = mouseOver
-                            ? main.deleteModeEnabled ? SaveFile.deleteColorHighlight : highlightColor
-                            : main.deleteModeEnabled ? SaveFile.deleteColor : Color.white;
+                            ? saveFile.deleteModeEnabled ? SaveFile.deleteColorHighlight : highlightColor
+                            : saveFile.deleteModeEnabled ? SaveFile.deleteColor : Color.white;
             }
             else
             {
                 newColor = mouseOver ? highlightColor : Color.white;
             }
             
-            float rotateTo = mouseOver ? 1.1f : 1;
-            Vector3 rotateFrom = mouseOver ? Vector3.zero : new Vector3(0, 0, rotation);
+            float scaleTo = mouseOver ? 1.1f : 1;
+            Vector3 rotateTo = mouseOver ? Vector3.zero : new Vector3(0, 0, rotation);
             currentSequence = DOTween.Sequence();
-            currentSequence.Join(transform.DOLocalRotate(rotateFrom, mouseOverAnimationTime));
-            currentSequence.Join(transform.DOScale(rotateTo, mouseOverAnimationTime));
+            currentSequence.Join(transform.DOLocalRotate(rotateTo, mouseOverAnimationTime));
+            currentSequence.Join(transform.DOScale(scaleTo, mouseOverAnimationTime));
             currentSequence.Join(image.DOColor(newColor, mouseOverAnimationTime));
         }
     }
@@ -72,7 +72,7 @@ public class TitleMouseEvents : MonoBehaviour, IPointerEnterHandler, IPointerExi
         if (mouseOver == false)
         {
             mouseOver = true;
-            if (!main || (main && main.canSelectFile))
+            if (!saveFile || (saveFile && saveFile.canSelectFile))
                 OnMouseEvent();
         }
     }
@@ -82,7 +82,7 @@ public class TitleMouseEvents : MonoBehaviour, IPointerEnterHandler, IPointerExi
         if (mouseOver == true)
         {
             mouseOver = false;
-            if (!main || (main && main.canSelectFile))
+            if (!saveFile || (saveFile && saveFile.canSelectFile))
                 OnMouseEvent();
         }
     }

@@ -93,26 +93,26 @@ public class SplashScreenController : MonoBehaviour
 	    fullSprite.enabled = false;
 	    // Speed stays at 1000 degrees per second for the first turn, then falls linearly toward
 	    // zero across the second. Because speed shrinks as angle nears 720, the loop normally ends
-	    // on the num > 0.99 check, at about 716 degrees.
+	    // on the progress > 0.99 check, at about 716 degrees.
 	    while (angle <= 360 * loopTimes)
 	    {
 		    angle += Time.deltaTime * speed;
 		    RotateToAngle(model3D, 90f);
 		    RotateToAngle(full, 0f);
 		    RotateToAngle(circle, 0f);
-		    float num = Mathf.Clamp((angle - 360) / 360f, 0f, 1f);
-		    speed = Mathf.Lerp(startSpeed, 0f, num);
+		    float progress = Mathf.Clamp((angle - 360) / 360f, 0f, 1f);
+		    speed = Mathf.Lerp(startSpeed, 0f, progress);
 		    // The flags make each one-shot tween start only once. For example, the shine fires
-		    // past num 0.85 (angle about 666) and the name past 0.92 (about 691).
-		    if (!didShine && num > 0.85f)
+		    // past progress 0.85 (angle about 666) and the name past 0.92 (about 691).
+		    if (!didShine && progress > 0.85f)
 		    {
 			    DoShine();
 		    }
-		    if (!didShowName && num > 0.92f)
+		    if (!didShowName && progress > 0.92f)
 		    {
 			    ShowName();
 		    }
-		    if (num > 0.99f)
+		    if (progress > 0.99f)
 		    {
 			    break;
 		    }
@@ -174,12 +174,12 @@ public class SplashScreenController : MonoBehaviour
 	    piece1.transform.DOMove(piece1Pos, 0.7f).SetEase(Ease.OutBack, 0.5f);
 	    // Only piece2's tween hides the halves when done; both tweens last 0.7 s, so the halves
 	    // land together.
-	    piece2.transform.DOMove(piece2Pos, 0.7f).SetEase(Ease.OutBack, 0.5f).OnComplete(new TweenCallback(EnableFull));
+	    piece2.transform.DOMove(piece2Pos, 0.7f).SetEase(Ease.OutBack, 0.5f).OnComplete(EnableFull);
 	    Timing.RunCoroutine(PlaySound());
 	    yield return Timing.WaitForSeconds(0.5f);
 	    // Starts 0.5 s after the halves, and its landing chains into BounceDown and so into the
 	    // whole spin sequence.
-	    circle.transform.DOMove(circlePos, 0.2f).SetEase(Ease.Linear).OnComplete(new TweenCallback(BounceDown));
+	    circle.transform.DOMove(circlePos, 0.2f).SetEase(Ease.Linear).OnComplete(BounceDown);
     }
 
     private void BounceDown()

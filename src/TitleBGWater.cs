@@ -27,8 +27,8 @@ public class TitleBGWater : MonoBehaviour
 
     public void OnResolutionChanged()
     {
-        foreach (Transform transform in waterContainer)
-            Destroy(transform.gameObject);
+        foreach (Transform tile in waterContainer)
+            Destroy(tile.gameObject);
         GenerateWater();
     }
 
@@ -37,14 +37,14 @@ public class TitleBGWater : MonoBehaviour
 	    screenWidth = Screen.width;
 	    // The half-width scales with the aspect ratio. For example, 1024x768 gives 16.5, truncated
 	    // to 16, so tiles run from -15 to 16, 32 in all.
-	    xStart = -(int)((float)screenWidth / (float)Screen.height * 12.375f);
+	    xStart = -(int)((float)screenWidth / Screen.height * 12.375f);
 	    xCurrent = xStart;
-	    while (xCurrent < (float)(-xStart))
+	    while (xCurrent < -xStart)
 	    {
 		    xCurrent += increment;
-		    GameObject obj = Instantiate(BGWater, waterContainer);
-		    obj.transform.localPosition = new Vector3(xCurrent, BGWater.transform.localPosition.y, BGWater.transform.localPosition.z);
-		    obj.SetActive(value: true);
+		    GameObject tile = Instantiate(BGWater, waterContainer);
+		    tile.transform.localPosition = new Vector3(xCurrent, BGWater.transform.localPosition.y, BGWater.transform.localPosition.z);
+		    tile.SetActive(true);
 	    }
     }
 

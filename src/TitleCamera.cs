@@ -30,7 +30,6 @@ public class TitleCamera : MonoBehaviour
     void Update()
     {
         transform.Rotate(new Vector3(0, (Time.deltaTime) * -rotSpeed, 0));
-        int i = 0;
         foreach (Transform child in islands)
         {
             child.localPosition += new Vector3(Time.deltaTime * rotSpeed * islandMoveSpeed, 0, 0);
@@ -42,7 +41,6 @@ public class TitleCamera : MonoBehaviour
             {
                 child.localPosition = new Vector3(180 * islandMoveSpeed, child.localPosition.y, child.localPosition.z);
             }
-            i++;
         }
 
         cloudAnim.speed = Mathf.Clamp(Mathf.Abs(rotSpeed / 20), 0.2f, Mathf.Infinity);

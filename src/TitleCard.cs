@@ -27,11 +27,11 @@ public class TitleCard : MonoBehaviour
     [SerializeField]
     Animator[] birds;
 
-    TitleButtons titleMainManager;
+    TitleButtons titleButtons;
 
     List<GameObject> starDuplicates = new List<GameObject>();
 
-    UnityEngine.UI.CanvasScaler canvasScaler;
+    CanvasScaler canvasScaler;
 
     float cameraEndSpeed;
     float cameraStartSpeed = 800;
@@ -55,7 +55,7 @@ public class TitleCard : MonoBehaviour
         version.SetActive(false);
         copyright.SetActive(false);
         socialMedia.SetActive(false);
-        titleMainManager = GetComponent<TitleButtons>();
+        titleButtons = GetComponent<TitleButtons>();
         cameraEndSpeed = TitleCamera.instance.defaultSpeed;
         for(int i = 0; i < birds.Length; i++)
         {
@@ -145,7 +145,7 @@ public class TitleCard : MonoBehaviour
         titleText.gameObject.SetActive(true);
         titleReflection.SetActive(true);
         star.gameObject.SetActive(true);
-        titleMainManager.introFinished = true;
+        titleButtons.introFinished = true;
     }
 
     void ShowLogo()
@@ -163,7 +163,7 @@ public class TitleCard : MonoBehaviour
         copyright.SetActive(true);
         socialMedia.SetActive(true);
 
-        titleMainManager.introFinished = true;
+        titleButtons.introFinished = true;
         Timing.RunCoroutine(DecelerateCameraRotationSpeed().CancelWith(gameObject), Segment.Update);
     }
 
@@ -187,7 +187,7 @@ public class TitleCard : MonoBehaviour
     void Update()
     {
         //Get device aspect ratio and check against reference
-        float currentAspect = (float)Screen.width / (float)Screen.height - referenceRes;
+        float currentAspect = (float)Screen.width / Screen.height - referenceRes;
         canvasScaler.matchWidthOrHeight = Mathf.Clamp(currentAspect, 0, 1);
     }
 }

@@ -126,9 +126,9 @@ public class AudioManager : MonoBehaviour
     /// </summary>
     void SetupSounds()
     {
-        foreach (Sound[] SA in soundDictionary.Values)
+        foreach (Sound[] sounds in soundDictionary.Values)
         {
-            foreach (Sound s in SA)
+            foreach (Sound s in sounds)
             {
                 s.source = gameObject.AddComponent<AudioSource>();
                 s.source.clip = s.clip;
@@ -192,7 +192,7 @@ public class AudioManager : MonoBehaviour
     /// </summary>
     Music FindMusic(string name)
     {
-        Music m = Array.Find(music, delegateMusic => delegateMusic.name == name);
+        Music m = Array.Find(music, track => track.name == name);
         if (m == null)
         {
             Debug.LogWarning("Music: " + name + " not found!");
@@ -352,9 +352,9 @@ public class AudioManager : MonoBehaviour
     /// <summary>
     /// Searches one category's array by name; returns null with a warning when absent.
     /// </summary>
-    Sound FindSound(Sound[] arrayName, string soundName)
+    Sound FindSound(Sound[] sounds, string soundName)
     {
-        Sound s = Array.Find(arrayName, delegates => delegates.name == soundName);
+        Sound s = Array.Find(sounds, sound => sound.name == soundName);
         if (s == null)
         {
             Debug.LogWarning("Sound: " + soundName + " not found!");

@@ -26,7 +26,7 @@ public class MusicFunctions : MonoBehaviour
     /// Set when pausing hit the intro, so UnpauseMusic resumes the intro and LateUpdate does not
     /// start the loop meanwhile.
     /// </summary>
-    private static bool pausedstartMusicSource;
+    private static bool pausedStartMusicSource;
     /// <summary>
     /// True while an intro plays and its loop still has to be started.
     /// </summary>
@@ -286,7 +286,7 @@ public class MusicFunctions : MonoBehaviour
             if (currentMusic.startMusicSource && currentMusic.startMusicSource.isPlaying)
             {
                 currentMusic.startMusicSource.Pause();
-                pausedstartMusicSource = true;
+                pausedStartMusicSource = true;
             }
             else
             {
@@ -299,7 +299,7 @@ public class MusicFunctions : MonoBehaviour
     {
         if (currentMusic != null)
         {
-            if (currentMusic.startMusicSource && pausedstartMusicSource)
+            if (currentMusic.startMusicSource && pausedStartMusicSource)
             {
                 currentMusic.startMusicSource.UnPause();
             }
@@ -309,24 +309,24 @@ public class MusicFunctions : MonoBehaviour
             }
         }
         // Reset so the next pause starts from a clean state.
-        pausedstartMusicSource = false;
+        pausedStartMusicSource = false;
     }
 
     void LateUpdate()
     {
         // If the loop is running while the intro is marked paused, the loop is paused instead and
         // the flag cleared, so UnpauseMusic then resumes the loop.
-        if (pausedstartMusicSource && currentMusic != null && currentMusic.loopMusicSource.isPlaying)
+        if (pausedStartMusicSource && currentMusic != null && currentMusic.loopMusicSource.isPlaying)
         {
             currentMusic.loopMusicSource.Pause();
-            pausedstartMusicSource = false;
+            pausedStartMusicSource = false;
         }
         if (queuedMusic && currentMusic != null && currentMusic.startMusicClip != null && Application.isFocused)
         {
             // Hands off when the intro is within two frames of its end, e.g. after 29.968 s of a
             // 30 s clip at 0.016 s per frame, or when it stopped without being paused; nothing is
             // checked while the application is unfocused.
-            if (currentMusic.startMusicSource.time > currentMusic.startMusicSource.clip.length - 2 * Time.deltaTime || !currentMusic.startMusicSource.isPlaying && !pausedstartMusicSource)
+            if (currentMusic.startMusicSource.time > currentMusic.startMusicSource.clip.length - 2 * Time.deltaTime || !currentMusic.startMusicSource.isPlaying && !pausedStartMusicSource)
             {
                 currentMusic.loopMusicSource.Play();
                 queuedMusic = false;

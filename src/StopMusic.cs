@@ -6,9 +6,9 @@ public class StopMusic : MonoBehaviour
 {
     float _fadeOutTime;
 
-    public StopMusic FadeOut(float fadeInTime = 1f)
+    public StopMusic FadeOut(float fadeOutTime = 1f)
     {
-        _fadeOutTime = fadeInTime;
+        _fadeOutTime = fadeOutTime;
         return this;
     }
 

@@ -89,8 +89,8 @@ public class InputControl : MonoBehaviour {
       return;
     }
 
-    gamepadEnabled = PlayerPrefs.GetInt("GamepadEnabled") == 1 ? true : false;
-    vineStabDown = PlayerPrefs.GetInt("VineStabDown") == 1 ? true : false;
+    gamepadEnabled = PlayerPrefs.GetInt("GamepadEnabled") == 1;
+    vineStabDown = PlayerPrefs.GetInt("VineStabDown") == 1;
     eventSystem = GetComponent<EventSystem>();
   }
 

@@ -67,47 +67,47 @@ public class KeyboardControlMapping : MonoBehaviour
     {
         for (int i = 0; i < keyboardButtons.Length; i++)
         {
-            KeyboardControlUI keyboardButtonIterator = keyboardButtons[i];
+            KeyboardControlUI keyboardButton = keyboardButtons[i];
             switch (keyboardButtons[i].controlType)
             {
                 case ControlType.Jump:
-                    keyboardButtonIterator.keyCode = PlayerInput.instance.keyboardControls.jump;
+                    keyboardButton.keyCode = PlayerInput.instance.keyboardControls.jump;
                     break;
                 case ControlType.Attack:
-                    keyboardButtonIterator.keyCode = PlayerInput.instance.keyboardControls.kick;
+                    keyboardButton.keyCode = PlayerInput.instance.keyboardControls.kick;
                     break;
                 case ControlType.Interact:
-                    keyboardButtonIterator.keyCode = PlayerInput.instance.keyboardControls.interact;
+                    keyboardButton.keyCode = PlayerInput.instance.keyboardControls.interact;
                     break;
                 case ControlType.Sprint:
-                    keyboardButtonIterator.keyCode = PlayerInput.instance.keyboardControls.sprint;
+                    keyboardButton.keyCode = PlayerInput.instance.keyboardControls.sprint;
                     break;
                 case ControlType.ActivateSwap:
-                    keyboardButtonIterator.keyCode = PlayerInput.instance.keyboardControls.activateSwap;
+                    keyboardButton.keyCode = PlayerInput.instance.keyboardControls.activateSwap;
                     break;
                 case ControlType.Up:
-                    keyboardButtonIterator.keyCode = PlayerInput.instance.keyboardControls.up;
+                    keyboardButton.keyCode = PlayerInput.instance.keyboardControls.up;
                     break;
                 case ControlType.Left:
-                    keyboardButtonIterator.keyCode = PlayerInput.instance.keyboardControls.left;
+                    keyboardButton.keyCode = PlayerInput.instance.keyboardControls.left;
                     break;
                 case ControlType.Down:
-                    keyboardButtonIterator.keyCode = PlayerInput.instance.keyboardControls.down;
+                    keyboardButton.keyCode = PlayerInput.instance.keyboardControls.down;
                     break;
                 case ControlType.Right:
-                    keyboardButtonIterator.keyCode = PlayerInput.instance.keyboardControls.right;
+                    keyboardButton.keyCode = PlayerInput.instance.keyboardControls.right;
                     break;
                 case ControlType.SwapToCardinal:
-                    keyboardButtonIterator.keyCode = PlayerInput.instance.keyboardControls.swapToCardinal;
+                    keyboardButton.keyCode = PlayerInput.instance.keyboardControls.swapToCardinal;
                     break;
                 case ControlType.SwapToAzura:
-                    keyboardButtonIterator.keyCode = PlayerInput.instance.keyboardControls.swapToAzura;
+                    keyboardButton.keyCode = PlayerInput.instance.keyboardControls.swapToAzura;
                     break;
                 case ControlType.SwapToPistachio:
-                    keyboardButtonIterator.keyCode = PlayerInput.instance.keyboardControls.swapToPistachio;
+                    keyboardButton.keyCode = PlayerInput.instance.keyboardControls.swapToPistachio;
                     break;
                 case ControlType.SwapToBanana:
-                    keyboardButtonIterator.keyCode = PlayerInput.instance.keyboardControls.swapToBanana;
+                    keyboardButton.keyCode = PlayerInput.instance.keyboardControls.swapToBanana;
                     break;
             }
         }
@@ -117,16 +117,16 @@ public class KeyboardControlMapping : MonoBehaviour
     {
         for (int i = 0; i < keyboardButtons.Length; i++)
         {
-            KeyboardControlUI iterator = keyboardButtons[i];
-            KeyCode key = iterator.keyCode;
+            KeyboardControlUI keyboardButton = keyboardButtons[i];
+            KeyCode key = keyboardButton.keyCode;
             string keyAsString = key.ToString();
             float newXSize = 24;
             if (keyAsString.Length > 1)
             {
                 newXSize = 23 + (keyAsString.Length * 6.5f);
             }
-            iterator.buttonRect.sizeDelta = new Vector2(newXSize, iterator.buttonRect.sizeDelta.y);
-            iterator.text.text = keyboardButtons[i].keyCode.ToString();
+            keyboardButton.buttonRect.sizeDelta = new Vector2(newXSize, keyboardButton.buttonRect.sizeDelta.y);
+            keyboardButton.text.text = keyboardButtons[i].keyCode.ToString();
         }
     }
 
@@ -221,11 +221,11 @@ public class KeyboardControlMapping : MonoBehaviour
 
     private void SwapKeys()
     {
-        KeyCode hold = currentlyMapping.keyCode;
-        KeyCode hold2 = toSwap.keyCode;
+        KeyCode mappingKey = currentlyMapping.keyCode;
+        KeyCode swapKey = toSwap.keyCode;
 
-        toSwap.keyCode = hold;
-        currentlyMapping.keyCode = hold2;
+        toSwap.keyCode = mappingKey;
+        currentlyMapping.keyCode = swapKey;
 
         SetPlayerPrefs(currentlyMapping, currentlyMapping.keyCode);
         SetPlayerPrefs(toSwap, toSwap.keyCode);

@@ -24,24 +24,24 @@ public class PauseMenu : MonoBehaviour
     GameObject currentCharacter;
     RectTransform returnToMap;
     RectTransform restartLevel;
-    RectTransform quitToTile;
+    RectTransform quitToTitle;
 
     public static PauseMenu instance;
     float sfxVolume;
-    bool inuse;
+    bool inUse;
     public bool canOpen = true;
 
     void Start()
     {
         instance = this;
 
-        foreach (Transform b in buttons)
+        foreach (Transform button in buttons)
         {
-            pauseMenuButtons.Add(b.GetComponent<Button>());
+            pauseMenuButtons.Add(button.GetComponent<Button>());
         }
 
         returnToMap = buttons.Find("ReturnToMap").GetComponent<RectTransform>();
-        quitToTile = buttons.Find("QuitToTitle").GetComponent<RectTransform>();
+        quitToTitle = buttons.Find("QuitToTitle").GetComponent<RectTransform>();
         restartLevel = buttons.Find("RestartLevel").GetComponent<RectTransform>();
 
         if (!LevelUIMain.instance.isLevel)
@@ -76,9 +76,9 @@ public class PauseMenu : MonoBehaviour
 
     void SetCharacter()
     {
-        foreach (Transform T in characters)
+        foreach (Transform character in characters)
         {
-            T.gameObject.SetActive(false);
+            character.gameObject.SetActive(false);
         }
 
         if (pauseMenu.activeInHierarchy)
@@ -90,7 +90,7 @@ public class PauseMenu : MonoBehaviour
 
     void SetupUIOutsideLevels()
     {
-        float difference = returnToMap.anchoredPosition.y - quitToTile.anchoredPosition.y;
+        float difference = returnToMap.anchoredPosition.y - quitToTitle.anchoredPosition.y;
 
         smallContainer.SetActive(true);
         normalContainer.SetActive(false);
@@ -99,7 +99,7 @@ public class PauseMenu : MonoBehaviour
         pauseContainer.anchoredPosition = new Vector2(0f, pauseContainer.anchoredPosition.y - difference * 0.25f);
 
         characters.gameObject.SetActive(false);
-        quitToTile.anchoredPosition = restartLevel.anchoredPosition;
+        quitToTitle.anchoredPosition = restartLevel.anchoredPosition;
 
         returnToMap.gameObject.SetActive(false);
         restartLevel.gameObject.SetActive(false);
@@ -194,7 +194,7 @@ public class PauseMenu : MonoBehaviour
 
     public void Resume()
     {
-        if (!inuse)
+        if (!inUse)
         {
             //Clear the selection and disable the pause menu
             EventSystem.current.SetSelectedGameObject(null);
@@ -216,7 +216,7 @@ public class PauseMenu : MonoBehaviour
 
     public void OpenSubmenu()
     {
-        if (!inuse)
+        if (!inUse)
         {
             EventSystem.current.SetSelectedGameObject(null);
             canOpen = false;
@@ -226,7 +226,7 @@ public class PauseMenu : MonoBehaviour
 
     public void OpenOptions()
     {
-        if (!inuse)
+        if (!inUse)
         {
             //Hide the pause menu to make room for the options menu
             OpenSubmenu();
@@ -237,9 +237,9 @@ public class PauseMenu : MonoBehaviour
 
     public void ExitToOtherScene(string sceneName, TransitionStyle transitionOut = TransitionStyle.Circle)
     {
-        if (!inuse)
+        if (!inUse)
         {
-            inuse = true;
+            inUse = true;
             SetPauseButtons(false);
 
             //Stop the music and unpause it to reset the pitch

@@ -77,23 +77,23 @@ public class TransitionsOld : MonoBehaviour
 		// A positive speed coarsens the image from 400 cells to 10 while darkening it, and a
 		// negative speed refines it from 10 back to 400. At speed 1 a pass covers 390 cells at 750
 		// per second, taking about 0.52 s.
-		float matFloat = speed > 0 ? 400f : 10f;
-		pixelateMaterial.SetFloat("_Columns", matFloat);
-		pixelateMaterial.SetFloat("_Rows", matFloat);
+		float cells = speed > 0 ? 400f : 10f;
+		pixelateMaterial.SetFloat("_Columns", cells);
+		pixelateMaterial.SetFloat("_Rows", cells);
 
 		Camera.main.GetComponent<PixelateImageEffect>().enabled = true;
 		fadeImage.enabled = true;
-		while ((matFloat > 10 && speed > 0) || (matFloat < 400 && speed < 0))
+		while ((cells > 10 && speed > 0) || (cells < 400 && speed < 0))
 		{
-			matFloat -= GetDeltaTime() * speed * 750f;
-			pixelateMaterial.SetFloat("_Columns", matFloat);
-			pixelateMaterial.SetFloat("_Rows", matFloat);
+			cells -= GetDeltaTime() * speed * 750f;
+			pixelateMaterial.SetFloat("_Columns", cells);
+			pixelateMaterial.SetFloat("_Rows", cells);
 			// Covering reaches alpha 0.95 at 10 cells; uncovering starts at (400-10)/400 = 0.975
 			// and approaches 0 as it nears 400.
 			if (speed > 0)
-				fadeImage.color = new Color(0, 0, 0, (200f - matFloat) / 200f);
+				fadeImage.color = new Color(0, 0, 0, (200f - cells) / 200f);
 			else
-				fadeImage.color = new Color(0, 0, 0, (400f - matFloat) / 400f);
+				fadeImage.color = new Color(0, 0, 0, (400f - cells) / 400f);
 
 
 			yield return null;
@@ -103,7 +103,7 @@ public class TransitionsOld : MonoBehaviour
 		// Adding 1 to alpha makes the covering image fully opaque. After uncovering, the image is
 		// disabled instead.
 		fadeImage.color += new Color(0, 0, 0, 1);
-		fadeImage.enabled = speed > 0 ? true : false;
+		fadeImage.enabled = speed > 0;
 	}
 
 	private void PixelateTransition()
@@ -115,14 +115,14 @@ public class TransitionsOld : MonoBehaviour
 	{
 		fadeImage.enabled = true;
 
-		// Set to black then fade3
+		// Set to black then fade
 		fadeImage.color = new Color(FadeColor.r, FadeColor.g, FadeColor.b, speed < 0 ? 1 : 0);
 		Color target = new Color(FadeColor.r, FadeColor.g, FadeColor.b, speed > 0 ? 1 : 0);
 		// The tween lasts 1/|speed| seconds, e.g. 0.5 s at speed 2, and SetUpdate(true) lets it
 		// run while the time scale is 0.
 		yield return fadeImage.DOColor(target, 1/Mathf.Abs(speed)).SetUpdate(true).WaitForCompletion();
 
-		fadeImage.enabled = speed > 0 ? true : false;
+		fadeImage.enabled = speed > 0;
 		if (speed < 0)
 			FadeColor = Color.black;
 	}
@@ -134,21 +134,21 @@ public class TransitionsOld : MonoBehaviour
 
 	IEnumerator Circle(float speed = 1)
 	{
-		float val = speed > 0 ? 1 : 0;
-		circleMaterial.SetFloat("_Radius", val);
+		float radius = speed > 0 ? 1 : 0;
+		circleMaterial.SetFloat("_Radius", radius);
 
 		circleImage.enabled = true;
-		while ((val > 0 && speed > 0) || (val < 1f && speed < 0))
+		while ((radius > 0 && speed > 0) || (radius < 1f && speed < 0))
 		{
-			val -= GetDeltaTime() * speed;
-			circleMaterial.SetFloat("_Radius", val);
+			radius -= GetDeltaTime() * speed;
+			circleMaterial.SetFloat("_Radius", radius);
 			yield return null;
 		}
 
 		// Snaps to the exact end radius because the last step overshoots it; closing runs from 1
 		// to 0 in 1/speed seconds.
 		circleMaterial.SetFloat("_Radius", speed > 0 ? 0f : 1f);
-		circleImage.enabled = speed > 0 ? true : false;
+		circleImage.enabled = speed > 0;
 	}
 
 	private void CircleTransition()

@@ -26,7 +26,7 @@ public class ConsoleCommands : MonoBehaviour
         Timing.RunCoroutine(DisableHUDOnStart());
     }
 
-    System.Collections.Generic.IEnumerator<float> DisableHUDOnStart()
+    IEnumerator<float> DisableHUDOnStart()
     {
         yield return Timing.WaitForOneFrame;
 
@@ -132,33 +132,33 @@ public class ConsoleCommands : MonoBehaviour
     public void ShowHUD(string parameter)
     {
         var canvases = transform.parent.GetComponentsInChildren<Canvas>();
-        bool newBool = StringToBoolean(parameter);
-        HUDEnabled = newBool;
+        bool show = StringToBoolean(parameter);
+        HUDEnabled = show;
         for (int i = 0; i < canvases.Length; i++)
         {
             if (canvases[i].transform != transform)
             {
-                canvases[i].enabled = newBool;
+                canvases[i].enabled = show;
             }
         }
     }
 
     public void ShowAppVersion(string parameter)
     {
-        bool param = StringToBoolean(parameter);
-        versionTextEnabled = param;
-        versionText.SetActive(param);
+        bool show = StringToBoolean(parameter);
+        versionTextEnabled = show;
+        versionText.SetActive(show);
     }
 
     public void SetCharacter(string parameter)
     {
-        string par = parameter.ToLower();
+        string character = parameter.ToLower();
         void SetChar(int charIndex)
         {
             Player.instance.characterSwapping.SwapToCharacter(charIndex, true);
         }
 
-        switch(par)
+        switch(character)
         {
             case "0":
             case "cardinal":

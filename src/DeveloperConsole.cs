@@ -112,10 +112,10 @@ public class DeveloperConsole : MonoBehaviour {
 
         if (inputField.text.Length > 0) {
 
-            int numWord = inputField.text.IndexOf(" ");
+            int spaceIndex = inputField.text.IndexOf(" ");
 
-            string command = (numWord == -1) ? inputField.text : inputField.text.Substring(0, numWord);
-            string arg = (numWord == -1) ? "" : inputField.text.Substring(numWord+1, inputField.text.Length-numWord-1);
+            string command = (spaceIndex == -1) ? inputField.text : inputField.text.Substring(0, spaceIndex);
+            string arg = (spaceIndex == -1) ? "" : inputField.text.Substring(spaceIndex+1, inputField.text.Length-spaceIndex-1);
 
             Action<string> commandAction;
             commands.TryGetValue(command, out commandAction);
@@ -141,7 +141,7 @@ public class DeveloperConsole : MonoBehaviour {
     /// </summary>
     public void Log(string text) {
         consoleText += "\n" + text;
-        int numLines = consoleText.Split(new string[] { "\n" }, System.StringSplitOptions.None).Length;
+        int numLines = consoleText.Split(new string[] { "\n" }, StringSplitOptions.None).Length;
         if (numLines > maxLines) {
             consoleText = consoleText.RemoveFirstLines(numLines - maxLines);
         }
@@ -170,8 +170,8 @@ public class DeveloperConsole : MonoBehaviour {
     }
 
     void ClearSuggestions() {
-        foreach (Transform i in suggestionsContainer) {
-            Destroy(i.gameObject);
+        foreach (Transform suggestion in suggestionsContainer) {
+            Destroy(suggestion.gameObject);
         }
     }
 

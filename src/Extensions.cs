@@ -44,7 +44,7 @@ public static class Extensions
     /// </summary>
     static Vector2 GetGroundPosition(Vector2 startPosition, BoxCollider2D collider, int dir = 1, bool raycastFromBottom = false, bool checkPlatforms = false, float rayLen = -1)
     {
-        Vector2 boxSize;
+        Vector2 rayOrigin;
         Vector2 newPos = startPosition;
 
         if (rayLen == -1)
@@ -53,11 +53,11 @@ public static class Extensions
         // raycast position
         if (!raycastFromBottom)
         {
-            boxSize = collider.bounds.center + (Vector3)collider.transform.up * collider.bounds.extents.y + collider.transform.right * collider.bounds.extents.x * dir;
+            rayOrigin = collider.bounds.center + (Vector3)collider.transform.up * collider.bounds.extents.y + collider.transform.right * collider.bounds.extents.x * dir;
         }
         else
         {
-            boxSize = collider.bounds.center - Vector3.up * collider.bounds.extents.y + collider.transform.right * collider.bounds.extents.x * dir;
+            rayOrigin = collider.bounds.center - Vector3.up * collider.bounds.extents.y + collider.transform.right * collider.bounds.extents.x * dir;
         }
 
         // cast for platforms if applicable
@@ -65,7 +65,7 @@ public static class Extensions
         if (checkPlatforms)
         {
             int layerMask = LayerMask.GetMask("Platforms");
-            RaycastHit2D platformRay = Physics2D.Raycast(boxSize, -collider.transform.up, rayLen, layerMask);
+            RaycastHit2D platformRay = Physics2D.Raycast(rayOrigin, -collider.transform.up, rayLen, layerMask);
 
             if (platformRay)
             {
@@ -79,7 +79,7 @@ public static class Extensions
         if ((checkPlatforms && !onPlatform) || !checkPlatforms)
         {
             int layerMask = LayerMask.GetMask("Ground");
-            RaycastHit2D hit = Physics2D.Raycast(boxSize, -collider.transform.up, rayLen, layerMask);
+            RaycastHit2D hit = Physics2D.Raycast(rayOrigin, -collider.transform.up, rayLen, layerMask);
 
             if (hit)
             {
@@ -113,22 +113,22 @@ public static class Extensions
     /// </summary>
     public static Transform PositionOnGround3D(this Transform transform, BoxCollider collider, bool raycastFromBottom = false, bool checkPlatforms = false)
     {
-        Vector3 boxSize;
+        Vector3 rayOrigin;
 
         // raycast position
         if (!raycastFromBottom)
         {
-            boxSize = collider.bounds.center + Vector3.up * collider.bounds.extents.y + Vector3.right * collider.bounds.extents.x;
+            rayOrigin = collider.bounds.center + Vector3.up * collider.bounds.extents.y + Vector3.right * collider.bounds.extents.x;
         }
         else
         {
-            boxSize = collider.bounds.center - Vector3.up * collider.bounds.extents.y + Vector3.right * collider.bounds.extents.x;
+            rayOrigin = collider.bounds.center - Vector3.up * collider.bounds.extents.y + Vector3.right * collider.bounds.extents.x;
         }
 
         int layerMask = LayerMask.GetMask("Ground");
         RaycastHit hit;
 
-        if (Physics.Raycast(boxSize, Vector3.down, out hit, Mathf.Infinity, layerMask))
+        if (Physics.Raycast(rayOrigin, Vector3.down, out hit, Mathf.Infinity, layerMask))
         {
             transform.position -= Vector3.up * hit.distance - Vector3.up * collider.bounds.size.y;
         }
@@ -281,14 +281,14 @@ public static class Extensions
     /// <summary>
     /// Rounds float to nearest (i.e. if you input float 4.3f with nearest as 0.5f returns 4.5f). 
     /// </summary>
-    public static float RoundToNearest(this float i, float nearest)
+    public static float RoundToNearest(this float value, float nearest)
     {
-        return Mathf.RoundToInt(i / nearest) * nearest;
+        return Mathf.RoundToInt(value / nearest) * nearest;
     }
 
-    public static float FloorToNearest(this float i, int nearest)
+    public static float FloorToNearest(this float value, int nearest)
     {
-        return Mathf.FloorToInt(i / nearest) * nearest;
+        return Mathf.FloorToInt(value / nearest) * nearest;
     }
 
     /// <summary>

@@ -10,7 +10,7 @@ public class SetVersionNumber : MonoBehaviour
 
     void Start()
     {
-        string latestUpdate = UnityEngine.Application.version;
+        string latestUpdate = Application.version;
         textLabel.text = writeBeforeVersionNumber + latestUpdate + writeAfterVersionNumber;
 
         if (LoadPreloadScene.debugMode)

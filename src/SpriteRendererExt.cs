@@ -5,9 +5,9 @@ public static class SpriteRendererExt
     /// <param name="iteration">A function called for each child, must return a bool determining whether to keep iterating.</param>
     public static void ForEachChild(this SpriteRenderer sprite, System.Func<SpriteRenderer, bool> iteration)
     {
-        int l = sprite.transform.childCount;
+        int childCount = sprite.transform.childCount;
 
-        for (int i = 0; i < l; i++)
+        for (int i = 0; i < childCount; i++)
         {
             var child = sprite.transform.GetChild(i).GetComponent<SpriteRenderer>();
             if (child == null)
@@ -38,9 +38,9 @@ public static class SpriteRendererExt
         if (!includeChildren)
             return;
 
-        int l = sprite.transform.childCount;
+        int childCount = sprite.transform.childCount;
 
-        for (int i = 0; i < l; i++)
+        for (int i = 0; i < childCount; i++)
         {
             var child = sprite.transform.GetChild(i).GetComponent<SpriteRenderer>();
             if (child == null)

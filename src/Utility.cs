@@ -88,13 +88,13 @@ public class Utility : MonoBehaviour
     
     public static string FormatFloatAsTimestamp(float value)
     {
-        var sec = string.Format("{0}:{1:00}", (int)value / 60 , (int)value % 60);
+        var minutesAndSeconds = string.Format("{0}:{1:00}", (int)value / 60 , (int)value % 60);
         
         // get the . part and format it for two decimal places
-        var millisecondsInt = Mathf.Min(Mathf.RoundToInt((value - Mathf.Floor(value)) * 100), 99);
-        var millisecondsString = millisecondsInt.ToString();
-        if (millisecondsInt < 10) millisecondsString = "0" + millisecondsString;
-        return sec + "." + millisecondsString;
+        var hundredths = Mathf.Min(Mathf.RoundToInt((value - Mathf.Floor(value)) * 100), 99);
+        var hundredthsString = hundredths.ToString();
+        if (hundredths < 10) hundredthsString = "0" + hundredthsString;
+        return minutesAndSeconds + "." + hundredthsString;
     }
     
     public static void PlayPageFlipSFX()

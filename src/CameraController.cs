@@ -160,8 +160,8 @@ public class CameraController : MonoBehaviour {
 			(raycastRightMiddle,raycastRightUp,raycastRightDown) = HorizontalRays(cameraPosition,Mathf.Abs(cameraPosition.x - transform.position.x),1);
 		}
 
-		raycastInfo.left = (bool)raycastLeftMiddle && ((bool)raycastLeftUp || (bool)raycastLeftDown);
-		raycastInfo.right = (bool)raycastRightMiddle && ((bool)raycastRightUp || (bool)raycastRightDown);
+		raycastInfo.left = raycastLeftMiddle && (raycastLeftUp || raycastLeftDown);
+		raycastInfo.right = raycastRightMiddle && (raycastRightUp || raycastRightDown);
 
 		//If it isn't colliding on either side, offset the camera by the player direction offsets
 		if(!raycastInfo.left && !raycastInfo.right && !raycastInfo.turningLeft && !raycastInfo.turningRight) {
@@ -215,8 +215,8 @@ public class CameraController : MonoBehaviour {
 			float downLen = verticalExtent - raycastUp.distance;
 			currentY = cameraPosition.y - downLen;
 		}
-		raycastInfo.above = (bool)raycastUp;
-		raycastInfo.below = (bool)raycastDown;
+		raycastInfo.above = raycastUp;
+		raycastInfo.below = raycastDown;
 	}
 
 	void CheckForBounds(bool setY = false) {
@@ -250,8 +250,8 @@ public class CameraController : MonoBehaviour {
 
 	void GetScreenHeightAndWidth() {
 		if(screenWidth != Screen.width || screenHeight != Screen.height) {
-			screenWidth = (float)Screen.width;
-			screenHeight = (float)Screen.height;
+			screenWidth = Screen.width;
+			screenHeight = Screen.height;
 			fScreenWidth = screenWidth;
 			fScreenHeight = screenHeight;
 			defaultCamOrthoSize = GetDefaultOrthoSize();
@@ -294,7 +294,7 @@ public class CameraController : MonoBehaviour {
         float targetAspect = 16.0f / 9.0f;
  
         // determine the game window's current aspect ratio
-        float windowaspect = (float)Screen.width / (float)Screen.height;
+        float windowaspect = (float)Screen.width / Screen.height;
  
         // current viewport height should be scaled by this amount
         float scaleheight = windowaspect / targetAspect;

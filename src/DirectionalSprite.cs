@@ -17,11 +17,11 @@ public class DirectionalSprite : MonoBehaviour
     {
         spriteRenderer = GetComponent<SpriteRenderer>();
         angles = new int[8];
-		int num = 0;
+		int angle = 0;
 		for (int i = 0; i < angles.Length; i++)
 		{
-			angles[i] = num;
-			num += 360/8;
+			angles[i] = angle;
+			angle += 360/8;
 		}
 	}
 
@@ -30,16 +30,16 @@ public class DirectionalSprite : MonoBehaviour
     {
 		// For example, yaw 90 gives 247.5, and 247.5/360*8+0.5 = 6, so sprites[6] is shown; yaw 0
 		// gives 337.5, which rounds to 8 and wraps to 0. The array therefore needs eight sprites.
-		float num = 360f - TitleCamera.instance.transform.rotation.eulerAngles.y - 22.5f;
-		if (num > 360f)
+		float angle = 360f - TitleCamera.instance.transform.rotation.eulerAngles.y - 22.5f;
+		if (angle > 360f)
 		{
-			num -= 360f;
+			angle -= 360f;
 		}
-		int num2 = Mathf.RoundToInt(num / 360f * 8f + 0.5f);
-		if (num2 == 8)
+		int index = Mathf.RoundToInt(angle / 360f * 8f + 0.5f);
+		if (index == 8)
 		{
-			num2 = 0;
+			index = 0;
 		}
-		spriteRenderer.sprite = sprites[num2];
+		spriteRenderer.sprite = sprites[index];
 	}
 }

@@ -72,14 +72,14 @@ namespace EndCard
 
         private void Start()
         {
-            LevelScoreData lvlDataScriptable = GetComponent<LevelScoreDatabase>().GetLevelScoreStruct(levelName);
-            if (string.IsNullOrEmpty(lvlDataScriptable.levelName))
+            LevelScoreData lvlDataStruct = GetComponent<LevelScoreDatabase>().GetLevelScoreStruct(levelName);
+            if (string.IsNullOrEmpty(lvlDataStruct.levelName))
             {
                 Debug.LogError("No level data found for level: " + levelName + "!");
                 return;
             }
 
-            CalculateScore(lvlDataScriptable);
+            CalculateScore(lvlDataStruct);
             PlayerData.LevelCompleted(new PlayerLevelStats(levelName, gemsCollected, time, score), savedCoins);
 
             doodleSprite.sprite = doodleSprites[Random.Range(0, doodleSprites.Length)];
@@ -114,7 +114,7 @@ namespace EndCard
         {
             currentFlipper = null;
             gradeDust.position = gradeSprite.transform.position;
-            gradeSprite.transform.localScale = Vector3.one * gemWeightRate;
+            gradeSprite.transform.localScale = Vector3.one * 1.5f;
             gradeSprite.transform.rotation = Quaternion.Euler(0, 0, -25);
 
             Sequence sequence = DOTween.Sequence();
@@ -186,7 +186,7 @@ namespace EndCard
             currentFlipper = null;
             camZoomSequence = DOTween.Sequence();
             camZoomSequence.Join(
-                cam.transform.DOMove(CamPos(cameraMoveTo[moveTo].position), 1f).SetEase(Ease.InOutBack, 1f)
+                cam.transform.DOMove(CamPos(cameraMoveTo[moveTo].position), camMoveTime).SetEase(Ease.InOutBack, 1f)
                 );
             if (moveTo == 0)
                 camZoomSequence.Join(cam.DOOrthoSize(8f, 1f).SetEase(Ease.InOutSine));
@@ -211,9 +211,9 @@ namespace EndCard
 
             for (int i = 0; i < timer.Length; i++)
             {
-                int integer;
-                if (int.TryParse(timer.Substring(i, 1), out integer))
-                    timerInNumbers += integer;
+                int digit;
+                if (int.TryParse(timer.Substring(i, 1), out digit))
+                    timerInNumbers += digit;
             }
 
             return System.Convert.ToInt32(timerInNumbers);
@@ -222,7 +222,7 @@ namespace EndCard
         private int CalculateGemScore(LevelScoreData lvlDataStruct)
         {
             // A level without gems counts as all of them collected, as the bonus below does.
-            float score = (gemsInLevel > 0 ? (float)gemsCollected / (float)gemsInLevel : 1f) * gemScoreMultiplier * gemWeightRate;
+            float score = (gemsInLevel > 0 ? (float)gemsCollected / gemsInLevel : 1f) * gemScoreMultiplier * gemWeightRate;
             if (gemsCollected >= gemsInLevel) score += 200;
             score *= lvlDataStruct.gemWeight;
 

@@ -346,7 +346,7 @@ public class LevelHUD : MonoBehaviour
         coinPartsOutlined[coin].SetActive(false);
 
         // Merge crescent parts into single one.
-        if ((int)coinType == 0 || coinType == ChallengeCoinType.CrescentR)
+        if (coinType == ChallengeCoinType.CrescentL || coinType == ChallengeCoinType.CrescentR)
         {
             if (coinPartsFilled[0].activeSelf && coinPartsFilled[1].activeSelf)
             {

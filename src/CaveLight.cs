@@ -36,9 +36,9 @@ public class CaveLight : MonoBehaviour
 
     void LerpColor(float x)
     {
-        float val = x * 0.25f;
-        Lighting2DSettings.Get().profile.commonSettings.darknessColor = Color.Lerp(Color.white, Color.black, val);
-        playerLight.color = Color.Lerp(Color.black, Color.white, val);
+        float darkness = x * 0.25f;
+        Lighting2DSettings.Get().profile.commonSettings.darknessColor = Color.Lerp(Color.white, Color.black, darkness);
+        playerLight.color = Color.Lerp(Color.black, Color.white, darkness);
 
         if (!playerLight.gameObject.activeSelf)
         {
@@ -47,7 +47,7 @@ public class CaveLight : MonoBehaviour
 
         if (!inCave)
         {
-            if (val >= 1)
+            if (darkness >= 1)
             {
                 inCave = true;
                 AudioManager.instance.PlayMusicFadeBetween("1-Cave", 1);
@@ -78,9 +78,7 @@ public class CaveLight : MonoBehaviour
                     lerpVal = third;
 
 
-                float val = lerpVal;
-
-                LerpColor(val);
+                LerpColor(lerpVal);
             }
             else
             {

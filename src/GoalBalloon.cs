@@ -50,15 +50,15 @@ public class GoalBalloon : MonoBehaviour
 		beams = new SpriteRenderer[beamCount];
 		for(int i = 0; i < beamCount; i++)
 		{
-			GameObject b = Instantiate(beam, transform);
+			GameObject newBeam = Instantiate(beam, transform);
 
 			if(i > 0)
 			{
 				float rot = 360f / beamCount * i + Random.Range(-15, 20);
-				b.transform.rotation = Quaternion.Euler(0, 0, rot);
+				newBeam.transform.rotation = Quaternion.Euler(0, 0, rot);
 			}
 
-			beams[i] = b.GetComponentInChildren<SpriteRenderer>(true);
+			beams[i] = newBeam.GetComponentInChildren<SpriteRenderer>(true);
 		}
 	}
 
@@ -201,8 +201,8 @@ public class GoalBalloon : MonoBehaviour
 	{
 		if(!popped)
 		{
-			float rot = startY + Mathf.Sin(Time.time * 4) * 0.25f;
-			transform.position = new Vector3(transform.position.x, rot, 0);
+			float y = startY + Mathf.Sin(Time.time * 4) * 0.25f;
+			transform.position = new Vector3(transform.position.x, y, 0);
 		}
 		else
 		{

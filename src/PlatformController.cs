@@ -277,13 +277,13 @@ public class PlatformController : RaycastController
             anim.SetBool("Moving", true);
         }
 
-        var bonusVector = new Vector3(0, lowerAmount);
+        var lowerOffset = new Vector3(0, lowerAmount);
 
         // The increment below can push fromWaypointIndex past the end on cyclic paths, so it is
         // wrapped here.
         fromWaypointIndex %= globalWaypoints.Length;
         int toWaypointIndex = (fromWaypointIndex + 1) % globalWaypoints.Length;
-        float distanceBetweenWaypoints = Vector3.Distance(globalWaypoints[fromWaypointIndex] - bonusVector, globalWaypoints[toWaypointIndex] - bonusVector);
+        float distanceBetweenWaypoints = Vector3.Distance(globalWaypoints[fromWaypointIndex] - lowerOffset, globalWaypoints[toWaypointIndex] - lowerOffset);
 
         //If the platform is moving faster than the max speed, do what the max speed says lol
         if (platSpeed > maxSpeed && setMaxSpeed)
@@ -300,7 +300,7 @@ public class PlatformController : RaycastController
         percentBetweenWaypoints = Mathf.Clamp01(percentBetweenWaypoints);
         float easedPercentBetweenWaypoints = Ease(percentBetweenWaypoints);
 
-        Vector3 newPos = Vector3.Lerp(globalWaypoints[fromWaypointIndex] - bonusVector, globalWaypoints[toWaypointIndex] - bonusVector, easedPercentBetweenWaypoints);
+        Vector3 newPos = Vector3.Lerp(globalWaypoints[fromWaypointIndex] - lowerOffset, globalWaypoints[toWaypointIndex] - lowerOffset, easedPercentBetweenWaypoints);
 
         if (percentBetweenWaypoints >= 1)
         {

@@ -102,9 +102,9 @@ public class LevelIntroduction : MonoBehaviour
 
             for(int i = 0; i < levelNamesAndTitles.Length; i++)
             {
-                var img = levelNamesAndTitles[i];
+                var nameAndTitle = levelNamesAndTitles[i];
 
-                if (img.Substring(0, 3) == Transitions.lastLoadedScene)
+                if (nameAndTitle.Substring(0, 3) == Transitions.lastLoadedScene)
                 {
                     levelTitle = levelNamesAndTitles[i];
                     break;

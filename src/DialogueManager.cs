@@ -250,19 +250,19 @@ public class DialogueManager : MonoBehaviour
 
                     int dialogueToRespondWith = -1;
 
-                    string r = responsesToShow[i];
-                    if(r.EndsWith("]"))
+                    string response = responsesToShow[i];
+                    if(response.EndsWith("]"))
                     {
-                        int.TryParse(r.Substring(r.Length-2,1), out dialogueToRespondWith);
-                        r = r.Substring(0, r.Length - 4);
+                        int.TryParse(response.Substring(response.Length-2,1), out dialogueToRespondWith);
+                        response = response.Substring(0, response.Length - 4);
                     }
                     if(i==0)
                     {
                         button = responseText.GetComponent<Button>();
-                        responseText.text = " " + r;
+                        responseText.text = " " + response;
                     } else {
                         GameObject newResponseText = Instantiate(responseText.gameObject, responseFrame.transform);
-                        newResponseText.GetComponent<Text>().text = " " + r;
+                        newResponseText.GetComponent<Text>().text = " " + response;
                         responseFrameRectTransform.sizeDelta += new Vector2(0, responseFrameSize);
                         button = newResponseText.GetComponent<Button>();
                         

@@ -180,11 +180,11 @@ public class Interact : MonoBehaviour
     {
         if (canActivate)
         {
-            Vector3 pos = keyboardInteractButton.transform.parent.transform.position;
-            keyboardInteractButton.transform.parent.transform.position = new Vector3(transform.position.x, pos.y, pos.z);
+            Vector3 keyboardPos = keyboardInteractButton.transform.parent.transform.position;
+            keyboardInteractButton.transform.parent.transform.position = new Vector3(transform.position.x, keyboardPos.y, keyboardPos.z);
 
-            Vector3 pos2 = gamepadInteractButton.transform.parent.transform.position;
-            gamepadInteractButton.transform.parent.transform.position = new Vector3(transform.position.x, pos2.y, pos2.z);
+            Vector3 gamepadPos = gamepadInteractButton.transform.parent.transform.position;
+            gamepadInteractButton.transform.parent.transform.position = new Vector3(transform.position.x, gamepadPos.y, gamepadPos.z);
         }
     }
 

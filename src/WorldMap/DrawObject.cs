@@ -285,12 +285,12 @@ namespace WorldMap
                 // No dust is spawned in the first and last 0.1 s of the trace.
                 if (t < drawTime - 0.1f && t > 0.1f)
                 {
-                    GameObject obj = Instantiate(pencilDust, guiMain);
-                    obj.transform.position = azuraHandContainer.transform.position;
-                    obj.transform.rotation = Quaternion.Euler(0, 0, UnityEngine.Random.Range(-180.0f, 180.0f));
+                    GameObject dust = Instantiate(pencilDust, guiMain);
+                    dust.transform.position = azuraHandContainer.transform.position;
+                    dust.transform.rotation = Quaternion.Euler(0, 0, UnityEngine.Random.Range(-180.0f, 180.0f));
                     float scale = UnityEngine.Random.Range(.95f, 1.15f);
-                    obj.transform.localScale = new Vector3(scale, scale, 1);
-                    obj.SetActive(true);
+                    dust.transform.localScale = new Vector3(scale, scale, 1);
+                    dust.SetActive(true);
                 }
 
                 yield return Timing.WaitForOneFrame;

@@ -58,12 +58,12 @@ namespace WorldMap
             LevelGrade grade = EndCardMain.GetLevelGrade(levelStats.highScore);
             // The grade from highScore names the matching template in rankContainer, so each
             // LevelGrade value needs a child of the same name there.
-            GameObject obj = Instantiate(levelCardManager.rankContainer.Find(grade.ToString()).gameObject);
-            obj.transform.SetParent(badges.Find("Rank"));
+            GameObject rank = Instantiate(levelCardManager.rankContainer.Find(grade.ToString()).gameObject);
+            rank.transform.SetParent(badges.Find("Rank"));
             // SetParent keeps the world pose by default, so the local position and scale are reset
             // to sit in the slot.
-            obj.transform.localPosition = Vector2.zero;
-            obj.transform.localScale = Vector3.one;
+            rank.transform.localPosition = Vector2.zero;
+            rank.transform.localScale = Vector3.one;
         }
 
         private void SetLevelCompletion()

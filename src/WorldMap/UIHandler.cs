@@ -70,7 +70,7 @@ namespace WorldMap {
             azuraHand.anchoredPosition = new Vector2(clampedX, clampedY);
 
             //Calculate Aspect Ration and set CanvasScaler to match it
-            canvasScaler.referenceResolution = new Vector2((float)Screen.width / (float)Screen.height * scaleFactor, canvasScaler.referenceResolution.y);
+            canvasScaler.referenceResolution = new Vector2((float)Screen.width / Screen.height * scaleFactor, canvasScaler.referenceResolution.y);
         }
 
         void LateUpdate() {

@@ -34,8 +34,7 @@ public class CollectibleManager : MonoBehaviour
 
             foreach (Transform gem in gemContainer.transform)
             {
-                string gemType = gem.name;
-                if (gemType == "LargeGem") gemsInLevel += 15;
+                if (gem.name == "LargeGem") gemsInLevel += 15;
                 else gemsInLevel += 1;
             }
 

@@ -50,7 +50,7 @@ public class BrambleBopperNEW : MonoBehaviour
     private float defaultGrowSpeed;
     private List<Animator> stalkAnimators = new List<Animator>();
     private List<Vector2> directions = new List<Vector2>();
-    private Vector2[] localWaypoints;
+    private Vector2[] globalWaypoints;
     private List<ParticleSystem> stalkParticles = new List<ParticleSystem>();
     private List<SpriteRenderer> stalkSprites = new List<SpriteRenderer>();
     private List<BoxCollider2D> colliders = new List<BoxCollider2D>();
@@ -69,11 +69,11 @@ public class BrambleBopperNEW : MonoBehaviour
         headPoof = head.GetComponentInChildren<ParticleSystem>();
         headSprite = head.GetComponent<SpriteRenderer>();
 
-        localWaypoints = new Vector2[waypoints.Length];
+        globalWaypoints = new Vector2[waypoints.Length];
 
         for (int i = 0; i < waypoints.Length; i++)
         {
-            localWaypoints[i] = transform.position.ToVector2() + waypoints[i];
+            globalWaypoints[i] = transform.position.ToVector2() + waypoints[i];
         }
 
         for (int i = 0; i < stalkPieces.Length; i++)
@@ -130,10 +130,10 @@ public class BrambleBopperNEW : MonoBehaviour
     {
         var dyingSound = AudioManager.instance.PlaySoundAtPoint(SoundEffects.Enemies, "BrambleBopperDying", root.transform.position, null);
 
-        for (var i = 0; i < localWaypoints.Length; i++)
+        for (var i = 0; i < globalWaypoints.Length; i++)
         {
-            var waypoint = localWaypoints[i];
-            if (i == localWaypoints.Length - 1)
+            var waypoint = globalWaypoints[i];
+            if (i == globalWaypoints.Length - 1)
             {
                 waypoint -= directions[directions.Count - 1];
             }
@@ -148,24 +148,24 @@ public class BrambleBopperNEW : MonoBehaviour
             dyingSound.Stop();
         }
 
-        var t = 0.7f;
+        var duration = 0.7f;
         for (var i = 0; i < stalkSprites.Count; i++)
         {
-            var s = stalkSprites[i].transform;
-            var ra = Random.Range(0.05f, 0.2f);
+            var stalk = stalkSprites[i].transform;
+            var spread = Random.Range(0.05f, 0.2f);
             var dirMultiplier = Random.Range(0, 1f) > 0.5f ? 1 : -1;
-            var dest = new Vector2(s.position.x - ra * dirMultiplier * Random.Range(6f, 8f), s.position.y - 2f - ra * 8f);
+            var dest = new Vector2(stalk.position.x - spread * dirMultiplier * Random.Range(6f, 8f), stalk.position.y - 2f - spread * 8f);
 
             var seq = DOTween.Sequence();
-            var jump = s.DOMoveY(s.transform.position.y + 0.8f, t / 2.3f).SetEase(Ease.InOutSine);
-            var fall = s.DOMoveY(dest.y, t / 1.75f).SetEase(Ease.InSine);
+            var jump = stalk.DOMoveY(stalk.transform.position.y + 0.8f, duration / 2.3f).SetEase(Ease.InOutSine);
+            var fall = stalk.DOMoveY(dest.y, duration / 1.75f).SetEase(Ease.InSine);
             seq.Join(jump);
             seq.Append(fall);
             seq.Play();
 
-            s.DOMoveX(dest.x, t).SetEase(Ease.InSine);
-            s.DORotate(new Vector3(0, 0, Random.Range(45f, 180f) * dirMultiplier), t).SetEase(Ease.InSine);
-            stalkSprites[i].DOColor(new Color(0, 0, 0, 0), t * 0.5f).SetDelay(t * 0.5f);
+            stalk.DOMoveX(dest.x, duration).SetEase(Ease.InSine);
+            stalk.DORotate(new Vector3(0, 0, Random.Range(45f, 180f) * dirMultiplier), duration).SetEase(Ease.InSine);
+            stalkSprites[i].DOColor(new Color(0, 0, 0, 0), duration * 0.5f).SetDelay(duration * 0.5f);
         }
         DeathParticles();
     }
@@ -253,9 +253,9 @@ public class BrambleBopperNEW : MonoBehaviour
         Vector2 lastWaypoint = transform.position;
         Vector2 currentPos = transform.position;
         int rot = 0;
-        for (int i = 0; i < localWaypoints.Length; i++)
+        for (int i = 0; i < globalWaypoints.Length; i++)
         {
-            Vector2 waypoint = localWaypoints[i];
+            Vector2 waypoint = globalWaypoints[i];
             Vector2 dir = (waypoint - lastWaypoint).normalized;
             int count = (int)Vector2.Distance(lastWaypoint, waypoint);
             int newRot = (int)(90 - Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg);

@@ -446,11 +446,8 @@ public class BrambleBopper : MonoBehaviour
 
   void ScaleSpriteMask(GameObject maskObj, Vector2 dir)
   {
-    float dt = Time.deltaTime;
-    float v = growSpeed;
-
-    float x = (dt / 2) * v * dir.x;
-    float y = (dt / 2) * v * dir.y;
+    float x = (Time.deltaTime / 2) * growSpeed * dir.x;
+    float y = (Time.deltaTime / 2) * growSpeed * dir.y;
 
     maskObj.transform.localScale += new Vector3(0, Time.deltaTime * growSpeed);
     maskObj.transform.localPosition += new Vector3(x, y);

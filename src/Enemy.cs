@@ -207,15 +207,15 @@ public class Enemy : MonoBehaviour, IKillable {
     /// successful branch returns, so one contact never does two of these.
     /// </summary>
     public virtual void TriggerTouched(Collider2D collision) {
-        bool violastro = collision.CompareTag("ViolastroBall");
-        if ((collision.CompareTag("Player") || collision.CompareTag("AttackCollision")) | violastro) {
+        bool isViolastroBall = collision.CompareTag("ViolastroBall");
+        if ((collision.CompareTag("Player") || collision.CompareTag("AttackCollision")) | isViolastroBall) {
             if (!dead && !kicked && !player.takingDamage) {
                 bool isAttacked = EnemyManager.instance.IsAttacked();
                 if (canBeStomped && !player.dead && !isAttacked) {
-                    if (PlayerAbove(violastro, collision)) {
-                        if (((player.velocity.y <= 0 || player.gliding) | violastro)
+                    if (PlayerAbove(isViolastroBall, collision)) {
+                        if (((player.velocity.y <= 0 || player.gliding) | isViolastroBall)
                             && !player.homingAttacking && !player.airKicking) {
-                            if (!violastro) {
+                            if (!isViolastroBall) {
                                 player.Bounce(0, false);
                             }
                             Stomp();
@@ -226,7 +226,7 @@ public class Enemy : MonoBehaviour, IKillable {
                 // Enemies flagged cannotBeKickedCanBeSlammed are still kicked when the collider
                 // named StompCollider touches them during an attack.
                 bool slammedState = cannotBeKickedCanBeSlammed && collision.name.CompareTo("StompCollider") == 0;
-                if ((canBeKicked && (isAttacked || violastro)) || (slammedState && isAttacked)) {
+                if ((canBeKicked && (isAttacked || isViolastroBall)) || (slammedState && isAttacked)) {
                     SlideKicked();
                     return;
                 }

@@ -7,23 +7,23 @@ public class EnemyManager : MonoBehaviour
 	const float rangeBeforeEnemyDestroyed = 45;
 	const float rangeBeforeEnemyDestroyedSqr = rangeBeforeEnemyDestroyed * rangeBeforeEnemyDestroyed;
 
-	float tStart;
+	float startTime;
 	public bool pauseEnemies;
 
 	void Start()
 	{
-		tStart = Time.time;
+		startTime = Time.time;
 		instance = this;
 	}
 
 	public bool IsVisibleToCamera(Vector2 pos, float size = 0.05f)
 	{
 		// Hacked fix for bug
-		if (Time.time - tStart < 0.1f)
+		if (Time.time - startTime < 0.1f)
 			return false;
 
-		var pos2 = CameraController.instance.cam.WorldToViewportPoint(pos);
-		return (pos2.x + size > 0 && pos2.x - size < 1 && pos2.y + size * 2.5f > 0 && pos2.y - size * 2.5f < 1);
+		var viewportPos = CameraController.instance.cam.WorldToViewportPoint(pos);
+		return (viewportPos.x + size > 0 && viewportPos.x - size < 1 && viewportPos.y + size * 2.5f > 0 && viewportPos.y - size * 2.5f < 1);
 	}
 
 	public bool IsAttacked(Collider2D collision = null)

@@ -34,33 +34,33 @@ public class FairyBottle : MonoBehaviour, IKillable
 		setup = true;
 	}
 	void Spawn5NormalGems() {
-		GameObject g = Instantiate(gem, transform.position - new Vector3(0f, 0.2f), Quaternion.identity);
-		BoxCollider2D gemCollision = g.AddComponent<BoxCollider2D>();
+		GameObject firstGem = Instantiate(gem, transform.position - new Vector3(0f, 0.2f), Quaternion.identity);
+		BoxCollider2D gemCollision = firstGem.AddComponent<BoxCollider2D>();
 		gemCollision.isTrigger = true;
 		gemCollision.size = new Vector2(0.65f, 1f);
-		DestroyImmediate(g.GetComponentInChildren<Gem>());
-		FairyBottleGem bottleGem = g.AddComponent<FairyBottleGem>();
+		DestroyImmediate(firstGem.GetComponentInChildren<Gem>());
+		FairyBottleGem bottleGem = firstGem.AddComponent<FairyBottleGem>();
 		if(behindWater) {
 			bottleGem.SetBehindWater();
 		}
 		// Spawn 4 more bottled gems (with different horizontal momentums) from the one that was just set up
 		for(int i = 0; i < 4; i++) {
-			Instantiate(g, transform.position - new Vector3(0f, 0.2f), Quaternion.identity).GetComponent<FairyBottleGem>().direction = gemDirections[i];
+			Instantiate(firstGem, transform.position - new Vector3(0f, 0.2f), Quaternion.identity).GetComponent<FairyBottleGem>().direction = gemDirections[i];
 		}
 	}
 	void Spawn2LargeGems() {
-		GameObject g = Instantiate(largeGem, transform.position, Quaternion.identity);
-		BoxCollider2D gemCollision = g.AddComponent<BoxCollider2D>();
+		GameObject firstGem = Instantiate(largeGem, transform.position, Quaternion.identity);
+		BoxCollider2D gemCollision = firstGem.AddComponent<BoxCollider2D>();
 		gemCollision.isTrigger = true;
 		gemCollision.size = new Vector2(2f, 2f);
-		DestroyImmediate(g.GetComponentInChildren<Gem>());
-		FairyBottleGem bottleGem = g.AddComponent<FairyBottleGem>();
+		DestroyImmediate(firstGem.GetComponentInChildren<Gem>());
+		FairyBottleGem bottleGem = firstGem.AddComponent<FairyBottleGem>();
 		bottleGem.direction = -3f;
 		bottleGem.gemType = typeOfGem.Large15;
 		if(behindWater) {
 			bottleGem.SetBehindWater();
 		}
-		Instantiate(g).GetComponent<FairyBottleGem>().direction = 3f;
+		Instantiate(firstGem).GetComponent<FairyBottleGem>().direction = 3f;
 	}
 	
 	void SpawnGems() {
@@ -99,8 +99,8 @@ public class FairyBottle : MonoBehaviour, IKillable
 			Player.instance.Bounce();
 		}
 		if(!Player.instance.fairy && !isViolastroBall) { // Spawn fairy
-			GameObject f = Instantiate(fairy, transform.position, Quaternion.identity);
-			Player.instance.fairySprite = f.GetComponent<SpriteRenderer>();
+			GameObject newFairy = Instantiate(fairy, transform.position, Quaternion.identity);
+			Player.instance.fairySprite = newFairy.GetComponent<SpriteRenderer>();
 			if(behindWater && Player.instance.swimming) {
 				Player.instance.playerSwim.SetFairy();
 			}

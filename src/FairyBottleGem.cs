@@ -89,12 +89,12 @@ public class FairyBottleGem : MonoBehaviour
 
 	bool CheckForWalls(int dir)
 	{
-		Vector2 originL = new Vector2(transform.position.x + 0.25f * dir, transform.position.y - 0.4f);
-		Vector2 originR = new Vector2(transform.position.x + 0.25f * dir, transform.position.y + 0.4f);
-		RaycastHit2D hitL = Physics2D.Raycast(originL, Vector2.right * dir, 0.2f, collisionLayer);
-		RaycastHit2D hitR = Physics2D.Raycast(originR, Vector2.right * dir, 0.2f, collisionLayer);
+		Vector2 originLow = new Vector2(transform.position.x + 0.25f * dir, transform.position.y - 0.4f);
+		Vector2 originHigh = new Vector2(transform.position.x + 0.25f * dir, transform.position.y + 0.4f);
+		RaycastHit2D hitLow = Physics2D.Raycast(originLow, Vector2.right * dir, 0.2f, collisionLayer);
+		RaycastHit2D hitHigh = Physics2D.Raycast(originHigh, Vector2.right * dir, 0.2f, collisionLayer);
 
-		return IsHit(hitL) || IsHit(hitR);
+		return IsHit(hitLow) || IsHit(hitHigh);
 	}
 
 	public void SetBehindWater()

@@ -11,21 +11,21 @@ public class FairyBottleManager : MonoBehaviour
 
     private void Awake()
     {
-        CountBottles();
+        NameBottles();
         CleanUpLevel.AppendAction(ResetBottles);
     }
 
     void OnTransformChildrenChanged()
     {
-        CountBottles();
+        NameBottles();
     }
 
-    void CountBottles()
+    void NameBottles()
     {
         int i = 0;
-        foreach (Transform t in transform)
+        foreach (Transform bottle in transform)
         {
-            t.name = $"FairyBottle{i}";
+            bottle.name = $"FairyBottle{i}";
             i++;
         }
     }
@@ -58,11 +58,11 @@ public class FairyBottleManager : MonoBehaviour
 
     public static void OnCheckpointReached()
     {
-        foreach (string s in tempFairyBottlesDroppedGems)
+        foreach (string bottleName in tempFairyBottlesDroppedGems)
         {
-            if (!savedFairyBottlesDroppedGems.Contains(s))
+            if (!savedFairyBottlesDroppedGems.Contains(bottleName))
             {
-                savedFairyBottlesDroppedGems.Add(s);
+                savedFairyBottlesDroppedGems.Add(bottleName);
             }
         }
 

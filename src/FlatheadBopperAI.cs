@@ -190,23 +190,23 @@ public class FlatheadBopperAI : RaycastController
         Collider2D[] inArea = Physics2D.OverlapAreaAll(raycastOrigins.topLeft + Vector2.up * rayLength, raycastOrigins.bottomRight, passengerMask);
         for (int i = 0; i < inArea.Length; i++)
         {
-            var object2d = inArea[i].transform;
-            bool isEnemy = object2d.CompareTag("Enemy");
-            if ((object2d.CompareTag("Player") || object2d.CompareTag("AttackCollision")) || isEnemy)
+            var passenger = inArea[i].transform;
+            bool isEnemy = passenger.CompareTag("Enemy");
+            if ((passenger.CompareTag("Player") || passenger.CompareTag("AttackCollision")) || isEnemy)
             {
-                if (!isEnemy || (isEnemy && !object2d.GetComponent<Enemy>().poofed)) // no poofed
-                    if (!passengers.Contains(object2d))
-                        if (object2d.position.y - inArea[i].bounds.extents.y >= head.position.y)
+                if (!isEnemy || (isEnemy && !passenger.GetComponent<Enemy>().poofed)) // no poofed
+                    if (!passengers.Contains(passenger))
+                        if (passenger.position.y - inArea[i].bounds.extents.y >= head.position.y)
                         {
                             //Cache the controllers so GetComponent isn't called every frame.
-                            passengerDictionary.TryGetValue(object2d, out Controller2D controller);
+                            passengerDictionary.TryGetValue(passenger, out Controller2D controller);
                             if (controller == null)
                             {
-                                controller = object2d.GetComponent<Controller2D>();
-                                passengerDictionary.Add(object2d, controller);
+                                controller = passenger.GetComponent<Controller2D>();
+                                passengerDictionary.Add(passenger, controller);
                             }
                             if (controller.collisions.below)
-                                passengers.Add(object2d);
+                                passengers.Add(passenger);
                         }
             }
         }

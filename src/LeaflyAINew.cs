@@ -154,9 +154,7 @@ public class LeaflyAINew : Enemy {
             UpdateAnimationsAndMoveDirection ();
 
             if (!kicked && !dead) {
-                var vel = moveDirection * moveSpeed;
-
-                velocity.x = vel;
+                velocity.x = moveDirection * moveSpeed;
             }
             if (hasLeaf && !kicked) {
                 velocity.y = gravityWithLeaf;

@@ -21,8 +21,8 @@ public class LeaflySpawner : MonoBehaviour {
         yield return new WaitForEndOfFrame ();
         while (gameObject.activeInHierarchy) {
             latestLeafly = SpawnLeafly ();
-            var multi = 1 / Mathf.Abs (latestLeafly.gravityWithLeaf);
-            yield return new WaitForSeconds (distanceBetween * multi);
+            var secondsPerUnit = 1 / Mathf.Abs (latestLeafly.gravityWithLeaf);
+            yield return new WaitForSeconds (distanceBetween * secondsPerUnit);
         }
     }
 

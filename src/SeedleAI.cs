@@ -73,7 +73,7 @@ public class SeedleAI : Enemy {
             }
         }
 
-        if ((Player.instance.transform.position.ToVector2() - (Vector2) rb.position).magnitude <= range) {
+        if ((Player.instance.transform.position.ToVector2() - rb.position).magnitude <= range) {
             inRange = true;
         } else {
             inRange = false;

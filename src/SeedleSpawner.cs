@@ -20,9 +20,9 @@ public class SeedleSpawner : MonoBehaviour
         spawnedSeedle = true;
         anim.SetBool("Shaking", true);
         leafParticle.Emit(15);
-        GameObject go = Instantiate(seedle, new Vector2(transform.position.x, transform.position.y), Quaternion.identity, transform);
+        GameObject newSeedle = Instantiate(seedle, new Vector2(transform.position.x, transform.position.y), Quaternion.identity, transform);
         if (seedleSpeed >= 0)
-            go.GetComponent<SeedleAI>().moveSpeed = seedleSpeed;
+            newSeedle.GetComponent<SeedleAI>().moveSpeed = seedleSpeed;
     }
 
     private void OnTriggerEnter2D(Collider2D collision)

@@ -97,12 +97,12 @@ public class MinigameMain : MonoBehaviour
 
         coin = GetCoin();
 
-        Door door2 = null;
+        Door connectedDoor = null;
 
         if (door)
         {
             returnDoor = door.GetComponentInParent<Door>();
-            door2 = returnDoor.connectedDoor.GetComponent<Door>();
+            connectedDoor = returnDoor.connectedDoor.GetComponent<Door>();
         }
 
         //Defaults for when you've already beaten the minigame
@@ -115,10 +115,10 @@ public class MinigameMain : MonoBehaviour
                 returnDoor.enabled = false;
                 Destroy(returnDoor.gameObject.GetComponent<CircleCollider2D>());
 
-                if(door2 != null)
+                if(connectedDoor != null)
                 {
-                    door2.enabled = false;
-                    Destroy(door2.gameObject.GetComponent<CircleCollider2D>());
+                    connectedDoor.enabled = false;
+                    Destroy(connectedDoor.gameObject.GetComponent<CircleCollider2D>());
                 }
             }
 
@@ -210,13 +210,13 @@ public class MinigameMain : MonoBehaviour
         });
     }
 
-    public void AddToCounter(int n = 1)
+    public void AddToCounter(int amount = 1)
     {
         if (minigameActivated)
         {
-            if (n == 0) n = 1;
+            if (amount == 0) amount = 1;
 
-            objectiveCollected += n;
+            objectiveCollected += amount;
 
             if (objectiveCollected > objectiveTarget)
             {
@@ -246,11 +246,11 @@ public class MinigameMain : MonoBehaviour
                 returnDoor.enabled = false;
                 Destroy(returnDoor.gameObject.GetComponent<CircleCollider2D>());
 
-                Door door2 = returnDoor.connectedDoor.GetComponent<Door>();
-                if(door2 != null)
+                Door connectedDoor = returnDoor.connectedDoor.GetComponent<Door>();
+                if(connectedDoor != null)
                 {
-                    door2.enabled = false;
-                    Destroy(door2.gameObject.GetComponent<CircleCollider2D>());
+                    connectedDoor.enabled = false;
+                    Destroy(connectedDoor.gameObject.GetComponent<CircleCollider2D>());
                 }
             }
 

@@ -23,27 +23,27 @@ public class Minigame_KillEnemies : ChildMinigame
 
         for (int i = 0; i < enemiesToKill.Count; i++)
         {
-            var e = enemiesToKill[i];
+            var enemy = enemiesToKill[i];
 
             //Do stuff with arrows
             var arrowClone = Instantiate(arrow);
-            arrowClone.transform.SetParent(enemyType == EnemyType.Leafly ? e.transform : e.transform.GetChild(0));
+            arrowClone.transform.SetParent(enemyType == EnemyType.Leafly ? enemy.transform : enemy.transform.GetChild(0));
             arrowClone.name = "KillArrow";
             arrowClone.transform.position = arrowClone.transform.parent.position + Vector3.up * 1.25f;
             arrowClone.SetActive(true);
             arrows.Add(arrowClone);
 
             //Copy enemy and it's transform
-            var enemyClone = Instantiate(e, e.transform.parent);
+            var enemyClone = Instantiate(enemy, enemy.transform.parent);
             enemyClone.SetActive(false);
             enemyClones.Add(enemyClone);
             for (int j = 0; j < enemyClone.transform.childCount; j++)
             {
-                var origc = e.transform.GetChild(j);
-                var copyc = enemyClone.transform.GetChild(j);
+                var originalChild = enemy.transform.GetChild(j);
+                var cloneChild = enemyClone.transform.GetChild(j);
 
-                arrowClone.transform.localRotation = origc.localRotation;
-                copyc.localRotation = origc.localRotation;
+                arrowClone.transform.localRotation = originalChild.localRotation;
+                cloneChild.localRotation = originalChild.localRotation;
             }
         }
 
@@ -66,42 +66,42 @@ public class Minigame_KillEnemies : ChildMinigame
 
     public override void ActivateMinigame()
     {
-        foreach (var e in enemiesToKill)
+        foreach (var enemy in enemiesToKill)
         {
-            if (e.gameObject)
+            if (enemy.gameObject)
             {
-                e.gameObject.SetActive(false);
+                enemy.gameObject.SetActive(false);
             }
         }
 
         enemiesToKill.Clear();
 
-        foreach (var e in enemyClones)
+        foreach (var enemy in enemyClones)
         {
-            e.SetActive(true);
-            enemiesToKill.Add(e);
+            enemy.SetActive(true);
+            enemiesToKill.Add(enemy);
 
             if (emitSmokeOnSpawn)
             {
-                e.transform.GetChild(0).GetComponent<ParticleSystem>().Emit(5);
+                enemy.transform.GetChild(0).GetComponent<ParticleSystem>().Emit(5);
             }
         }
 
         enemyClones.Clear();
 
-        foreach (var e in enemiesToKill)
+        foreach (var enemy in enemiesToKill)
         {
             //Copy enemy and it's transform
-            var enemyClone = Instantiate(e, e.transform.parent);
+            var enemyClone = Instantiate(enemy, enemy.transform.parent);
             enemyClone.SetActive(false);
             enemyClones.Add(enemyClone);
             int i = 0;
-            foreach (Transform t2 in enemyClone.transform)
+            foreach (Transform child in enemyClone.transform)
             {
-                var origc = e.transform.GetChild(i);
-                var copyc = enemyClone.transform.GetChild(i);
+                var originalChild = enemy.transform.GetChild(i);
+                var cloneChild = enemyClone.transform.GetChild(i);
 
-                copyc.localRotation = origc.localRotation;
+                cloneChild.localRotation = originalChild.localRotation;
                 i++;
             }
         }
@@ -109,11 +109,11 @@ public class Minigame_KillEnemies : ChildMinigame
 
     public override void OnWinMinigame()
     {
-        foreach (var a in arrows)
+        foreach (var killArrow in arrows)
         {
-            if (a)
+            if (killArrow)
             {
-                a.SetActive(false);
+                killArrow.SetActive(false);
             }
         }
     }
@@ -122,24 +122,24 @@ public class Minigame_KillEnemies : ChildMinigame
     {
         if (main && main.minigameActivated)
         {
-            foreach (var e in enemiesToKill)
+            foreach (var enemy in enemiesToKill)
             {
-                if (e.gameObject)
+                if (enemy.gameObject)
                 {
                     if (enemyType == EnemyType.Leafly)
                     {
-                        var a = e.transform.Find("KillArrow");
+                        var killArrow = enemy.transform.Find("KillArrow");
                         
-                        if (a)
+                        if (killArrow)
                         {
-                            a.gameObject.SetActive(false);
+                            killArrow.gameObject.SetActive(false);
                         }
                     }
                     else if (enemyType == EnemyType.Pokeyprey)
                     {
-                        if (e.transform.GetChild(0).Find("KillArrow"))
+                        if (enemy.transform.GetChild(0).Find("KillArrow"))
                         {
-                            e.transform.GetChild(0).Find("KillArrow").gameObject.SetActive(false);
+                            enemy.transform.GetChild(0).Find("KillArrow").gameObject.SetActive(false);
                         }
                     }
                 }

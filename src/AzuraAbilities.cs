@@ -256,7 +256,7 @@ public class AzuraAbilities : PlayerAbilities
         const float arcStart = 0.1f;
         const float arcFinish = 3.14159265358979323846f;
 
-        while ((t < 1f) && enemy && Player.currentCharacter == 1 && Vector2.Distance(transform.position, enemy.transform.position) > 0.5f)
+        while ((t < 1f) && enemy && Player.currentCharacter == (int)Character.Azura && Vector2.Distance(transform.position, enemy.transform.position) > 0.5f)
         {
             var enemyPos = (Vector2)enemy.transform.position;
 
@@ -282,7 +282,7 @@ public class AzuraAbilities : PlayerAbilities
 
         if (enemy == null)
             homingAttackCancelled = true;
-        else if (Player.currentCharacter != 1)
+        else if (Player.currentCharacter != (int)Character.Azura)
         {
             homingAttackCancelled = true;
             player.velocity.y = 0;
@@ -445,7 +445,7 @@ public class AzuraAbilities : PlayerAbilities
         if (!homingAttackTarget)
             homingAttackTarget = Instantiate(spareHomingAttackTarget, effectsContainer);
 
-        if (Player.currentCharacter == 1)
+        if (Player.currentCharacter == (int)Character.Azura)
         {
             bool conditions = GetHomingAttackConditions();
 
@@ -507,7 +507,7 @@ public class AzuraAbilities : PlayerAbilities
                     player.dashBurst = false;
             }
         }
-        else if (Player.currentCharacter != 1)
+        else if (Player.currentCharacter != (int)Character.Azura)
         {
             if (player.dashBurst)
                 player.dashBurst = false;
@@ -521,7 +521,7 @@ public class AzuraAbilities : PlayerAbilities
 
     private void OnDrawGizmos()
     {
-        if (Player.currentCharacter == 1)
+        if (Player.currentCharacter == (int)Character.Azura)
             Gizmos.DrawWireCube(transform.position, new Vector3(homingAttackRange * 2f, homingAttackUpwardsRange * 2f, 0f));
     }
 

@@ -184,7 +184,7 @@ public class BananaAbilities : PlayerAbilities {
         yield return new WaitForSeconds(0.2f);
         stompCollider.size = stompSize;
         player.justLandedFromSlam = false;
-        if (!player.abilityAfterSlam && Player.currentCharacter == 3)
+        if (!player.abilityAfterSlam && Player.currentCharacter == (int)Character.Banana)
             player.anim.Play("Banana Slam Exit");
         yield return new WaitForSeconds(0.1f);
         player.slamming = false;
@@ -249,7 +249,7 @@ public class BananaAbilities : PlayerAbilities {
         if (player.dead)
             return;
 
-        if (Player.currentCharacter != 3) {
+        if (Player.currentCharacter != (int)Character.Banana) {
             wallTimer = 0;
             player.justLandedFromSlam = false;
             player.wallJumping = false;
@@ -281,7 +281,7 @@ public class BananaAbilities : PlayerAbilities {
 
         }
 
-        if (Player.currentCharacter == 3 && !player.slamming && (!player.swimming || (player.swimming && player.ironOyster)) && !player.wallJumping && !player.controller.collisions.slidingDownMaxSlope) { //If he is able to wall slide
+        if (Player.currentCharacter == (int)Character.Banana && !player.slamming && (!player.swimming || (player.swimming && player.ironOyster)) && !player.wallJumping && !player.controller.collisions.slidingDownMaxSlope) { //If he is able to wall slide
             if (!PlayerInput.instance.inputDisabled) {
                 var wallDir = (player.controller.collisions.left) ? -1 : 1;
 

@@ -201,7 +201,7 @@ public class CardinalAbilities : PlayerAbilities {
     }
 
     private void Update() {
-        if (Player.currentCharacter != 0)
+        if (Player.currentCharacter != (int)Character.Cardinal)
             return;
 
 

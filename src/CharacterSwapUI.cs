@@ -302,13 +302,13 @@ public class CharacterSwapUI : MonoBehaviour {
 
     private void SetCharacterDisplay(float rot) {
         if (rot <= -45 && rot >= -135) {
-            HighlightCharacterIcon(1);
+            HighlightCharacterIcon((int)Character.Azura);
         } else if (rot <= 45 && rot >= -45) {
-            HighlightCharacterIcon(0);
+            HighlightCharacterIcon((int)Character.Cardinal);
         } else if (rot >= 45 || rot <= -225) {
-            HighlightCharacterIcon(2);
+            HighlightCharacterIcon((int)Character.Pistachio);
         } else if (rot <= -135 && rot >= -225) {
-            HighlightCharacterIcon(3);
+            HighlightCharacterIcon((int)Character.Banana);
         }
     }
 

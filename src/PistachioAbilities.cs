@@ -58,7 +58,7 @@ public class PistachioAbilities : PlayerAbilities {
     }
 
     public void StopParticles () {
-        if (Player.currentCharacter == 2) {
+        if (Player.currentCharacter == (int)Character.Pistachio) {
             for (var i = 0; i < leafParticles.Length; i++)
                 leafParticles[i].Stop (true, ParticleSystemStopBehavior.StopEmittingAndClear);
         }
@@ -116,7 +116,7 @@ public class PistachioAbilities : PlayerAbilities {
             player.glideTimer += Time.deltaTime;
         #endregion
 
-        if (Player.currentCharacter != 2 || (pistachioStamina.activeInHierarchy && player.dead)) {
+        if (Player.currentCharacter != (int)Character.Pistachio || (pistachioStamina.activeInHierarchy && player.dead)) {
             pistachioStamina.SetActive (false);
             return;
         } else if (pistachioStamina.activeInHierarchy && staminaGreen.fillAmount >= 1f && !player.gliding)
@@ -136,7 +136,7 @@ public class PistachioAbilities : PlayerAbilities {
             StopParasolStab ();
         }
 
-        if (Player.currentCharacter == 2)
+        if (Player.currentCharacter == (int)Character.Pistachio)
             if (player.swimming && !player.ironOyster && player.velocity.y >= 0f && PlayerInput.instance.CheckJumpInput () && !player.swimSurfaced && !player.ranOutOfStamina) // swimming underwater glide
             {
                 if (!player.underwaterGliding) {
@@ -151,7 +151,7 @@ public class PistachioAbilities : PlayerAbilities {
         if (player.parasolStabbing && !player.dead)
             CheckParasolStab ();
 
-        if (Player.currentCharacter == 2 && PlayerInput.instance.CheckJumpInput ()) {
+        if (Player.currentCharacter == (int)Character.Pistachio && PlayerInput.instance.CheckJumpInput ()) {
             if ((player.velocity.y < 0 && !player.antiGravity) || (player.glideVelocity >= 0 || (player.velocity.y > 0 && player.antiGravity))) // detects glide if in direction of gravity
                 if (!player.swimming || (player.swimming && player.ironOyster)) {
                     if (!player.gliding && player.glideTimer > 0 && !player.ranOutOfStamina)
@@ -173,7 +173,7 @@ public class PistachioAbilities : PlayerAbilities {
             if (!player.swimming || (player.swimming && player.ironOyster)) StopGlide ();
         }
 
-        if (player.glideTimer >= player.timeGlide || Player.currentCharacter != 2 || (player.swimming && player.swimSurfaced)) {
+        if (player.glideTimer >= player.timeGlide || Player.currentCharacter != (int)Character.Pistachio || (player.swimming && player.swimSurfaced)) {
             player.glideTimer = player.timeGlide;
             player.ranOutOfStamina = false;
             staminaGreen.fillAmount = 1;

@@ -1,5 +1,5 @@
 /*
- * While character 2 is active and the player's current sprite is one of pistachioSprites, shows
+ * While Pistachio is active and the player's current sprite is one of pistachioSprites, shows
  * the parasol object with its Animator off and gives it the paired frame from parasolSprites. The
  * parasol copies the player's flip and sits just in front of or behind the player. The first frame
  * that no longer matches after such a display hides the parasol again and turns its Animator back
@@ -43,7 +43,7 @@ public class PistachioParasolIdle : MonoBehaviour
 
     void LateUpdate()
     {
-        if (Player.currentCharacter != 2)
+        if (Player.currentCharacter != (int)Character.Pistachio)
         {
             if (didIdle)
             {

@@ -453,19 +453,19 @@ public class Player : MonoBehaviour
 
     public void SetAbilities()
     {
-        if(currentCharacter == 0)
+        if(currentCharacter == (int)Character.Cardinal)
         {
             abilities = cardinalAbilities;
         }
-        else if(currentCharacter == 1)
+        else if(currentCharacter == (int)Character.Azura)
         {
             abilities = azuraAbilities;
         }
-        else if(currentCharacter == 2)
+        else if(currentCharacter == (int)Character.Pistachio)
         {
             abilities = pistachioAbilities;
         }
-        else if(currentCharacter == 3)
+        else if(currentCharacter == (int)Character.Banana)
         {
             abilities = bananaAbilities;
         }
@@ -648,7 +648,7 @@ public class Player : MonoBehaviour
         anim.speed = 0.5f;
         maxJumpVelocity *= gravityMultiplier;
 
-        if (swimming && currentCharacter == 2)
+        if (swimming && currentCharacter == (int)Character.Pistachio)
         {
             playerSwim.SetupSpriteOnSwim();
         }
@@ -792,7 +792,7 @@ public class Player : MonoBehaviour
         // Slam cancel detection
         if (!InputControl.instance.vineStabDown)
         {
-            if (!controller.collisions.below && !AntiGravityFloor() && currentCharacter == 2)
+            if (!controller.collisions.below && !AntiGravityFloor() && currentCharacter == (int)Character.Pistachio)
             {
                 if (PlayerInput.instance.CheckSlideInput(true))
                 {
@@ -804,11 +804,11 @@ public class Player : MonoBehaviour
                 }
             }
         }
-        else if (directionalInput.y < 0 && currentCharacter == 2 && !parasolStabbing && !controller.collisions.below)
+        else if (directionalInput.y < 0 && currentCharacter == (int)Character.Pistachio && !parasolStabbing && !controller.collisions.below)
         {
             abilities.TriggerSecondAbility();
         }
-        else if (directionalInput.y >= 0 && currentCharacter == 2 && parasolStabbing && !controller.collisions.above)
+        else if (directionalInput.y >= 0 && currentCharacter == (int)Character.Pistachio && parasolStabbing && !controller.collisions.above)
         {
             abilities.CancelSecondAbility();
         }

@@ -78,7 +78,7 @@ public class PlayerBounce : MonoBehaviour {
             player.longJumping = false;
         }
 
-        if (Player.currentCharacter == 2) {
+        if (Player.currentCharacter == (int)Character.Pistachio) {
             player.glideTimer += (player.timeGlide * 0.2f);
             player.ranOutOfStamina = false;
             if (player.gliding) {

@@ -164,16 +164,16 @@ public class PlayerDamage : MonoBehaviour
 
             switch(Player.currentCharacter)
             {
-                case 0:
+                case (int)Character.Cardinal:
                     deathParticlesPoof.Play("CardinalDeath");
                     break;
-                case 1:
+                case (int)Character.Azura:
                     deathParticlesPoof.Play("AzuraDeath");
                     break;
-                case 2:
+                case (int)Character.Pistachio:
                     deathParticlesPoof.Play("PistachioDeath");
                     break;
-                case 3:
+                case (int)Character.Banana:
                     deathParticlesPoof.Play("BananaDeath");
                     break;
             }

@@ -395,14 +395,14 @@ public class PlayerInput : MonoBehaviour
                 }
                 if (pauseTimer > 0)
                 {
-                    if (Player.currentCharacter != 0)
+                    if (Player.currentCharacter != (int)Character.Cardinal)
                     {
                         if (CheckSlideInput(true))
                         {
                             player.main["SlideKick"].Invoke();
                         }
                     }
-                    else if (Player.currentCharacter == 0)
+                    else if (Player.currentCharacter == (int)Character.Cardinal)
                     {
                         if (player.airKickLandTimer <= 0.05f && CheckSlideInput(false))
                         {

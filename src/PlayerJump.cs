@@ -179,7 +179,7 @@ public class PlayerJump : MonoBehaviour
 
         // To mimic neo & co, you need to be able to double jump on a nontriggering pit!
         // Only double jump when you are above the jump grace timer
-        if (!player.controller.collisions.below && !player.AntiGravityFloor() && Player.currentCharacter == 0 && !player.climbing && !player.onHook)
+        if (!player.controller.collisions.below && !player.AntiGravityFloor() && Player.currentCharacter == (int)Character.Cardinal && !player.climbing && !player.onHook)
         {
             if (player.fallTime > player.timeBeforeFalling || (player.swimming && !player.ironOyster))
             {
@@ -194,7 +194,7 @@ public class PlayerJump : MonoBehaviour
 
 
         // Neo & Co Ability 2
-        if (Player.currentCharacter == 1 && !player.sliding && !player.controller.collisions.below && !player.AntiGravityFloor() && !player.onHook && player.fallTime > player.timeBeforeFalling && !player.climbing && !player.controller.collisions.slidingDownMaxSlope)
+        if (Player.currentCharacter == (int)Character.Azura && !player.sliding && !player.controller.collisions.below && !player.AntiGravityFloor() && !player.onHook && player.fallTime > player.timeBeforeFalling && !player.climbing && !player.controller.collisions.slidingDownMaxSlope)
         {
             player.abilities.TriggerAbility();
             return;

@@ -190,22 +190,22 @@ public class PlayerSlideKick : MonoBehaviour
         }
     }
 
-    private bool CanSlamKick => (Player.currentCharacter == 3 && player.justLandedFromSlam);
+    private bool CanSlamKick => (Player.currentCharacter == (int)Character.Banana && player.justLandedFromSlam);
 
     public void DoSlideKick()
     {
         if (player.debugEnabled)
             return;
 
-        if (!player.controller.collisions.below && !player.AntiGravityFloor() && Player.currentCharacter == 3)
+        if (!player.controller.collisions.below && !player.AntiGravityFloor() && Player.currentCharacter == (int)Character.Banana)
         {
             player.abilities.TriggerAbility();
         }
-        else if (!player.controller.collisions.below && !player.AntiGravityFloor() && Player.currentCharacter == 0 && !player.sliding)
+        else if (!player.controller.collisions.below && !player.AntiGravityFloor() && Player.currentCharacter == (int)Character.Cardinal && !player.sliding)
         {
             player.abilities.TriggerSecondAbility();
         }
-        else if(!player.controller.collisions.below && !player.AntiGravityFloor() && Player.currentCharacter == 1)
+        else if(!player.controller.collisions.below && !player.AntiGravityFloor() && Player.currentCharacter == (int)Character.Azura)
         {
             player.abilities.TriggerSecondAbility();
         }

@@ -79,7 +79,7 @@ public class PlayerSprite : MonoBehaviour
     {
         yield return Timing.WaitForOneFrame;
 
-        if (!player.controller.collisions.slidingDownMaxSlope && player.exitWaterTimer <= 0 && (player.airKickLandTimer > 0.05f || Player.currentCharacter != 0) && !PlayerInput.instance.CheckSlideInput(true))
+        if (!player.controller.collisions.slidingDownMaxSlope && player.exitWaterTimer <= 0 && (player.airKickLandTimer > 0.05f || Player.currentCharacter != (int)Character.Cardinal) && !PlayerInput.instance.CheckSlideInput(true))
         {
             velocityOverLifetime.x = player.velocity.x * -0.2f;
             landSmoke.Emit(6);

@@ -79,7 +79,7 @@ public class PlayerSwim : MonoBehaviour
         if(!isWaterFloating)
         {
             float xOffset = 0.4f;
-            if(Player.currentCharacter == 2)
+            if(Player.currentCharacter == (int)Character.Pistachio)
             {
                 xOffset = -0.1f;
             }
@@ -115,7 +115,7 @@ public class PlayerSwim : MonoBehaviour
     public void SetupSpriteOnSwim()
     {
         PlayerSpriteBehindWater();
-        if (Player.currentCharacter == 2 && player.ironOyster && !player.gliding)
+        if (Player.currentCharacter == (int)Character.Pistachio && player.ironOyster && !player.gliding)
         {
             player.sprite.transform.localPosition = Vector2.zero;
         }

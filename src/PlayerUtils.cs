@@ -119,7 +119,7 @@ public class PlayerUtils : MonoBehaviour {
 		player.playerSprite.transform.localPosition = new Vector3(0, -.7f, 0);
 		player.sprite.transform.DOScale(1, .2f);
 
-		if (player.swimming && Player.currentCharacter == 2 && !player.ironOyster) {
+		if (player.swimming && Player.currentCharacter == (int)Character.Pistachio && !player.ironOyster) {
 			player.sprite.transform.DOLocalMove(player.playerSwim.pistachioSwimOffset.ToVector3(), .2f);
 		}
 		else {

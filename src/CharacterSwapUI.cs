@@ -42,9 +42,9 @@ public class CharacterSwapUI : MonoBehaviour {
     private Sequence blurTween;
     private Tweener grayScaleTween;
     public const float defaultSlowmoTimeScale = 0.1f;
-    private const float defaultSlommoDuration = 2f;
-    public static float slowmoTimescale = 0.1f;
-    private static float slowmoDuration = 2f;
+    private const float defaultSlowmoDuration = 2f;
+    public static float slowmoTimescale = defaultSlowmoTimeScale;
+    private static float slowmoDuration = defaultSlowmoDuration;
     public static bool slowmo;
     private bool usedAbility;
     private bool isTransparent;
@@ -92,7 +92,7 @@ public class CharacterSwapUI : MonoBehaviour {
         }
     }
 
-    public static void SetSlowmoTimeScaleAndDuration(float duration = 2f, float timeScale = 0.1f) {
+    public static void SetSlowmoTimeScaleAndDuration(float duration = defaultSlowmoDuration, float timeScale = defaultSlowmoTimeScale) {
         slowmoDuration = duration;
         slowmoTimescale = timeScale;
     }
@@ -200,7 +200,7 @@ public class CharacterSwapUI : MonoBehaviour {
         if (didSwap && canSwap) {
             SetGrayscale();
             player.characterSwapping.DOKill();
-            player.characterSwapping.playerMaterial.DOFloat((0.24f + 0.19f), "_grayScaleAmount", defaultSlowmoTimeScale).SetEase(Ease.Linear);
+            player.characterSwapping.playerMaterial.DOFloat((0.24f + 0.19f), "_grayScaleAmount", 0.1f).SetEase(Ease.Linear);
             player.characterSwapping.sweat.SetActive(true);
             Timing.RunCoroutine(_OnAbilityUsed().CancelWith(gameObject));
         }
@@ -288,14 +288,14 @@ public class CharacterSwapUI : MonoBehaviour {
             SetCircleColor(false, swapTo);
             print(lastSelection);
             DeselectCharacterIcon();
-            character.DOSizeDelta(new Vector2(35, 35), defaultSlowmoTimeScale).SetUpdate(true);
+            character.DOSizeDelta(new Vector2(35, 35), 0.1f).SetUpdate(true);
             lastSelection = character;
         }
     }
 
     private void DeselectCharacterIcon() {
         if (lastSelection) { //deselect last one
-            lastSelection.DOSizeDelta(defaultSize, defaultSlowmoTimeScale).SetUpdate(true);
+            lastSelection.DOSizeDelta(defaultSize, 0.1f).SetUpdate(true);
             lastSelection = null;
         }
     }
@@ -407,8 +407,8 @@ public class CharacterSwapUI : MonoBehaviour {
     void BlurOut(Color tintColor) {
         blurTween.Kill();
         blurTween = DOTween.Sequence();
-        blurTween.Join(blur.material.DOFloat(0, "_BlurSize", defaultSlowmoTimeScale).SetEase(Ease.Linear).SetUpdate(true).OnComplete(DisableBlur));
-        blurTween.Join(blur.material.DOColor(new Color(tintColor.r, tintColor.g, tintColor.b, 0), "_TintColor", defaultSlowmoTimeScale).SetEase(Ease.Linear).SetUpdate(true).OnComplete(DisableBlur));
+        blurTween.Join(blur.material.DOFloat(0, "_BlurSize", 0.1f).SetEase(Ease.Linear).SetUpdate(true).OnComplete(DisableBlur));
+        blurTween.Join(blur.material.DOColor(new Color(tintColor.r, tintColor.g, tintColor.b, 0), "_TintColor", 0.1f).SetEase(Ease.Linear).SetUpdate(true).OnComplete(DisableBlur));
         blurTween.SetUpdate(true);
     }
 
@@ -457,7 +457,7 @@ public class CharacterSwapUI : MonoBehaviour {
         AudioManager.instance.PlaySound(SoundEffects.UI, "Denied");
         void MoveRight() {
             charUI.DOAnchorPosX(circleAnchorX + 12f, 0.05f).OnComplete(() => {
-                charUI.DOAnchorPosX(circleAnchorX - 12f, defaultSlowmoTimeScale).OnComplete(() => {
+                charUI.DOAnchorPosX(circleAnchorX - 12f, 0.1f).OnComplete(() => {
                     charUI.DOAnchorPosX(circleAnchorX, 0.05f);
                 });
             });

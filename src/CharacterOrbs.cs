@@ -90,7 +90,7 @@ public class CharacterOrbs : MonoBehaviour {
 		circleAmount += Time.deltaTime * (circleSpeed * circleAccel);
 		circleAccel = Mathf.Clamp(circleAccel + Time.deltaTime * 2.5f,0f,1f);
 		for(int i = 0; i < activeOrbs.Length; i++) {
-			float positionOffset = (float)(i+1) / (float)activeOrbs.Length * Mathf.PI * 2f;
+			float positionOffset = (float)(i+1) / activeOrbs.Length * Mathf.PI * 2f;
 			float pos = circleAmount * Mathf.PI * 2f + positionOffset;
 			float posX = Mathf.Cos(pos) * circleRadius;
 			float posY = Mathf.Sin(pos) * circleRadius * 0.5f;
@@ -112,7 +112,7 @@ public class CharacterOrbs : MonoBehaviour {
 		transform.position = target.position;
 		for(int i = 0; i < activeOrbs.Length; i++) {
 			
-			float positionOffset = (float)(i+1) / (float)activeOrbs.Length * Mathf.PI * 2f;
+			float positionOffset = (float)(i+1) / activeOrbs.Length * Mathf.PI * 2f;
 			float pos = Mathf.PI * 2f + positionOffset;
 			float posX = Mathf.Cos(pos) * circleRadius;
 			float posY = Mathf.Sin(pos) * circleRadius * 0.5f;

@@ -104,7 +104,7 @@ public class Controller2D : RaycastController
 	/// </summary>
 	public float GetSlopeAngle(Vector2 velocity, bool antiGravity)
 	{
-		float directionX = (float)collisions.faceDir;
+		float directionX = collisions.faceDir;
 		float rayLength = Mathf.Abs(velocity.x) + skinWidth;
 
 		Vector2 dir = (!antiGravity) ? Vector2.up : Vector2.down;
@@ -130,7 +130,7 @@ public class Controller2D : RaycastController
 
 	void HorizontalCollisions(ref Vector2 velocity, bool jumpedOnSlope, bool antiGravity)
 	{
-		float directionX = (float)collisions.faceDir;
+		float directionX = collisions.faceDir;
 		float rayLength = Mathf.Abs(velocity.x) + skinWidth;
 		Vector2 dir = (!antiGravity) ? Vector2.up : Vector2.down;
 		// A near-zero horizontal move would give a ray too short to see an adjacent wall, so a

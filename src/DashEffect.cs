@@ -26,7 +26,7 @@ public class DashEffect : MonoBehaviour
         materialClone.SetFloat("_Size", 30f);
 
         // Turned 180° about z when the player moves left.
-        transform.rotation = Quaternion.Euler(0f, 0f, (int)(Player.instance.moveDirection < 0 ? 180 : 0));
+        transform.rotation = Quaternion.Euler(0f, 0f, Player.instance.moveDirection < 0 ? 180 : 0);
 
         StartCoroutine(DoEffect());
     }

@@ -35,8 +35,8 @@ public class PlayerCrawl : MonoBehaviour
         Vector2 rayOriginR = (!player.antiGravity) ? player.controller.raycastOrigins.bottomRight : player.controller.raycastOrigins.topRight;
         rayOriginR += rayDir * 0.5f;
 
-        RaycastHit2D rcLeft = Physics2D.Raycast(rayOriginL, rayDir, 0.6f, (int)player.collisionLayer);
-        RaycastHit2D rcRight = Physics2D.Raycast(rayOriginR, rayDir, 0.6f, (int)player.collisionLayer);
+        RaycastHit2D rcLeft = Physics2D.Raycast(rayOriginL, rayDir, 0.6f, player.collisionLayer);
+        RaycastHit2D rcRight = Physics2D.Raycast(rayOriginR, rayDir, 0.6f, player.collisionLayer);
 
         if (rcLeft && !rcLeft.transform.CompareTag("One-sided") && !rcLeft.transform.CompareTag("One-way-Platform") && !rcLeft.transform.CompareTag("Stairs")) return rcLeft;
         if (rcRight && !rcRight.transform.CompareTag("One-sided") && !rcRight.transform.CompareTag("One-way-Platform") && !rcRight.transform.CompareTag("Stairs")) return rcRight;

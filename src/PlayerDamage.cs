@@ -74,7 +74,7 @@ public class PlayerDamage : MonoBehaviour
         if (player == null) return;
 
         // Stops the player from taking damage while debugging
-        if ((bool)player && player.debugEnabled || player.physicsDisabled) return;
+        if (player && player.debugEnabled || player.physicsDisabled) return;
 
         // The reason this takedamage function is called is because a collision happened.
         // Just because the damagepos is different for collisions, and I only want it used then.
@@ -160,7 +160,7 @@ public class PlayerDamage : MonoBehaviour
 
             deathParticlesPoof.transform.parent.gameObject.SetActive(true);
 
-            deathParticleContainer.GetChild((int)Player.currentCharacter).gameObject.SetActive(true);
+            deathParticleContainer.GetChild(Player.currentCharacter).gameObject.SetActive(true);
 
             switch(Player.currentCharacter)
             {

@@ -26,8 +26,8 @@ public class PlayerSwim : MonoBehaviour
     {
         player = GetComponent<Player>();
         parasolSprite = parasol.GetComponent<SpriteRenderer>();
-        waterLayer = (LayerMask)LayerMask.GetMask("Water");
-        groundLayer = (LayerMask)LayerMask.GetMask("Ground");
+        waterLayer = LayerMask.GetMask("Water");
+        groundLayer = LayerMask.GetMask("Ground");
         playerBoundHeight = player.regularCollision.bounds.extents.y;
         pistachioSwimOffset = new Vector2(0, 0.32f);
     }

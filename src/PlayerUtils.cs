@@ -32,14 +32,14 @@ public class PlayerUtils : MonoBehaviour {
 		Vector2 playerOriginUp = Vector3.up;
 
 		RaycastHit2D hitLeft = Physics2D.Raycast(playerOriginLeft, playerOriginUp,
-			player.regularCollision.bounds.extents.y, (int) player.collisionLayer);
+			player.regularCollision.bounds.extents.y, player.collisionLayer);
 		if (hitLeft && !Controller2D.IsPlatformTag(hitLeft)) {
 			closestDistance = hitLeft.distance;
 		}
 
 		Vector2 playerOriginRight = player.rb.position + new Vector2(player.regularCollision.bounds.extents.x, 0);
 		RaycastHit2D hitRight = Physics2D.Raycast(playerOriginRight, playerOriginUp,
-			player.regularCollision.bounds.extents.y, (int) player.collisionLayer);
+			player.regularCollision.bounds.extents.y, player.collisionLayer);
 		if (hitRight && (closestDistance == 0 || hitRight.distance < closestDistance) && !Controller2D.IsPlatformTag(hitRight)) {
 			closestDistance = hitRight.distance;
 		}

@@ -63,7 +63,7 @@ public class AzuraAbilities : PlayerAbilities
         shape = centerLeftSquare.shape;
         shape.scale = new Vector3(0.1f, homingAttackUpwardsRange * 2f);
         emission = centerLeftSquare.emission;
-        emission.rateOverTime = new ParticleSystem.MinMaxCurve(emission.rateOverTime.constant * ((homingAttackUpwardsRange) * 2));
+        emission.rateOverTime = new ParticleSystem.MinMaxCurve(emission.rateOverTime.constant * (homingAttackUpwardsRange * 2));
         var centerRightSquare = Instantiate(centerLeftSquare.gameObject, parent).GetComponent<ParticleSystem>();
         centerRightSquare.transform.position = transform.position + Vector3.right * homingAttackRange;
         homingRangeParticles = new ParticleSystem[] {topLeftSquare, bottomLeftSquare, centerLeftSquare, centerRightSquare};
@@ -95,23 +95,23 @@ public class AzuraAbilities : PlayerAbilities
         waterJet.transform.localPosition = new Vector2(xPos, 0f);
     }
 
-    new bool CheckBelow()
+    bool CheckBelow()
     {
-        float dir = player.rb.position.x;
+        float originX = player.rb.position.x;
         float vertOffset = player.rb.position.y - player.regularCollision.offset.y;
         float vertRayLen = 0.15f;
 
         RaycastHit2D rayCastRight = Physics2D.Raycast(
-            new Vector2(dir + player.regularCollision.bounds.extents.x, vertOffset - player.regularCollision.bounds.extents.y),
+            new Vector2(originX + player.regularCollision.bounds.extents.x, vertOffset - player.regularCollision.bounds.extents.y),
             Vector2.down, vertRayLen, player.collisionLayer);
 
         RaycastHit2D rayCastLeft = Physics2D.Raycast(
-            new Vector2(dir - player.regularCollision.bounds.extents.x, vertOffset - player.regularCollision.bounds.extents.y),
+            new Vector2(originX - player.regularCollision.bounds.extents.x, vertOffset - player.regularCollision.bounds.extents.y),
             Vector2.down, vertRayLen, player.collisionLayer);
 
         if (rayCastRight && !Controller2D.IsPlatformTag(rayCastRight))
             return rayCastRight;
-        return rayCastLeft && !Controller2D.IsPlatformTag(rayCastLeft) && rayCastLeft;
+        return rayCastLeft && !Controller2D.IsPlatformTag(rayCastLeft);
     }
 
     void Dash()
@@ -177,11 +177,11 @@ public class AzuraAbilities : PlayerAbilities
     bool DashRaycast()
     {
         float xDelta = 2 * Mathf.Abs(player.velocity.x * Time.deltaTime);
-        float dir = dashDir > 0 ? player.controller.raycastOrigins.topRight.x : player.controller.raycastOrigins.topLeft.x;
-        Vector2 topOrigin = new Vector2(dir, player.controller.raycastOrigins.topLeft.y);
+        float originX = dashDir > 0 ? player.controller.raycastOrigins.topRight.x : player.controller.raycastOrigins.topLeft.x;
+        Vector2 topOrigin = new Vector2(originX, player.controller.raycastOrigins.topLeft.y);
         RaycastHit2D top = Physics2D.Raycast(topOrigin,
             Vector2.right * dashDir, xDelta, player.collisionLayer);
-        Vector2 bottomOrigin = new Vector2(dir, player.controller.raycastOrigins.bottomLeft.y);
+        Vector2 bottomOrigin = new Vector2(originX, player.controller.raycastOrigins.bottomLeft.y);
         RaycastHit2D bottom = Physics2D.Raycast(bottomOrigin,
             Vector2.right * dashDir, xDelta, player.collisionLayer);
 
@@ -208,28 +208,28 @@ public class AzuraAbilities : PlayerAbilities
         }
     }
 
-    bool CheckForSpaceAtEnemyPosition(Vector2 enemyPositon)
+    bool CheckForSpaceAtEnemyPosition(Vector2 enemyPosition)
     {
         float xRange = player.regularCollision.bounds.extents.x;
         float yRange = player.regularCollision.bounds.extents.y * 0.5f;
 
-        RaycastHit2D top = Physics2D.Raycast(enemyPositon, Vector2.left, xRange, homingAttackRaycastLayers);
-        RaycastHit2D bottom = Physics2D.Raycast(enemyPositon, Vector2.right, xRange, homingAttackRaycastLayers);
-        RaycastHit2D left = Physics2D.Raycast(enemyPositon, Vector2.up, yRange, homingAttackRaycastLayers);
-        RaycastHit2D right = Physics2D.Raycast(enemyPositon, Vector2.down, yRange, homingAttackRaycastLayers);
-
-        if (top && !Controller2D.IsPlatformTag(top))
-            return true;
-
-        if (bottom && !Controller2D.IsPlatformTag(bottom))
-            return true;
+        RaycastHit2D left = Physics2D.Raycast(enemyPosition, Vector2.left, xRange, homingAttackRaycastLayers);
+        RaycastHit2D right = Physics2D.Raycast(enemyPosition, Vector2.right, xRange, homingAttackRaycastLayers);
+        RaycastHit2D up = Physics2D.Raycast(enemyPosition, Vector2.up, yRange, homingAttackRaycastLayers);
+        RaycastHit2D down = Physics2D.Raycast(enemyPosition, Vector2.down, yRange, homingAttackRaycastLayers);
 
         if (left && !Controller2D.IsPlatformTag(left))
             return true;
 
-        if (right)
+        if (right && !Controller2D.IsPlatformTag(right))
+            return true;
+
+        if (up && !Controller2D.IsPlatformTag(up))
+            return true;
+
+        if (down)
         {
-            Controller2D.IsPlatformTag(right);
+            Controller2D.IsPlatformTag(down);
             return true;
         }
 
@@ -254,7 +254,7 @@ public class AzuraAbilities : PlayerAbilities
         CameraController.instance.followX = true;
 
         const float arcStart = 0.1f;
-        const float arcFinish = 3.14159265358979323846f;
+        const float arcFinish = Mathf.PI;
 
         while ((t < 1f) && enemy && Player.currentCharacter == (int)Character.Azura && Vector2.Distance(transform.position, enemy.transform.position) > 0.5f)
         {
@@ -391,13 +391,13 @@ public class AzuraAbilities : PlayerAbilities
         {
             if (Mathf.Sign(hitColliders[i].transform.position.x - transform.position.x) == player.faceDirection)
             {
-                float t_distance = Vector2.Distance(transform.position, hitColliders[i].transform.position);
+                float enemyDistance = Vector2.Distance(transform.position, hitColliders[i].transform.position);
                 float xDistance = Mathf.Abs(transform.position.x - hitColliders[i].transform.position.x);
                 float yDistance = Mathf.Abs(transform.position.y - hitColliders[i].transform.position.y);
 
-                if (t_distance < distance && xDistance < homingAttackRange && yDistance < homingAttackUpwardsRange)
+                if (enemyDistance < distance && xDistance < homingAttackRange && yDistance < homingAttackUpwardsRange)
                 {
-                    if (HomingAttackRaycast(hitColliders[i].transform.position, t_distance) || !CheckForSpaceAtEnemyPosition(hitColliders[i].transform.position))
+                    if (HomingAttackRaycast(hitColliders[i].transform.position, enemyDistance) || !CheckForSpaceAtEnemyPosition(hitColliders[i].transform.position))
                     {
                         RemoveIfClosest(hitColliders[i].transform);
                         continue;
@@ -411,7 +411,7 @@ public class AzuraAbilities : PlayerAbilities
                         {
                             closest = hitColliders[i].transform;
                             enemyToKill = killable;
-                            distance = t_distance;
+                            distance = enemyDistance;
                         }
                         else
                         {

@@ -196,25 +196,25 @@ public class BananaAbilities : PlayerAbilities {
     }
 
     bool WallSlideRaycast() {
-        var playerPos = new Vector2(player.rb.position.x, player.controller.raycastOrigins.topLeft.y);
+        var topOrigin = new Vector2(player.rb.position.x, player.controller.raycastOrigins.topLeft.y);
         var raycastLength = player.controller.raycastOrigins.topRight.x - player.controller.raycastOrigins.topLeft.x + Mathf.Abs(player.velocity.x * Time.deltaTime) + 0.015f;
 
-        var hit = Physics2D.Raycast(playerPos, Vector2.right * player.moveDirection, raycastLength, wallSlideLayer);//Top full size
-        var hit2 = Physics2D.Raycast(new Vector2(player.rb.position.x, player.controller.raycastOrigins.bottomLeft.y), Vector2.right * player.moveDirection, raycastLength, wallSlideLayer);//Bottom full size
+        var topHit = Physics2D.Raycast(topOrigin, Vector2.right * player.moveDirection, raycastLength, wallSlideLayer);//Top full size
+        var bottomHit = Physics2D.Raycast(new Vector2(player.rb.position.x, player.controller.raycastOrigins.bottomLeft.y), Vector2.right * player.moveDirection, raycastLength, wallSlideLayer);//Bottom full size
 
-        if (hit) {
-            if (Mathf.RoundToInt(Vector2.Angle(hit.normal, Vector2.up)) != 90 && !hit.transform.parent.CompareTag("One-sided") && !hit.transform.parent.CompareTag("One-way-Platform")) //Check collider's angle
+        if (topHit) {
+            if (Mathf.RoundToInt(Vector2.Angle(topHit.normal, Vector2.up)) != 90 && !topHit.transform.parent.CompareTag("One-sided") && !topHit.transform.parent.CompareTag("One-way-Platform")) //Check collider's angle
                 return false;
         }
 
-        if (hit2) {
-            if (Mathf.RoundToInt(Vector2.Angle(hit2.normal, Vector2.up)) != 90 && !hit2.transform.parent.CompareTag("One-sided") && !hit2.transform.parent.CompareTag("One-way-Platform")) //Check collider's angle
+        if (bottomHit) {
+            if (Mathf.RoundToInt(Vector2.Angle(bottomHit.normal, Vector2.up)) != 90 && !bottomHit.transform.parent.CompareTag("One-sided") && !bottomHit.transform.parent.CompareTag("One-way-Platform")) //Check collider's angle
                 return false;
         }
 
 
         //Only want the wall jump/slide if Banana hits two colliders
-        if (hit && hit2)
+        if (topHit && bottomHit)
             return true;
         else
             return false;

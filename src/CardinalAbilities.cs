@@ -19,7 +19,7 @@ public class CardinalAbilities : PlayerAbilities {
     private GameObject flameTwirl;
     [SerializeField]
     private GameObject waterTwirl;
-    float twirlLightIntenisty; 
+    float twirlLightIntensity; 
 
 
     [Header("Airkick")]
@@ -43,7 +43,7 @@ public class CardinalAbilities : PlayerAbilities {
     void Start() {
         flameTwirlAnim = flameTwirl.GetComponent<Animator>();
         player = GetComponent<Player>();
-        twirlLightIntenisty = twirlLight.alpha;
+        twirlLightIntensity = twirlLight.alpha;
         twirlCollisionSize = twirlCollision.size;
         player.airKickLandTimer = 0f;
     }
@@ -112,7 +112,7 @@ public class CardinalAbilities : PlayerAbilities {
 
         twirlCollision.enabled = true; //Attack hitbox
         twirlLight.alpha = 0;
-        twirlLight.DOAlpha(twirlLightIntenisty, 0.2f);
+        twirlLight.DOAlpha(twirlLightIntensity, 0.2f);
         twirlLight.gameObject.SetActive(true);
         StartCoroutine(DoubleJumpEnded());
     }

@@ -73,12 +73,12 @@ public class CharacterOrbs : MonoBehaviour {
 
 	public void OnSwap(bool forceEnable = false) {
 		int current = Player.currentCharacter;
-		int a = 0;
+		int activeIndex = 0;
 		orbs[current].gameObject.SetActive(false);
 		for(int i = 0; i < orbs.Length; i++) {
 			if(i != current) {
-				activeOrbs[a] = orbs[i];
-				a++;
+				activeOrbs[activeIndex] = orbs[i];
+				activeIndex++;
 				if(standingStill || forceEnable) {
 					orbs[i].gameObject.SetActive(true);
 				}
@@ -130,7 +130,7 @@ public class CharacterOrbs : MonoBehaviour {
 		for(int i = 0; i < activeOrbs.Length; i++) {
 			activeOrbs[i].transform.DOLocalMove(Vector2.zero,0.2f).SetEase(Ease.InSine);
 		}
-		MEC.Timing.RunCoroutine(my().CancelWith(gameObject));
+		MEC.Timing.RunCoroutine(GatherOnTarget().CancelWith(gameObject));
 	}
 
 	void Update() {
@@ -166,7 +166,7 @@ public class CharacterOrbs : MonoBehaviour {
 		}
 	}
 
-	IEnumerator<float> my() {
+	IEnumerator<float> GatherOnTarget() {
 		while((!standingStill || Player.instance.hideOrbs) && Vector2.Distance(transform.position,target.position) > 0.4f) {
 			Vector2 standStillTargetPos = target.position;
 			transform.position = Vector2.SmoothDamp(transform.position,standStillTargetPos,ref velocitySmoothing,0.04f);

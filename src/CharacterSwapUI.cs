@@ -159,9 +159,9 @@ public class CharacterSwapUI : MonoBehaviour {
     private void OnSwapRecharged() {
         rechargeGlowImage.color = new Color(1, 1, 1, 0);
         rechargeGlowImage.gameObject.SetActive(true);
-        Vector2 defaultSize = rechargeGlowRect.sizeDelta;
+        Vector2 glowSize = rechargeGlowRect.sizeDelta;
         rechargeGlowRect.sizeDelta = new Vector2(40, 40);
-        rechargeGlowRect.DOSizeDelta(defaultSize, 0.2f).SetUpdate(true);
+        rechargeGlowRect.DOSizeDelta(glowSize, 0.2f).SetUpdate(true);
         rechargeGlowImage.DOColor(new Color(1, 1, 1, 1), 0.05f).SetUpdate(true).SetEase(Ease.Linear);
         rechargeGlowImage.DOColor(new Color(1, 1, 1, 0), 0.05f).SetDelay(0.125f).SetUpdate(true).SetEase(Ease.Linear);
 

@@ -157,7 +157,7 @@ public class CharacterSwapping : MonoBehaviour
 
 		// The rainbow cycle is used only for barriers that leave swapping enabled; every other
 		// case gets the single-colour blink.
-		if (isBarrier & canSwapAgainAfter)
+		if (isBarrier && canSwapAgainAfter)
 			BlinkOnRainbowBarrier();
 		else
 			BlinkOnCharacterSwap();

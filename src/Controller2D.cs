@@ -332,20 +332,20 @@ public class Controller2D : RaycastController
 		if (slopeSensitive)
 		{
 			// This ray starts at mid height on the facing side and points away from the floor.
-			Vector2 dirX;
+			Vector2 sideOrigin;
 			if (!antiGravity)
 			{
-				dirX = (collisions.faceDir == 1) ? raycastOrigins.topRight : raycastOrigins.topLeft;
-				dirX.y -= bounds.extents.y;
+				sideOrigin = (collisions.faceDir == 1) ? raycastOrigins.topRight : raycastOrigins.topLeft;
+				sideOrigin.y -= bounds.extents.y;
 			}
 			else
 			{
-				dirX = (collisions.faceDir == 1) ? raycastOrigins.bottomRight : raycastOrigins.bottomLeft;
-				dirX.y += bounds.extents.y;
+				sideOrigin = (collisions.faceDir == 1) ? raycastOrigins.bottomRight : raycastOrigins.bottomLeft;
+				sideOrigin.y += bounds.extents.y;
 			}
 
-			float ray = Mathf.Abs(velocity.y);
-			RaycastHit2D cHit = Physics2D.Raycast(dirX, dir, bounds.extents.y + .03f + ray, collisionMask);
+			float distanceY = Mathf.Abs(velocity.y);
+			RaycastHit2D cHit = Physics2D.Raycast(sideOrigin, dir, bounds.extents.y + .03f + distanceY, collisionMask);
 
 			if (cHit)
 			{
@@ -397,10 +397,10 @@ public class Controller2D : RaycastController
 	{
 		if (!jumpedOnSlope)
 		{
-			float aG = (antiGravity) ? -1 : 1;
+			float gravitySign = (antiGravity) ? -1 : 1;
 			float moveDistance = Mathf.Abs(velocity.x);
-			float climbVelocityY = Mathf.Sin(slopeAngle * Mathf.Deg2Rad) * moveDistance * aG;
-			if ((velocity.y <= climbVelocityY && aG == 1) || (velocity.y >= climbVelocityY && aG == -1))
+			float climbVelocityY = Mathf.Sin(slopeAngle * Mathf.Deg2Rad) * moveDistance * gravitySign;
+			if ((velocity.y <= climbVelocityY && gravitySign == 1) || (velocity.y >= climbVelocityY && gravitySign == -1))
 			{
 				velocity.y = climbVelocityY;
 				velocity.x = Mathf.Cos(slopeAngle * Mathf.Deg2Rad) * moveDistance * Mathf.Sign(velocity.x);

@@ -46,14 +46,12 @@ public class PlayerCrawl : MonoBehaviour
     // Checks if the player can stand up.
     public bool CanGetUp()
     {
-        float skinWidth = 0.015f;
-
-        float castDistance = player.colliderSize.y - 8 * skinWidth;
-        float castStartY = player.controller.raycastOrigins.bottomLeft.y + 4 * skinWidth;
+        float castDistance = player.colliderSize.y - 8 * RaycastController.skinWidth;
+        float castStartY = player.controller.raycastOrigins.bottomLeft.y + 4 * RaycastController.skinWidth;
         Vector2 castDirection = (player.antiGravity) ? Vector2.down : Vector2.up;
 
         Vector2 boxCastOrigin = new Vector2(player.rb.position.x, castStartY);
-        Vector2 boxCastSize = new Vector2(player.colliderSize.x - 2 * skinWidth, skinWidth);
+        Vector2 boxCastSize = new Vector2(player.colliderSize.x - 2 * RaycastController.skinWidth, RaycastController.skinWidth);
 
         RaycastHit2D chest = Physics2D.BoxCast(boxCastOrigin, boxCastSize, 0, castDirection, castDistance, player.controller.collisionMask);
 
@@ -228,7 +226,7 @@ public class PlayerCrawl : MonoBehaviour
             float dist = 0.1f;
 
             float faceDirection = player.faceDirection;
-            float sloapeAngle = 0;
+            float slopeAngle = 0;
 
             Vector2 rayOriginR = (faceDirection == 1) ? player.controller.raycastOrigins.bottomRight : player.controller.raycastOrigins.bottomLeft;
             Vector2 rayOriginL = (faceDirection == 1) ? player.controller.raycastOrigins.bottomLeft : player.controller.raycastOrigins.bottomRight;
@@ -241,28 +239,28 @@ public class PlayerCrawl : MonoBehaviour
 
             if (rcRight)
             {
-                sloapeAngle = Vector2.Angle(rcRight.normal, Vector2.up);
+                slopeAngle = Vector2.Angle(rcRight.normal, Vector2.up);
             }
             else if (rcLeft)
             {
-                sloapeAngle = -Vector2.Angle(rcLeft.normal, Vector2.up);
+                slopeAngle = -Vector2.Angle(rcLeft.normal, Vector2.up);
             }
 
             // If the slope angle is different to the current rotation
-            if (sloapeAngle != currentRotation && Mathf.Abs(sloapeAngle) < player.controller.maxSlopeAngle)
+            if (slopeAngle != currentRotation && Mathf.Abs(slopeAngle) < player.controller.maxSlopeAngle)
             {
-                currentRotation = sloapeAngle;
+                currentRotation = slopeAngle;
 
                 if (crawlRotateTween != null)
                     crawlRotateTween.Kill();
 
                 if (!instant)
-                    crawlRotateTween = player.spriteContainer.DORotate(new Vector3(0, 0, sloapeAngle * faceDirection), 0.1f);
+                    crawlRotateTween = player.spriteContainer.DORotate(new Vector3(0, 0, slopeAngle * faceDirection), 0.1f);
                 else
-                    player.spriteContainer.transform.localRotation = Quaternion.Euler(0f, 0f, sloapeAngle * faceDirection);
+                    player.spriteContainer.transform.localRotation = Quaternion.Euler(0f, 0f, slopeAngle * faceDirection);
             }
 
-            if(!crawlRotated && sloapeAngle != 0)
+            if(!crawlRotated && slopeAngle != 0)
             {
                 crawlRotated = true;
             }

@@ -44,7 +44,7 @@ public class PistachioAbilities : PlayerAbilities {
         }
     }
 
-    private void Enable (bool enable = true) {
+    private void EnableLeafParticles (bool enable = true) {
         for (var i = 0; i < leafParticles.Length; i++) {
             if (enable) {
                 leafParticles[i].Emit (1);
@@ -68,7 +68,7 @@ public class PistachioAbilities : PlayerAbilities {
         if (player.dead) return;
         if (player.gliding) {
             parasol.gameObject.SetActive (false);
-            Enable (false);
+            EnableLeafParticles (false);
             player.gliding = false;
             player.anim.SetBool ("Gliding", false);
 
@@ -92,7 +92,7 @@ public class PistachioAbilities : PlayerAbilities {
             if (player.longJumping) player.main["StopLongJump"] ();
             CharacterSwapUI.instance.OnAbilityUsed ();
             player.ResetCollider ();
-            Enable ();
+            EnableLeafParticles ();
             if (!player.controller.collisions.below && !player.AntiGravityFloor () && player.glideStarted) {
                 player.glideTimer -= player.timeGlide * 0.2f;
             } else

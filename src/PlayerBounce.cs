@@ -50,10 +50,10 @@ public class PlayerBounce : MonoBehaviour {
         }
     }
 
-    private IEnumerator SpringVelocity(float val) {
+    private IEnumerator SpringVelocity(float velocityX) {
         float springBounceTime = 0.25f;
         while (springBounceTime > 0f && !player.dashing) {
-            player.velocity.x = val;
+            player.velocity.x = velocityX;
             springBounceTime -= Time.deltaTime;
             yield return null;
         }

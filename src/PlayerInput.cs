@@ -578,9 +578,9 @@ public class PlayerInput : MonoBehaviour
     public int JoystickKeycodeToInt(KeyCode keyCode)
     {
         // convert our joystick keycode to an int: the digits after the last 'n', that of "Button"
-        string input = keyCode.ToString();
-        int num = 0;
-        int.TryParse(input.Substring(input.LastIndexOf('n') + 1), out num);
-        return num;
+        string keyName = keyCode.ToString();
+        int buttonNumber = 0;
+        int.TryParse(keyName.Substring(keyName.LastIndexOf('n') + 1), out buttonNumber);
+        return buttonNumber;
     }
 }

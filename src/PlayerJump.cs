@@ -129,13 +129,13 @@ public class PlayerJump : MonoBehaviour
     {
         player.controller.UpdateRaycastOrigins();
 
-        Vector2 vec = (!player.antiGravity) ? Vector2.up : Vector2.down;
+        Vector2 upDirection = (!player.antiGravity) ? Vector2.up : Vector2.down;
 
         Vector2 rayOriginL = player.controller.raycastOrigins.topLeft;
         Vector2 rayOriginR = player.controller.raycastOrigins.topRight;
 
-        RaycastHit2D rcLeft = Physics2D.Raycast(rayOriginL, vec, 0.015f, player.controller.collisionMask);
-        RaycastHit2D rcRight = Physics2D.Raycast(rayOriginR, vec, 0.015f, player.controller.collisionMask);
+        RaycastHit2D rcLeft = Physics2D.Raycast(rayOriginL, upDirection, 0.015f, player.controller.collisionMask);
+        RaycastHit2D rcRight = Physics2D.Raycast(rayOriginR, upDirection, 0.015f, player.controller.collisionMask);
 
         // Check if either raycast has hit something.
         if (!rcLeft && !rcRight)
@@ -310,9 +310,9 @@ public class PlayerJump : MonoBehaviour
                 // add the moveSpeed variable during jumping. This will decay as an actual amount.
                 if (player.controller.collisions.climbingSlope && !player.controller.collisions.slidingDownMaxSlope)
                 {
-                    float moveSpeed = player.moveSpeed * player.moveDirection;
+                    float targetVelocityX = player.moveSpeed * player.moveDirection;
 
-                    player.velocity.x = Mathf.SmoothDamp(player.velocity.x, moveSpeed, ref player.velocityXSmoothing, (player.controller.collisions.below) ? player.accelerationTimeGrounded : player.accelerationTimeAirborne);
+                    player.velocity.x = Mathf.SmoothDamp(player.velocity.x, targetVelocityX, ref player.velocityXSmoothing, (player.controller.collisions.below) ? player.accelerationTimeGrounded : player.accelerationTimeAirborne);
                     player.jumpedOnSlope = true;
                 }
 

@@ -17,7 +17,7 @@ public class PlayerSprite : MonoBehaviour
     void Start()
     {
         player = GetComponent<Player>();
-        velocityOverLifetime = velocityOverLifetime = landSmoke.velocityOverLifetime;
+        velocityOverLifetime = landSmoke.velocityOverLifetime;
         hitFloor = true;
     }
 

@@ -142,14 +142,14 @@ public class PlayerSwim : MonoBehaviour
         {
             return aboveLeft && aboveLeft.transform.CompareTag("Ground");
         }
-        return aboveRight && aboveRight && aboveRight.transform.CompareTag("Ground");
+        return aboveRight && aboveRight.transform.CompareTag("Ground");
     }
 
     public bool IsPlayerInWater()
     {
-        Vector2 pos1 = transform.position + Vector3.up * playerBoundHeight;
-        Vector2 pos2 = transform.position - Vector3.up * playerBoundHeight;
-        return Physics2D.OverlapPoint(pos1, waterLayer) || Physics2D.OverlapPoint(pos2, waterLayer);
+        Vector2 top = transform.position + Vector3.up * playerBoundHeight;
+        Vector2 bottom = transform.position - Vector3.up * playerBoundHeight;
+        return Physics2D.OverlapPoint(top, waterLayer) || Physics2D.OverlapPoint(bottom, waterLayer);
     }
 
     private void Update()

@@ -29,16 +29,16 @@ public class PlayerUtils : MonoBehaviour {
 	public void CheckForCeilings() {
 		float closestDistance = 0;
 		Vector2 playerOriginLeft = player.rb.position + new Vector2(-player.regularCollision.bounds.extents.x, 0);
-		Vector2 playerOriginUp = Vector3.up;
+		Vector2 upDirection = Vector3.up;
 
-		RaycastHit2D hitLeft = Physics2D.Raycast(playerOriginLeft, playerOriginUp,
+		RaycastHit2D hitLeft = Physics2D.Raycast(playerOriginLeft, upDirection,
 			player.regularCollision.bounds.extents.y, player.collisionLayer);
 		if (hitLeft && !Controller2D.IsPlatformTag(hitLeft)) {
 			closestDistance = hitLeft.distance;
 		}
 
 		Vector2 playerOriginRight = player.rb.position + new Vector2(player.regularCollision.bounds.extents.x, 0);
-		RaycastHit2D hitRight = Physics2D.Raycast(playerOriginRight, playerOriginUp,
+		RaycastHit2D hitRight = Physics2D.Raycast(playerOriginRight, upDirection,
 			player.regularCollision.bounds.extents.y, player.collisionLayer);
 		if (hitRight && (closestDistance == 0 || hitRight.distance < closestDistance) && !Controller2D.IsPlatformTag(hitRight)) {
 			closestDistance = hitRight.distance;

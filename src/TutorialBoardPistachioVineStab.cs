@@ -28,9 +28,7 @@ public class TutorialBoardPistachioVineStab : MonoBehaviour
 
     void SetVinestab()
     {
-        bool tempBool = true;
-
-        if (useDownForVineStab == tempBool)
+        if (useDownForVineStab)
         {
             tutorialBoardText.control = "Down";
             down.SetActive(true);

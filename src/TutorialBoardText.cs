@@ -40,13 +40,11 @@ public class TutorialBoardText : MonoBehaviour
     {
         if (arrowKeysObj != null && WASDObj != null)
         {
-            bool tempBool = true;
-
-            if (tempBool && WASDObj.activeSelf == false || tempBool == false && WASDObj.activeSelf == true)
+            if (!WASDObj.activeSelf)
             {
 
-                WASDObj.SetActive(tempBool);
-                arrowKeysObj.SetActive(!tempBool);
+                WASDObj.SetActive(true);
+                arrowKeysObj.SetActive(false);
                 keycodeContainer.SetActive(true);
 
                 if (gamepadSprite)
@@ -97,7 +95,7 @@ public class TutorialBoardText : MonoBehaviour
 
         if (controlToWrite != gamepadControl || !updateGamepadInRealtime || isVineStab)
         {
-            bool isVinestab = control == "Attack";
+            bool isAttack = control == "Attack";
 
             // Dpad
             if (gamepadSpriteDPAD && PlayerInput.instance.moveWithDpad)
@@ -123,14 +121,14 @@ public class TutorialBoardText : MonoBehaviour
             textfield.enabled = false;
             textfield.gameObject.SetActive(textfield.gameObject == gameObject);
 
-            if (updateGamepadInRealtime || (isVineStab && isVinestab))
+            if (updateGamepadInRealtime || (isVineStab && isAttack))
             {
-                Sprite hold = PlayerInput.instance.GetGamepad16xSpriteFromKeycode(keyToWrite);
-                gamepadSprite.sprite = hold;
+                Sprite buttonSprite = PlayerInput.instance.GetGamepad16xSpriteFromKeycode(keyToWrite);
+                gamepadSprite.sprite = buttonSprite;
                 gamepadSprite.enabled = true;
             }
 
-            if (isVineStab && isVinestab == false)
+            if (isVineStab && isAttack == false)
             {
                 gamepadSprite.enabled = false;
             }

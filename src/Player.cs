@@ -396,7 +396,7 @@ public class Player : MonoBehaviour
 
         if (sliding)
         {
-            powOffset = (Vector3.right * 1.75f * faceDirection) - (Vector3.up * (0.5f));
+            powOffset = (Vector3.right * 1.75f * faceDirection) - (Vector3.up * 0.5f);
         }
         else if (doubleJumping)
         {
@@ -584,7 +584,7 @@ public class Player : MonoBehaviour
 
     public Tweener MoveTo(float x)
     {
-        bool falling = false ;
+        bool falling = false;
         hideOrbs = true;
 
         float movementToMake = rb.position.x - x;
@@ -756,7 +756,7 @@ public class Player : MonoBehaviour
 
     void Update()
     {
-        if ((dead || debugEnabled || physicsDisabled))
+        if (dead || debugEnabled || physicsDisabled)
         {
             if (climbing)
             {
@@ -904,7 +904,7 @@ public class Player : MonoBehaviour
             }
             else if (airKicking && !ironOyster)
             {
-                velocity.y += gravity * ((gravityMultiplier * 0.6f)) * Time.deltaTime * 2 * gravityDirection;
+                velocity.y += gravity * (gravityMultiplier * 0.6f) * Time.deltaTime * 2 * gravityDirection;
             }
             else if (airKicking && ironOyster && !swimming)
             {

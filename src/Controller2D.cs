@@ -345,13 +345,13 @@ public class Controller2D : RaycastController
 			}
 
 			float distanceY = Mathf.Abs(velocity.y);
-			RaycastHit2D cHit = Physics2D.Raycast(sideOrigin, dir, bounds.extents.y + .03f + distanceY, collisionMask);
+			RaycastHit2D sideHit = Physics2D.Raycast(sideOrigin, dir, bounds.extents.y + .03f + distanceY, collisionMask);
 
-			if (cHit)
+			if (sideHit)
 			{
 				// A solid hit there while on a slope and facing uphill, against the sign of the
 				// slope normal's x, is reported as a wall on the facing side.
-				if (!cHit.transform.CompareTag("One-sided") && !cHit.transform.CompareTag("Stairs") && !cHit.transform.CompareTag("One-way-Platform") && collisions.slopeAngle != 0 && collisions.faceDir != Mathf.Sign(collisions.slopeNormal.x))
+				if (!sideHit.transform.CompareTag("One-sided") && !sideHit.transform.CompareTag("Stairs") && !sideHit.transform.CompareTag("One-way-Platform") && collisions.slopeAngle != 0 && collisions.faceDir != Mathf.Sign(collisions.slopeNormal.x))
 				{
 					switch (collisions.faceDir)
 					{
@@ -367,10 +367,10 @@ public class Controller2D : RaycastController
 				{
 					float castDistance = boxCollider.bounds.extents.y - skinWidth;
 					float castOffset = boxCollider.offset.y;
-					float rayD = Mathf.Clamp(Mathf.Abs(velocity.y) + castDistance, castDistance, float.PositiveInfinity);
+					float castLength = Mathf.Clamp(Mathf.Abs(velocity.y) + castDistance, castDistance, float.PositiveInfinity);
 					Vector2 boxDim = new Vector2(bounds.size.x, skinWidth);
 
-					RaycastHit2D hit = Physics2D.BoxCast(rb.position + (dir * castOffset), boxDim, 0f, -dir, rayD, collisionMask);
+					RaycastHit2D hit = Physics2D.BoxCast(rb.position + (dir * castOffset), boxDim, 0f, -dir, castLength, collisionMask);
 					if (hit)
 					{
 						if (!hit.transform.CompareTag("One-sided") && !hit.transform.CompareTag("Stairs") && !hit.transform.CompareTag("One-way-Platform"))

@@ -73,12 +73,12 @@ public class CharacterOrbs : MonoBehaviour {
 
 	public void OnSwap(bool forceEnable = false) {
 		int current = Player.currentCharacter;
-		int a = 0;
+		int activeIndex = 0;
 		orbs[current].gameObject.SetActive(false);
 		for(int i = 0; i < orbs.Length; i++) {
 			if(i != current) {
-				activeOrbs[a] = orbs[i];
-				a++;
+				activeOrbs[activeIndex] = orbs[i];
+				activeIndex++;
 				if(standingStill || forceEnable) {
 					orbs[i].gameObject.SetActive(true);
 				}
@@ -90,7 +90,7 @@ public class CharacterOrbs : MonoBehaviour {
 		circleAmount += Time.deltaTime * (circleSpeed * circleAccel);
 		circleAccel = Mathf.Clamp(circleAccel + Time.deltaTime * 2.5f,0f,1f);
 		for(int i = 0; i < activeOrbs.Length; i++) {
-			float positionOffset = (float)(i+1) / (float)activeOrbs.Length * Mathf.PI * 2f;
+			float positionOffset = (float)(i+1) / activeOrbs.Length * Mathf.PI * 2f;
 			float pos = circleAmount * Mathf.PI * 2f + positionOffset;
 			float posX = Mathf.Cos(pos) * circleRadius;
 			float posY = Mathf.Sin(pos) * circleRadius * 0.5f;
@@ -112,7 +112,7 @@ public class CharacterOrbs : MonoBehaviour {
 		transform.position = target.position;
 		for(int i = 0; i < activeOrbs.Length; i++) {
 			
-			float positionOffset = (float)(i+1) / (float)activeOrbs.Length * Mathf.PI * 2f;
+			float positionOffset = (float)(i+1) / activeOrbs.Length * Mathf.PI * 2f;
 			float pos = Mathf.PI * 2f + positionOffset;
 			float posX = Mathf.Cos(pos) * circleRadius;
 			float posY = Mathf.Sin(pos) * circleRadius * 0.5f;
@@ -130,7 +130,7 @@ public class CharacterOrbs : MonoBehaviour {
 		for(int i = 0; i < activeOrbs.Length; i++) {
 			activeOrbs[i].transform.DOLocalMove(Vector2.zero,0.2f).SetEase(Ease.InSine);
 		}
-		MEC.Timing.RunCoroutine(my().CancelWith(gameObject));
+		MEC.Timing.RunCoroutine(GatherOnTarget().CancelWith(gameObject));
 	}
 
 	void Update() {
@@ -166,7 +166,7 @@ public class CharacterOrbs : MonoBehaviour {
 		}
 	}
 
-	IEnumerator<float> my() {
+	IEnumerator<float> GatherOnTarget() {
 		while((!standingStill || Player.instance.hideOrbs) && Vector2.Distance(transform.position,target.position) > 0.4f) {
 			Vector2 standStillTargetPos = target.position;
 			transform.position = Vector2.SmoothDamp(transform.position,standStillTargetPos,ref velocitySmoothing,0.04f);

@@ -104,7 +104,7 @@ public class Controller2D : RaycastController
 	/// </summary>
 	public float GetSlopeAngle(Vector2 velocity, bool antiGravity)
 	{
-		float directionX = (float)collisions.faceDir;
+		float directionX = collisions.faceDir;
 		float rayLength = Mathf.Abs(velocity.x) + skinWidth;
 
 		Vector2 dir = (!antiGravity) ? Vector2.up : Vector2.down;
@@ -130,7 +130,7 @@ public class Controller2D : RaycastController
 
 	void HorizontalCollisions(ref Vector2 velocity, bool jumpedOnSlope, bool antiGravity)
 	{
-		float directionX = (float)collisions.faceDir;
+		float directionX = collisions.faceDir;
 		float rayLength = Mathf.Abs(velocity.x) + skinWidth;
 		Vector2 dir = (!antiGravity) ? Vector2.up : Vector2.down;
 		// A near-zero horizontal move would give a ray too short to see an adjacent wall, so a
@@ -332,26 +332,26 @@ public class Controller2D : RaycastController
 		if (slopeSensitive)
 		{
 			// This ray starts at mid height on the facing side and points away from the floor.
-			Vector2 dirX;
+			Vector2 sideOrigin;
 			if (!antiGravity)
 			{
-				dirX = (collisions.faceDir == 1) ? raycastOrigins.topRight : raycastOrigins.topLeft;
-				dirX.y -= bounds.extents.y;
+				sideOrigin = (collisions.faceDir == 1) ? raycastOrigins.topRight : raycastOrigins.topLeft;
+				sideOrigin.y -= bounds.extents.y;
 			}
 			else
 			{
-				dirX = (collisions.faceDir == 1) ? raycastOrigins.bottomRight : raycastOrigins.bottomLeft;
-				dirX.y += bounds.extents.y;
+				sideOrigin = (collisions.faceDir == 1) ? raycastOrigins.bottomRight : raycastOrigins.bottomLeft;
+				sideOrigin.y += bounds.extents.y;
 			}
 
-			float ray = Mathf.Abs(velocity.y);
-			RaycastHit2D cHit = Physics2D.Raycast(dirX, dir, bounds.extents.y + .03f + ray, collisionMask);
+			float distanceY = Mathf.Abs(velocity.y);
+			RaycastHit2D sideHit = Physics2D.Raycast(sideOrigin, dir, bounds.extents.y + .03f + distanceY, collisionMask);
 
-			if (cHit)
+			if (sideHit)
 			{
 				// A solid hit there while on a slope and facing uphill, against the sign of the
 				// slope normal's x, is reported as a wall on the facing side.
-				if (!cHit.transform.CompareTag("One-sided") && !cHit.transform.CompareTag("Stairs") && !cHit.transform.CompareTag("One-way-Platform") && collisions.slopeAngle != 0 && collisions.faceDir != Mathf.Sign(collisions.slopeNormal.x))
+				if (!sideHit.transform.CompareTag("One-sided") && !sideHit.transform.CompareTag("Stairs") && !sideHit.transform.CompareTag("One-way-Platform") && collisions.slopeAngle != 0 && collisions.faceDir != Mathf.Sign(collisions.slopeNormal.x))
 				{
 					switch (collisions.faceDir)
 					{
@@ -367,10 +367,10 @@ public class Controller2D : RaycastController
 				{
 					float castDistance = boxCollider.bounds.extents.y - skinWidth;
 					float castOffset = boxCollider.offset.y;
-					float rayD = Mathf.Clamp(Mathf.Abs(velocity.y) + castDistance, castDistance, float.PositiveInfinity);
+					float castLength = Mathf.Clamp(Mathf.Abs(velocity.y) + castDistance, castDistance, float.PositiveInfinity);
 					Vector2 boxDim = new Vector2(bounds.size.x, skinWidth);
 
-					RaycastHit2D hit = Physics2D.BoxCast(rb.position + (dir * castOffset), boxDim, 0f, -dir, rayD, collisionMask);
+					RaycastHit2D hit = Physics2D.BoxCast(rb.position + (dir * castOffset), boxDim, 0f, -dir, castLength, collisionMask);
 					if (hit)
 					{
 						if (!hit.transform.CompareTag("One-sided") && !hit.transform.CompareTag("Stairs") && !hit.transform.CompareTag("One-way-Platform"))
@@ -397,10 +397,10 @@ public class Controller2D : RaycastController
 	{
 		if (!jumpedOnSlope)
 		{
-			float aG = (antiGravity) ? -1 : 1;
+			float gravitySign = (antiGravity) ? -1 : 1;
 			float moveDistance = Mathf.Abs(velocity.x);
-			float climbVelocityY = Mathf.Sin(slopeAngle * Mathf.Deg2Rad) * moveDistance * aG;
-			if ((velocity.y <= climbVelocityY && aG == 1) || (velocity.y >= climbVelocityY && aG == -1))
+			float climbVelocityY = Mathf.Sin(slopeAngle * Mathf.Deg2Rad) * moveDistance * gravitySign;
+			if ((velocity.y <= climbVelocityY && gravitySign == 1) || (velocity.y >= climbVelocityY && gravitySign == -1))
 			{
 				velocity.y = climbVelocityY;
 				velocity.x = Mathf.Cos(slopeAngle * Mathf.Deg2Rad) * moveDistance * Mathf.Sign(velocity.x);

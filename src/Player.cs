@@ -396,7 +396,7 @@ public class Player : MonoBehaviour
 
         if (sliding)
         {
-            powOffset = (Vector3.right * 1.75f * faceDirection) - (Vector3.up * (0.5f));
+            powOffset = (Vector3.right * 1.75f * faceDirection) - (Vector3.up * 0.5f);
         }
         else if (doubleJumping)
         {
@@ -453,19 +453,19 @@ public class Player : MonoBehaviour
 
     public void SetAbilities()
     {
-        if(currentCharacter == 0)
+        if(currentCharacter == (int)Character.Cardinal)
         {
             abilities = cardinalAbilities;
         }
-        else if(currentCharacter == 1)
+        else if(currentCharacter == (int)Character.Azura)
         {
             abilities = azuraAbilities;
         }
-        else if(currentCharacter == 2)
+        else if(currentCharacter == (int)Character.Pistachio)
         {
             abilities = pistachioAbilities;
         }
-        else if(currentCharacter == 3)
+        else if(currentCharacter == (int)Character.Banana)
         {
             abilities = bananaAbilities;
         }
@@ -584,7 +584,7 @@ public class Player : MonoBehaviour
 
     public Tweener MoveTo(float x)
     {
-        bool falling = false ;
+        bool falling = false;
         hideOrbs = true;
 
         float movementToMake = rb.position.x - x;
@@ -648,7 +648,7 @@ public class Player : MonoBehaviour
         anim.speed = 0.5f;
         maxJumpVelocity *= gravityMultiplier;
 
-        if (swimming && currentCharacter == 2)
+        if (swimming && currentCharacter == (int)Character.Pistachio)
         {
             playerSwim.SetupSpriteOnSwim();
         }
@@ -756,7 +756,7 @@ public class Player : MonoBehaviour
 
     void Update()
     {
-        if ((dead || debugEnabled || physicsDisabled))
+        if (dead || debugEnabled || physicsDisabled)
         {
             if (climbing)
             {
@@ -792,7 +792,7 @@ public class Player : MonoBehaviour
         // Slam cancel detection
         if (!InputControl.instance.vineStabDown)
         {
-            if (!controller.collisions.below && !AntiGravityFloor() && currentCharacter == 2)
+            if (!controller.collisions.below && !AntiGravityFloor() && currentCharacter == (int)Character.Pistachio)
             {
                 if (PlayerInput.instance.CheckSlideInput(true))
                 {
@@ -804,11 +804,11 @@ public class Player : MonoBehaviour
                 }
             }
         }
-        else if (directionalInput.y < 0 && currentCharacter == 2 && !parasolStabbing && !controller.collisions.below)
+        else if (directionalInput.y < 0 && currentCharacter == (int)Character.Pistachio && !parasolStabbing && !controller.collisions.below)
         {
             abilities.TriggerSecondAbility();
         }
-        else if (directionalInput.y >= 0 && currentCharacter == 2 && parasolStabbing && !controller.collisions.above)
+        else if (directionalInput.y >= 0 && currentCharacter == (int)Character.Pistachio && parasolStabbing && !controller.collisions.above)
         {
             abilities.CancelSecondAbility();
         }
@@ -904,7 +904,7 @@ public class Player : MonoBehaviour
             }
             else if (airKicking && !ironOyster)
             {
-                velocity.y += gravity * ((gravityMultiplier * 0.6f)) * Time.deltaTime * 2 * gravityDirection;
+                velocity.y += gravity * (gravityMultiplier * 0.6f) * Time.deltaTime * 2 * gravityDirection;
             }
             else if (airKicking && ironOyster && !swimming)
             {

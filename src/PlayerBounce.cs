@@ -50,10 +50,10 @@ public class PlayerBounce : MonoBehaviour {
         }
     }
 
-    private IEnumerator SpringVelocity(float val) {
+    private IEnumerator SpringVelocity(float velocityX) {
         float springBounceTime = 0.25f;
         while (springBounceTime > 0f && !player.dashing) {
-            player.velocity.x = val;
+            player.velocity.x = velocityX;
             springBounceTime -= Time.deltaTime;
             yield return null;
         }
@@ -78,7 +78,7 @@ public class PlayerBounce : MonoBehaviour {
             player.longJumping = false;
         }
 
-        if (Player.currentCharacter == 2) {
+        if (Player.currentCharacter == (int)Character.Pistachio) {
             player.glideTimer += (player.timeGlide * 0.2f);
             player.ranOutOfStamina = false;
             if (player.gliding) {

@@ -74,7 +74,7 @@ public class PlayerDamage : MonoBehaviour
         if (player == null) return;
 
         // Stops the player from taking damage while debugging
-        if ((bool)player && player.debugEnabled || player.physicsDisabled) return;
+        if (player && player.debugEnabled || player.physicsDisabled) return;
 
         // The reason this takedamage function is called is because a collision happened.
         // Just because the damagepos is different for collisions, and I only want it used then.
@@ -160,20 +160,20 @@ public class PlayerDamage : MonoBehaviour
 
             deathParticlesPoof.transform.parent.gameObject.SetActive(true);
 
-            deathParticleContainer.GetChild((int)Player.currentCharacter).gameObject.SetActive(true);
+            deathParticleContainer.GetChild(Player.currentCharacter).gameObject.SetActive(true);
 
             switch(Player.currentCharacter)
             {
-                case 0:
+                case (int)Character.Cardinal:
                     deathParticlesPoof.Play("CardinalDeath");
                     break;
-                case 1:
+                case (int)Character.Azura:
                     deathParticlesPoof.Play("AzuraDeath");
                     break;
-                case 2:
+                case (int)Character.Pistachio:
                     deathParticlesPoof.Play("PistachioDeath");
                     break;
-                case 3:
+                case (int)Character.Banana:
                     deathParticlesPoof.Play("BananaDeath");
                     break;
             }

@@ -26,8 +26,8 @@ public class PlayerSwim : MonoBehaviour
     {
         player = GetComponent<Player>();
         parasolSprite = parasol.GetComponent<SpriteRenderer>();
-        waterLayer = (LayerMask)LayerMask.GetMask("Water");
-        groundLayer = (LayerMask)LayerMask.GetMask("Ground");
+        waterLayer = LayerMask.GetMask("Water");
+        groundLayer = LayerMask.GetMask("Ground");
         playerBoundHeight = player.regularCollision.bounds.extents.y;
         pistachioSwimOffset = new Vector2(0, 0.32f);
     }
@@ -79,7 +79,7 @@ public class PlayerSwim : MonoBehaviour
         if(!isWaterFloating)
         {
             float xOffset = 0.4f;
-            if(Player.currentCharacter == 2)
+            if(Player.currentCharacter == (int)Character.Pistachio)
             {
                 xOffset = -0.1f;
             }
@@ -115,7 +115,7 @@ public class PlayerSwim : MonoBehaviour
     public void SetupSpriteOnSwim()
     {
         PlayerSpriteBehindWater();
-        if (Player.currentCharacter == 2 && player.ironOyster && !player.gliding)
+        if (Player.currentCharacter == (int)Character.Pistachio && player.ironOyster && !player.gliding)
         {
             player.sprite.transform.localPosition = Vector2.zero;
         }
@@ -142,14 +142,14 @@ public class PlayerSwim : MonoBehaviour
         {
             return aboveLeft && aboveLeft.transform.CompareTag("Ground");
         }
-        return aboveRight && aboveRight && aboveRight.transform.CompareTag("Ground");
+        return aboveRight && aboveRight.transform.CompareTag("Ground");
     }
 
     public bool IsPlayerInWater()
     {
-        Vector2 pos1 = transform.position + Vector3.up * playerBoundHeight;
-        Vector2 pos2 = transform.position - Vector3.up * playerBoundHeight;
-        return Physics2D.OverlapPoint(pos1, waterLayer) || Physics2D.OverlapPoint(pos2, waterLayer);
+        Vector2 top = transform.position + Vector3.up * playerBoundHeight;
+        Vector2 bottom = transform.position - Vector3.up * playerBoundHeight;
+        return Physics2D.OverlapPoint(top, waterLayer) || Physics2D.OverlapPoint(bottom, waterLayer);
     }
 
     private void Update()

@@ -29,17 +29,17 @@ public class PlayerUtils : MonoBehaviour {
 	public void CheckForCeilings() {
 		float closestDistance = 0;
 		Vector2 playerOriginLeft = player.rb.position + new Vector2(-player.regularCollision.bounds.extents.x, 0);
-		Vector2 playerOriginUp = Vector3.up;
+		Vector2 upDirection = Vector3.up;
 
-		RaycastHit2D hitLeft = Physics2D.Raycast(playerOriginLeft, playerOriginUp,
-			player.regularCollision.bounds.extents.y, (int) player.collisionLayer);
+		RaycastHit2D hitLeft = Physics2D.Raycast(playerOriginLeft, upDirection,
+			player.regularCollision.bounds.extents.y, player.collisionLayer);
 		if (hitLeft && !Controller2D.IsPlatformTag(hitLeft)) {
 			closestDistance = hitLeft.distance;
 		}
 
 		Vector2 playerOriginRight = player.rb.position + new Vector2(player.regularCollision.bounds.extents.x, 0);
-		RaycastHit2D hitRight = Physics2D.Raycast(playerOriginRight, playerOriginUp,
-			player.regularCollision.bounds.extents.y, (int) player.collisionLayer);
+		RaycastHit2D hitRight = Physics2D.Raycast(playerOriginRight, upDirection,
+			player.regularCollision.bounds.extents.y, player.collisionLayer);
 		if (hitRight && (closestDistance == 0 || hitRight.distance < closestDistance) && !Controller2D.IsPlatformTag(hitRight)) {
 			closestDistance = hitRight.distance;
 		}
@@ -119,7 +119,7 @@ public class PlayerUtils : MonoBehaviour {
 		player.playerSprite.transform.localPosition = new Vector3(0, -.7f, 0);
 		player.sprite.transform.DOScale(1, .2f);
 
-		if (player.swimming && Player.currentCharacter == 2 && !player.ironOyster) {
+		if (player.swimming && Player.currentCharacter == (int)Character.Pistachio && !player.ironOyster) {
 			player.sprite.transform.DOLocalMove(player.playerSwim.pistachioSwimOffset.ToVector3(), .2f);
 		}
 		else {
